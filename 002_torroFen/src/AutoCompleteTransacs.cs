@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using TELVOVIO;
 using System.IO.IsolatedStorage;
 using System.IO;
 using System.Linq;

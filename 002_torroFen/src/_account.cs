@@ -137,6 +137,18 @@ namespace torroFen {
 			return (lowestDate == System.DateTime.MaxValue) ? System.DateTime.MinValue : lowestDate;
 		}
 
+		/// <summary>
+		/// True when the card alert is enabled and the card is in use (its estimated balance is below
+		/// zero) with no payment into it planned from today up to its next cutoff day.
+		/// </summary>
+		public bool cardAnalize(bool alertEnabled) {
+			if (!alertEnabled || this.balanceEst >= 0) { return false; }
+			System.DateTime today = System.DateTime.Today;
+			System.DateTime next = today.AddDays(System.Math.Max(0, this.cutoff - today.Day));
+			if (this.cutoff < today.Day) { next = today.AddMonths(1).AddDays(this.cutoff - today.Day); }
+			return !this.get45DayTransactions().Any(x => !x.commited && x.amount > 0 && x.effectiveDate >= today && x.effectiveDate <= next);
+		}
+
 		#region banco
 
 		/// <summary>                     

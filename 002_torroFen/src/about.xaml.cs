@@ -6,7 +6,6 @@ using Microsoft.Phone.Controls;
 using System.IO.IsolatedStorage;
 using System.Collections.Generic;
 using System.Windows.Media.Animation;
-using TELVOVIO;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
 using Microsoft.Phone.Tasks;

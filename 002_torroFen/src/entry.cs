@@ -4,7 +4,6 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using TELVOVIO;
 using System.IO.IsolatedStorage;
 using torroFen.locals;
 

@@ -15,7 +15,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.IO.IsolatedStorage;
 using System.IO;
-using _groupMaster;
 
 namespace torroFen {
 	public partial class group : PhoneApplicationPage {

@@ -292,7 +292,7 @@ namespace torroFen
             // settings page.
             if (o == "")
             {
-                if (MessageBox.Show(SettResources.editSettings + "? ", SettResources.cloudSett.Replace(":", ""), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                if (MessageBox.Show(SettResources.editSettings + "? ", SettResources.cloudSett.Replace(":", ""), MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     NavigationService.Navigate(new Uri("/settings.xaml", UriKind.Relative));
 
                 return;

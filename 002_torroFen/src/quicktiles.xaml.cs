@@ -10,6 +10,7 @@ using System.Windows.Shapes;
 using Microsoft.Phone.Controls;
 using System.Collections.ObjectModel;
 using Microsoft.Phone.Shell;
+using Microsoft.Phone;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
 using System.IO.IsolatedStorage;
@@ -128,7 +129,7 @@ namespace torroFen
                 list.Remove(del);
                 mytile.Delete();
 
-                Global.mybud.cleanRecurrences(del.ID);
+                Global.mybud.cleanRecurrences(del.ID, false);
                 Global.mybud.saveMaster = true;
                 Global.mybud.save();
             }
@@ -279,7 +280,7 @@ namespace torroFen
             _recurrent newrecur = Global.mybud.addRecurrence(DateTime.MinValue, DateTime.MinValue, -1, 0,           
                 Global.mybud.groupMaster.groups.First(o => o.outc).ID, budgetTile ? 
                 Global.mybud.groupMaster.groups.First(o => o.outc).name : locals.SettResources.coke, budgetTile ? "_PN_BDG" : "_PN",
-                budgetTile ? 0:2 , false, Global.CURR, Global.mybud.accounts.First().ID);
+                budgetTile ? 0:2 , false, Global.CURR, Global.mybud.accounts.First().ID, 0, 0, 0, -1);
             Global.mybud.save();
 
             _uiTile newtile = new _uiTile

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
-using TELVOVIO;
 using System.Linq;
 
 namespace torroFen

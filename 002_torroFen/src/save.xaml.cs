@@ -25,14 +25,14 @@ namespace torroFen
             accFrom.tag = AppResources.fromAcc;
             accTo.tag = AppResources.toAcc + " (" + AppResources.savings+")";
             goal.tag = AppResources.feedGoal;
-            Global.mybud.accounts.Where(x => x.type == (int)AccountType.Cash).ToList().ForEach(x => {
+            Global.mybud.accounts.Where(x => x.type == (int)accType.cash).ToList().ForEach(x => {
                 accFrom.addItem(App.getIcon(x.iconID), x.name+" ("+(x.curr==null?Global.CURR:x.curr)+")", x.ID, "");
             });
-            Global.mybud.accounts.Where(x => x.type == (int)AccountType.Saving).ToList().ForEach(x =>
+            Global.mybud.accounts.Where(x => x.type == (int)accType.saving).ToList().ForEach(x =>
             {
                 accTo.addItem(App.getIcon(x.iconID), x.name + " (" + (x.curr == null ? Global.CURR : x.curr) + ")", x.ID, "");
             });
-            Global.mybud.accounts.Where(x => x.type == (int)AccountType.Goal).ToList().ForEach(x =>
+            Global.mybud.accounts.Where(x => x.type == (int)accType.goal).ToList().ForEach(x =>
             {
                 goal.addItem(App.getIcon(x.iconID), x.name, x.ID, "");
             });

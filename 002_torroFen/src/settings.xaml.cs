@@ -344,7 +344,7 @@ namespace torroFen
                             isoStream.Close();
                         }
             }
-            Agent.zip zp = new zip();
+            Agent.Zip2 zp = new Agent.Zip2();
             // The pattern picks .sxml files when encrypting and .xml files otherwise, so an
             // encrypted archive holds no plain XML.
             zp.Zip(filename, ".*\\." + (encrypt ? "s" : "") + "xml");
@@ -587,7 +587,7 @@ namespace torroFen
                                 files[i].StartsWith("appsettings"))
                                 store.DeleteFile(files[i]);
 
-                    Agent.zip p = new Agent.zip();
+                    Agent.Zip2 p = new Agent.Zip2();
                     p.unZip("backup.mobak");
 
                     // Decryption runs only when a restore password was typed. Without one, an

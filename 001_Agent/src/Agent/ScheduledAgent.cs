@@ -6,7 +6,6 @@ using Microsoft.Phone.Scheduler;
 using System.IO.IsolatedStorage;
 using Salient.SharpZipLib.Zip;
 using System.IO;
-using Salient.SharpZipLib.BZip2;
 using System.Globalization;
 using System.Threading;
 using torroFen;

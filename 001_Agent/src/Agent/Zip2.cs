@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Salient.SharpZipLib.BZip2;
 using Salient.SharpZipLib.Zip;
 using System.Xml.Serialization;
 using System.IO.IsolatedStorage;

@@ -500,7 +500,7 @@ namespace torroFen.charts
                         if (g.yearly)
                         {
                             notspent = 0;
-                            spent = Global.mybud.getAnualSpent(g.ID, out notspent);
+                            spent = Global.mybud.getAnualSpent(g.ID, ref notspent);
                         }
                         SERIES_AR[3] += "," + spent.ToString();
                         SERIES_AR[2] += "," + notspent.ToString();
@@ -560,7 +560,7 @@ namespace torroFen.charts
                         notspent = 0;
                         // Yearly groups with a budget show spending for the whole year, not only
                         // for the current month.
-                        spent = Global.mybud.getAnualSpent(g.ID, out notspent);
+                        spent = Global.mybud.getAnualSpent(g.ID, ref notspent);
                     }
                     SERIES_AR[0] += ",['" + g.name + "'," + Math.Round(spent + notspent, 2).ToString() + "]";
                 }
@@ -586,7 +586,7 @@ namespace torroFen.charts
             foreach (_month m in Global.mybud.monthsIn.Where(o => o.monthID > 0 && o.monthID < 13))
             {
                 LABELS += ",'" + new DateTime(2000, m.monthID, 1).ToString("MMMM") + "'";
-                balance_est = m.getMonthBalance(out balance);
+                balance_est = m.getMonthBalance(ref balance);
                 balance_est += balance;
                 bl[indx] = balance_est;
                 indx++;
@@ -596,7 +596,7 @@ namespace torroFen.charts
             indx = 0;
             foreach (_month m in Global.mybud.months.Where(o => o.monthID > 0 && o.monthID < 13))
             {
-                balance_est = m.getMonthBalance(out balance);
+                balance_est = m.getMonthBalance(ref balance);
                 balance_est += balance;
                 // For example, income 3000 and expense 2200 for the same month gives bl 800.
                 bl[indx] -= balance_est;
@@ -631,7 +631,7 @@ namespace torroFen.charts
             if (type_mem == "budgetBar" || type_mem == "budgetPie")
             {
                 Global.monthcursor++;
-                Global.moveMonth(Global.monthcursor);
+                Global.moveMonth(Global.monthcursor, 0);
             }
             else
             {
@@ -652,7 +652,7 @@ namespace torroFen.charts
             if (type_mem == "budgetBar" || type_mem == "budgetPie" || (type_mem == "dots" && acc > -1))
             {
                 Global.monthcursor--;
-                Global.moveMonth(Global.monthcursor);
+                Global.moveMonth(Global.monthcursor, 0);
             }
             else
             {

@@ -42,19 +42,24 @@ namespace torroFen.mbbu {
         
         private System.Threading.SendOrPostCallback onCloseCompletedDelegate;
         
-        public mbbuSoapClient() {
+        public mbbuSoapClient() : 
+                base(mbbuSoapClient.GetDefaultBinding(), mbbuSoapClient.GetDefaultEndpointAddress()) {
+            // The app calls CloseAsync right after a call, as on Silverlight, where the close waited
+            // for the pending call. This WCF waits only for calls made on an open channel, so the
+            // client is opened here (an http channel opens without going on the wire).
+            this.Open();
         }
         
         public mbbuSoapClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
+                base(mbbuSoapClient.GetDefaultBinding(), mbbuSoapClient.GetDefaultEndpointAddress()) {
         }
         
         public mbbuSoapClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(mbbuSoapClient.GetDefaultBinding(), new System.ServiceModel.EndpointAddress(remoteAddress)) {
         }
         
         public mbbuSoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(mbbuSoapClient.GetDefaultBinding(), remoteAddress) {
         }
         
         public mbbuSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
@@ -429,6 +434,25 @@ namespace torroFen.mbbu {
                 this.onCloseCompletedDelegate = new System.Threading.SendOrPostCallback(this.OnCloseCompleted);
             }
             base.InvokeAsync(this.onBeginCloseDelegate, null, this.onEndCloseDelegate, this.onCloseCompletedDelegate, userState);
+        }
+        
+        // Silverlight read the endpoint from ServiceReferences.ClientConfig by itself; here the
+        // binding and address for the contract "mbbu.mbbuSoap" are read from it the same way. The config
+        // holds one endpoint per contract, so an endpoint name given to a constructor means that one.
+        private static System.ServiceModel.Channels.Binding GetDefaultBinding() {
+            System.Xml.Linq.XElement model = System.Xml.Linq.XElement.Load(System.Windows.Application.GetResourceStream(new System.Uri("ServiceReferences.ClientConfig", System.UriKind.Relative)).Stream).Element("system.serviceModel");
+            string name = ((string)(System.Linq.Enumerable.First(model.Element("client").Elements("endpoint"), e => ((string)(e.Attribute("contract")) == "mbbu.mbbuSoap")).Attribute("bindingConfiguration")));
+            System.Xml.Linq.XElement config = System.Linq.Enumerable.First(model.Element("bindings").Element("basicHttpBinding").Elements("binding"), b => ((string)(b.Attribute("name")) == name));
+            System.ServiceModel.BasicHttpBinding result = new System.ServiceModel.BasicHttpBinding();
+            result.MaxBufferSize = ((int)(config.Attribute("maxBufferSize")));
+            result.MaxReceivedMessageSize = ((long)(config.Attribute("maxReceivedMessageSize")));
+            result.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
+            return result;
+        }
+        
+        private static System.ServiceModel.EndpointAddress GetDefaultEndpointAddress() {
+            System.Xml.Linq.XElement model = System.Xml.Linq.XElement.Load(System.Windows.Application.GetResourceStream(new System.Uri("ServiceReferences.ClientConfig", System.UriKind.Relative)).Stream).Element("system.serviceModel");
+            return new System.ServiceModel.EndpointAddress(((string)(System.Linq.Enumerable.First(model.Element("client").Elements("endpoint"), e => ((string)(e.Attribute("contract")) == "mbbu.mbbuSoap")).Attribute("address"))));
         }
         
         protected override mbbu.mbbuSoap CreateChannel() {

@@ -59,19 +59,24 @@ namespace torroFen.ws {
         
         private System.Threading.SendOrPostCallback onCloseCompletedDelegate;
         
-        public appSoapClient() {
+        public appSoapClient() : 
+                base(appSoapClient.GetDefaultBinding(), appSoapClient.GetDefaultEndpointAddress()) {
+            // The app calls CloseAsync right after a call, as on Silverlight, where the close waited
+            // for the pending call. This WCF waits only for calls made on an open channel, so the
+            // client is opened here (an http channel opens without going on the wire).
+            this.Open();
         }
         
         public appSoapClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
+                base(appSoapClient.GetDefaultBinding(), appSoapClient.GetDefaultEndpointAddress()) {
         }
         
         public appSoapClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(appSoapClient.GetDefaultBinding(), new System.ServiceModel.EndpointAddress(remoteAddress)) {
         }
         
         public appSoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+                base(appSoapClient.GetDefaultBinding(), remoteAddress) {
         }
         
         public appSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
@@ -598,6 +603,25 @@ namespace torroFen.ws {
                 this.onCloseCompletedDelegate = new System.Threading.SendOrPostCallback(this.OnCloseCompleted);
             }
             base.InvokeAsync(this.onBeginCloseDelegate, null, this.onEndCloseDelegate, this.onCloseCompletedDelegate, userState);
+        }
+        
+        // Silverlight read the endpoint from ServiceReferences.ClientConfig by itself; here the
+        // binding and address for the contract "ws.appSoap" are read from it the same way. The config
+        // holds one endpoint per contract, so an endpoint name given to a constructor means that one.
+        private static System.ServiceModel.Channels.Binding GetDefaultBinding() {
+            System.Xml.Linq.XElement model = System.Xml.Linq.XElement.Load(System.Windows.Application.GetResourceStream(new System.Uri("ServiceReferences.ClientConfig", System.UriKind.Relative)).Stream).Element("system.serviceModel");
+            string name = ((string)(System.Linq.Enumerable.First(model.Element("client").Elements("endpoint"), e => ((string)(e.Attribute("contract")) == "ws.appSoap")).Attribute("bindingConfiguration")));
+            System.Xml.Linq.XElement config = System.Linq.Enumerable.First(model.Element("bindings").Element("basicHttpBinding").Elements("binding"), b => ((string)(b.Attribute("name")) == name));
+            System.ServiceModel.BasicHttpBinding result = new System.ServiceModel.BasicHttpBinding();
+            result.MaxBufferSize = ((int)(config.Attribute("maxBufferSize")));
+            result.MaxReceivedMessageSize = ((long)(config.Attribute("maxReceivedMessageSize")));
+            result.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
+            return result;
+        }
+        
+        private static System.ServiceModel.EndpointAddress GetDefaultEndpointAddress() {
+            System.Xml.Linq.XElement model = System.Xml.Linq.XElement.Load(System.Windows.Application.GetResourceStream(new System.Uri("ServiceReferences.ClientConfig", System.UriKind.Relative)).Stream).Element("system.serviceModel");
+            return new System.ServiceModel.EndpointAddress(((string)(System.Linq.Enumerable.First(model.Element("client").Elements("endpoint"), e => ((string)(e.Attribute("contract")) == "ws.appSoap")).Attribute("address"))));
         }
         
         protected override appSoap CreateChannel() {
