@@ -179,12 +179,12 @@ namespace System.Windows
         public void ReleaseMouseCapture() { }
         public GeneralTransform TransformToVisual(UIElement visual) { return new TranslateTransform(); }
 
-        // The host raises these as a finger would.
-        internal void RaiseTap() { if (Tap != null) Tap(this, new GestureEventArgs()); }
-        internal void RaiseDoubleTap() { if (DoubleTap != null) DoubleTap(this, new GestureEventArgs()); }
-        internal void RaiseHold() { if (Hold != null) Hold(this, new GestureEventArgs()); }
-        internal void RaiseMouseDown() { if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, new MouseButtonEventArgs()); }
-        internal void RaiseMouseUp() { if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, new MouseButtonEventArgs()); }
+        // The host raises these as a finger would; the same args go up the tree (routed events bubble).
+        internal void RaiseTap(GestureEventArgs e) { if (Tap != null) Tap(this, e); }
+        internal void RaiseDoubleTap(GestureEventArgs e) { if (DoubleTap != null) DoubleTap(this, e); }
+        internal void RaiseHold(GestureEventArgs e) { if (Hold != null) Hold(this, e); }
+        internal void RaiseMouseDown(MouseButtonEventArgs e) { if (MouseLeftButtonDown != null) MouseLeftButtonDown(this, e); }
+        internal void RaiseMouseUp(MouseButtonEventArgs e) { if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, e); }
         internal void RaiseKeyUp(KeyEventArgs e) { if (KeyUp != null) KeyUp(this, e); }
         internal void RaiseKeyDown(KeyEventArgs e) { if (KeyDown != null) KeyDown(this, e); }
         internal void RaiseGotFocus() { if (GotFocus != null) GotFocus(this, new RoutedEventArgs { OriginalSource = this }); }

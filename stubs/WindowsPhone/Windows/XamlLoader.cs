@@ -81,7 +81,7 @@ namespace System.Windows.Xaml
                 return ft;
             }
             // A value written as text: <Color x:Key="k">#FF000000</Color>, <system:Double>20</system:Double>.
-            if (!e.HasElements && !typeof(DependencyObject).IsAssignableFrom(t) || t == typeof(FontFamily) || t == typeof(Color))
+            if (!e.HasElements && e.Value.Trim().Length > 0 && !typeof(DependencyObject).IsAssignableFrom(t) || t == typeof(FontFamily) || t == typeof(Color))
             {
                 return ConvertValue(t, e.Value.Trim());
             }
