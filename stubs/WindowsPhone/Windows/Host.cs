@@ -31,9 +31,7 @@ namespace WindowsPhone
 
         public static string StoreRoot()
         {
-            IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication();
-            PropertyInfo p = typeof(IsolatedStorageFile).GetProperty("RootDirectory", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            return (string)p.GetValue(iso);
+            return IsolatedStorageFile.GetUserStoreForApplication().Root;
         }
 
         public static Stream OpenAppResource(string path)
