@@ -20,6 +20,7 @@ namespace torroFen.Tests
                 Assert.Contains("monthName: " + DateTime.Today.ToString("MMMM", new CultureInfo("en-US")), first);
                 Assert.Contains("[1] Food | spent | $0 | of | $400", first);
                 Assert.Contains("[0] Salary | $0 | $2,500", first);
+                Assert.Contains("netBud: $850.00", first);
                 Assert.Contains("[0] Wallet (USD)", first);
                 Assert.Contains("[0] Bank (USD)", first);
                 Assert.Contains("name=\"tutorial\" value=\"\"", phone.StoreFile("appsettings.xml") ?? "");
@@ -28,6 +29,21 @@ namespace torroFen.Tests
                 string second = phone.Run("show");
                 Assert.StartsWith("page /MainPage.xaml", second);
                 Assert.Contains("[3] Bills | spent | $0 | of | $250", second);
+            }
+        }
+
+        [Fact]
+        public void TheMonthButtonsMoveTheMonthAndTodayComesBack()
+        {
+            using (PhoneSession phone = new PhoneSession())
+            {
+                CultureInfo us = new CultureInfo("en-US");
+                string output = phone.Run(FirstRun.Concat(new[] { "button Next month", "show", "menu 0", "show" }).ToArray());
+                DateTime next = DateTime.Today.AddMonths(1);
+                string shown = next.Year == DateTime.Today.Year ? next.ToString("MMMM", us) : next.ToString("MMMM yyyy", us);
+                int moved = output.IndexOf("monthName: " + shown);
+                Assert.True(moved > 0, output);
+                Assert.Contains("monthName: " + DateTime.Today.ToString("MMMM", us), output.Substring(moved));
             }
         }
     }
