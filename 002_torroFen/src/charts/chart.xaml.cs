@@ -383,8 +383,8 @@ namespace torroFen.charts
             Dictionary<int,string> list = new Dictionary<int,string>();
             LABELS = "";
             // CUSTOM is passed to the page as a JavaScript expression for today's date, not as a
-            // number.
-            CUSTOM = "Date.UTC(" + DateTime.Today.Year + "," + DateTime.Today.Month + "," + DateTime.Today.Day + ")";
+            // number. Date.UTC counts months from 0.
+            CUSTOM = "Date.UTC(" + DateTime.Today.Year + "," + (DateTime.Today.Month - 1) + "," + DateTime.Today.Day + ")";
             // Only expense (op 0) or income (op 1) groups are pre-registered here. Each
             // transaction is then appended under its groupID, so a transaction's group must
             // already be a key.
@@ -409,14 +409,14 @@ namespace torroFen.charts
             foreach (_transac t in l)
             {
                 list[t.groupID] +=
-                    ",{x:Date.UTC(" + t.effectiveDate.Year + "," + t.effectiveDate.Month + "," + t.effectiveDate.Day + "),y:" +
-                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (bdg == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(3) + "'") + "}") + "}";
+                    ",{x:Date.UTC(" + t.effectiveDate.Year + "," + (t.effectiveDate.Month - 1) + "," + t.effectiveDate.Day + "),y:" +
+                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (bdg == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
             }
 
             SERIES_AR =
                 (from i in list
                  where i.Value.Length > 0
-                 select "{name:'" + Global.mybud.groupMaster.getGroupByID(i.Key).name + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(3) + "'")
+                 select "{name:'" + Global.mybud.groupMaster.getGroupByID(i.Key).name + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
                         + ",data:[" + i.Value.Substring(1) + "]}").ToArray();
         }
 
@@ -428,7 +428,7 @@ namespace torroFen.charts
             LABELS = "";
             // Draws a 2 px red line at the value 0 on the account charts.
             REDLINE = "{color: '#FF0000',width: 2,\tvalue:0}";
-            CUSTOM = "Date.UTC(" + DateTime.Today.Year + "," + DateTime.Today.Month + "," + DateTime.Today.Day + ")";
+            CUSTOM = "Date.UTC(" + DateTime.Today.Year + "," + (DateTime.Today.Month - 1) + "," + DateTime.Today.Day + ")";
             // When acc is 0, every account of this type is included. Otherwise only the account
             // with that ID is included.
             foreach (_account a in Global.mybud.accounts.Where(o => o.type == type && (o.ID == acc || acc == 0)))
@@ -438,14 +438,14 @@ namespace torroFen.charts
                 foreach (_transac t in l)
                 {
                     d[t.acc] +=
-                    ",{x:Date.UTC(" + t.effectiveDate.Year + "," + t.effectiveDate.Month + "," + t.effectiveDate.Day + "),y:" +
-                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (acc == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(3) + "'") + "}") + "}";
+                    ",{x:Date.UTC(" + t.effectiveDate.Year + "," + (t.effectiveDate.Month - 1) + "," + t.effectiveDate.Day + "),y:" +
+                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (acc == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
                 }
             }
             SERIES_AR =
             (from i in d
              where i.Value.Length > 0
-             select "{name:'" + Global.mybud.accounts.First(a => a.ID == i.Key).name + "'" + (acc == 0 ? "" : ",color:'#" + App.colorblue.Substring(3) + "'")
+             select "{name:'" + Global.mybud.accounts.First(a => a.ID == i.Key).name + "'" + (acc == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
                     + ",data:[" + i.Value.Substring(1) + "]}").ToArray();
         }
 
@@ -533,10 +533,10 @@ namespace torroFen.charts
 
             // The index order is 0 Overspent, 1 Not spent, 2 To be spent, 3 Spent, and the page
             // draws the series in that order. The formatter hides 0 labels.
-            SERIES_AR[3] = "{name:'Spent',data:[" + SERIES_AR[3].Substring(1) + "],color:'" + App.colorblue.Replace("#FF", "#") + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
-            SERIES_AR[2] = "{name:'To be spent',data:[" + SERIES_AR[2].Substring(1) + "],color:'" + App.colorrose.Replace("#FF", "#") + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
-            SERIES_AR[1] = "{name:'Not spent',data:[" + SERIES_AR[1].Substring(1) + "],color:'" + App.colorgreen.Replace("#FF", "#") + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
-            SERIES_AR[0] = "{name:'Overspent',data:[" + SERIES_AR[0].Substring(1) + "],color:'" + App.colorred.Replace("#FF", "#") + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
+            SERIES_AR[3] = "{name:'Spent',data:[" + SERIES_AR[3].Substring(1) + "],color:'" + App.colorblue + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
+            SERIES_AR[2] = "{name:'To be spent',data:[" + SERIES_AR[2].Substring(1) + "],color:'" + App.colorrose + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
+            SERIES_AR[1] = "{name:'Not spent',data:[" + SERIES_AR[1].Substring(1) + "],color:'" + App.colorgreen + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
+            SERIES_AR[0] = "{name:'Overspent',data:[" + SERIES_AR[0].Substring(1) + "],color:'" + App.colorred + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
         }
 
         void getBudgetsPie()
@@ -628,7 +628,7 @@ namespace torroFen.charts
             lb.Visibility = Visibility.Visible;
             BR.Visibility = Visibility.Collapsed;
             //1. pie/notlimit   2.pie/bar/notlimit
-            if (type_mem == "budgetBar" || type_mem == "budgetPie")
+            if (type_mem == "budgetBar" || type_mem == "budgetPie" || (type_mem == "dots" && acc > -1))
             {
                 Global.monthcursor++;
                 Global.moveMonth(Global.monthcursor, 0);
