@@ -634,6 +634,21 @@ namespace torroFen.ws {
                     base(client) {
             }
             
+            // A call begun on the UI thread went on to the channel later, from the thread pool, and the
+            // CloseAsync that the app makes right after it could close the channel first. Begun off the
+            // UI thread's context, the call reaches the open channel at once and the close waits for it;
+            // its completion still comes back on the UI thread.
+            private new System.IAsyncResult BeginInvoke(string methodName, object[] args, System.AsyncCallback callback, object state) {
+                System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+                try {
+                    return base.BeginInvoke(methodName, args, callback, state);
+                }
+                finally {
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+                }
+            }
+            
             public System.IAsyncResult Beginaget(agetRequest request, System.AsyncCallback callback, object asyncState) {
                 object[] _args = new object[1];
                 _args[0] = request;
