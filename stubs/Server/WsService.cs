@@ -1,7 +1,8 @@
 // Stands in for the publisher's SOAP service ws (http://budgetapp.example/ws/app.asmx, namespace
 // http://tempuri.org/) and its ad images (http://budgetapp.example/ads/<name>): the licence server
-// always refuses (cilsah, cilger false), aget names one blank placeholder ad, getother lists no
-// apps, survey votes are logged to survey.log in the data folder.
+// always refuses (cilsah, cilger false), aget names one blank placeholder ad (for a placeholder
+// marketplace id) and offers PayPal (whose pages never say paid), getother lists no apps, survey
+// votes are logged to survey.log in the data folder.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -14,6 +15,8 @@ namespace torroFen.Server
     internal class WsService
     {
         public const string AdName = "blank.png";
+        public const string AdApp = "00000000-0000-0000-0000-000000000002";
+        public const string PayPalButton = "STANDIN";
 
         private static readonly XNamespace ns = "http://tempuri.org/";
         private static readonly byte[] blank = BlankPng(1, 1);
@@ -35,12 +38,12 @@ namespace torroFen.Server
                     return SoapEnvelope.Write(c, new XElement(ns + "cilgerResponse", new XElement(ns + "cilgerResult", false)));
                 case "aget":
                     return SoapEnvelope.Write(c, new XElement(ns + "agetResponse",
-                        new XElement(ns + "agetResult", AdName), new XElement(ns + "uri", ""), new XElement(ns + "PP", false),
-                        new XElement(ns + "sale", ""), new XElement(ns + "ppID", "")));
+                        new XElement(ns + "agetResult", AdName), new XElement(ns + "uri", AdApp), new XElement(ns + "PP", true),
+                        new XElement(ns + "sale", ""), new XElement(ns + "ppID", PayPalButton)));
                 case "adget":
                     return SoapEnvelope.Write(c, new XElement(ns + "adgetResponse",
-                        new XElement(ns + "adgetResult", Convert.ToBase64String(blank)), new XElement(ns + "uri", ""), new XElement(ns + "PP", false),
-                        new XElement(ns + "sale", ""), new XElement(ns + "ppID", "")));
+                        new XElement(ns + "adgetResult", Convert.ToBase64String(blank)), new XElement(ns + "uri", AdApp), new XElement(ns + "PP", true),
+                        new XElement(ns + "sale", ""), new XElement(ns + "ppID", PayPalButton)));
                 case "getother":
                     return SoapEnvelope.Write(c, new XElement(ns + "getotherResponse", new XElement(ns + "getotherResult")));
                 case "survey":
