@@ -17,23 +17,26 @@ namespace torroFen.Tests
         public static string ServerData;
 
         public readonly string Home = Path.Combine(Path.GetTempPath(), "torroFen-test-" + Guid.NewGuid().ToString("N"));
+        // Where the phone sends its web traffic: the stand-in server unless a test says otherwise.
+        public string Proxy;
 
         public PhoneSession()
         {
             lock (gate)
             {
-                if (server != null) return;
+                if (server != null) { Proxy = "http://127.0.0.1:" + port; return; }
                 ServerData = Path.Combine(Path.GetTempPath(), "torroFen-server-" + Guid.NewGuid().ToString("N"));
                 server = new StandInServer(ServerData, "user@example.com:secret");
                 port = server.Start();
             }
+            Proxy = "http://127.0.0.1:" + port;
         }
 
         // The commands, one a line; returns all that the phone printed.
         public string Run(params string[] commands)
         {
             string dll = Path.Combine(AppContext.BaseDirectory, "phone.dll");
-            ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + dll + "\" --proxy http://127.0.0.1:" + port)
+            ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + dll + "\" --proxy " + Proxy)
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
