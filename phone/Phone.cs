@@ -118,13 +118,13 @@ namespace phone
                 {
                     case "help": Say(Help); break;
                     case "show": Show(a1 == "all"); break;
-                    case "tap": Tap(Find(a1)); break;
-                    case "hold": Gesture(Find(a1), (u, e) => u.RaiseHold(e)); break;
-                    case "type": Type(Find(a1), rest); break;
-                    case "key": Key(Find(a1), (Key)Enum.Parse(typeof(Key), rest, true)); break;
-                    case "pick": Pick(Find(a1), rest); break;
-                    case "button": Bar(Page.ApplicationBar.Buttons, a1 + (rest.Length > 0 ? " " + rest : "")); break;
-                    case "menu": Bar(Page.ApplicationBar.MenuItems, a1 + (rest.Length > 0 ? " " + rest : "")); break;
+                    case "tap": Tap(Seen(a1)); break;
+                    case "hold": Gesture(Seen(a1), (u, e) => u.RaiseHold(e)); break;
+                    case "type": Type(Seen(a1), rest); break;
+                    case "key": Key(Seen(a1), (Key)Enum.Parse(typeof(Key), rest, true)); break;
+                    case "pick": Pick(Seen(a1), rest); break;
+                    case "button": Bar(AppBar().Buttons, a1 + (rest.Length > 0 ? " " + rest : "")); break;
+                    case "menu": Bar(AppBar().MenuItems, a1 + (rest.Length > 0 ? " " + rest : "")); break;
                     case "back": Back(); break;
                     case "rotate":
                         PageOrientation o = a1 == "landscape" ? PageOrientation.LandscapeLeft : PageOrientation.PortraitUp;
@@ -193,6 +193,21 @@ namespace phone
                 }
             }
             return cur;
+        }
+
+        // An element the user can see: none of it or its parents is collapsed or in a closed popup.
+        object Seen(string spec)
+        {
+            object o = Find(spec);
+            for (FrameworkElement x = o as FrameworkElement; x != null; x = x.Parent as FrameworkElement)
+                if (x.Visibility == Visibility.Collapsed || x is Popup && !((Popup)x).IsOpen) throw new PhoneException("'" + spec + "' is not in view");
+            return o;
+        }
+
+        IApplicationBar AppBar()
+        {
+            if (Page.ApplicationBar == null || !Page.ApplicationBar.IsVisible) throw new PhoneException("this page shows no app bar");
+            return Page.ApplicationBar;
         }
 
         object FindOnPage(string name)

@@ -8,7 +8,7 @@ namespace torroFen.Tests
     public class StartTests
     {
         // First run: skip the tutorial, then let the setup wizard keep the sample accounts and budgets.
-        public static readonly string[] FirstRun = { "tap back", "tap next", "tap next", "tap next", "tap next", "tap next" };
+        public static readonly string[] FirstRun = { "tap back", "tap btnstartWizard", "tap next", "tap next", "tap next", "tap next" };
 
         [Fact]
         public void TheMainPageShowsThisMonthWithTheSampleCategoriesAndASecondStartKeepsThem()
