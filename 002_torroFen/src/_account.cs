@@ -146,7 +146,7 @@ namespace torroFen {
 			System.DateTime today = System.DateTime.Today;
 			System.DateTime next = today.AddDays(System.Math.Max(0, this.cutoff - today.Day));
 			if (this.cutoff < today.Day) { next = today.AddMonths(1).AddDays(this.cutoff - today.Day); }
-			return !this.get45DayTransactions().Any(x => !x.commited && x.amount > 0 && x.effectiveDate >= today && x.effectiveDate <= next);
+			return !this.get45DayTransactions().Any(x => !x.commited && x.amount > 0 && x.effectiveDate >= today && x.effectiveDate.Date <= next);
 		}
 
 		#region banco

@@ -144,7 +144,8 @@ namespace System.Windows.Controls
         public string Text
         {
             get { return inlines.Count > 0 ? string.Concat(inlines.Select(i => i is Run ? ((Run)i).Text : i is LineBreak ? "\n" : "")) : text; }
-            set { inlines.Clear(); text = value ?? ""; }
+            // As in Silverlight, the text becomes one Run, so inlines added later follow it.
+            set { inlines.Clear(); text = value ?? ""; inlines.Add(new System.Windows.Documents.Run { Text = text }); }
         }
         public InlineCollection Inlines { get { return inlines; } }
         public Brush Foreground { get; set; }
