@@ -31,11 +31,12 @@ namespace phone
     {
         const string Help = @"commands:
   show [all]              the page: named elements with their text, checked state, selection and list items
-  tap NAME                tap an element (NAME, NAME[i] for a list's item i, NAME[i].CHILD, NAME.CHILD)
+  tap NAME                tap an element (NAME, NAME[i] for a list's item i or a panel's child i, NAME[i].CHILD, NAME.CHILD; or the
+                          text an unnamed button shows)
   hold NAME               tap and hold
   type NAME TEXT          type into a text box (an empty TEXT clears it)
   key NAME KEY            press a key (Enter, Back) in a text box
-  pick NAME N|TEXT        pick item N, or the item showing TEXT, of a list
+  pick NAME N|TEXT        pick item N, or the item showing TEXT, of a list (or of a text box's suggestions)
   button N|TEXT           tap an app-bar button;  menu N|TEXT  an app-bar menu item
   back                    press back;  rotate landscape|portrait  turn the phone
   open URI                open a deep link, as a Start tile does (/expense.xaml?tpl=3)
@@ -182,12 +183,13 @@ namespace phone
                     name = step.Substring(0, b);
                     index = int.Parse(step.Substring(b + 1).TrimEnd(']'));
                 }
-                cur = cur == null ? FindOnPage(name) : Named(cur as FrameworkElement, name);
+                cur = cur == null ? FindOnPage(name) : Named(cur as FrameworkElement, name) ?? Labelled(cur as FrameworkElement, name);
                 if (cur == null) throw new PhoneException("no element '" + name + "' on this page");
                 if (index >= 0)
                 {
                     ItemsControl list = AsList(cur);
-                    DependencyObject c = list == null ? null : list.ItemContainerGenerator.ContainerFromIndex(index);
+                    Panel panel = cur as Panel;
+                    DependencyObject c = list != null ? list.ItemContainerGenerator.ContainerFromIndex(index) : panel != null && index < panel.Children.Count ? panel.Children[index] : null;
                     if (c == null) throw new PhoneException("'" + name + "' has no item " + index);
                     cur = c;
                 }
@@ -202,7 +204,8 @@ namespace phone
             if (o != null) return o;
             o = Named(p, name);
             if (o != null) return o;
-            return p.Resources.Contains(name) ? p.Resources[name] : null;
+            if (p.Resources.Contains(name)) return p.Resources[name];
+            return Labelled(p, name);
         }
 
         static object Named(FrameworkElement root, string name)
@@ -210,6 +213,12 @@ namespace phone
             if (root == null) return null;
             foreach (FrameworkElement fe in Descendants(root, true)) if (fe.Name == name && fe != root) return fe;
             return null;
+        }
+
+        // A button with no name, by the text it shows (the keypad's digits, a calendar's days).
+        static object Labelled(FrameworkElement root, string text)
+        {
+            return root == null ? null : Descendants(root, false).OfType<ButtonBase>().FirstOrDefault(b => b.Content as string == text);
         }
 
         static ItemsControl AsList(object o)
@@ -270,6 +279,14 @@ namespace phone
                 int i = list.ItemContainerGenerator.IndexFromContainer(x);
                 if (i >= 0) { PhoneHost.Run(() => list.SelectedIndex = i); break; }
             }
+            // The control under the finger takes the focus (a text box, button or list item; not a page or user control).
+            for (UIElement x = u; x != null; x = Up(x))
+            {
+                Control c = x as Control;
+                if (c == null || c is UserControl) continue;
+                if (c.IsTabStop && c.IsEnabled) PhoneHost.Run(() => c.Focus());
+                break;
+            }
             Gesture(u, (x, e) => x.RaiseTap(e));
             for (UIElement x = u; x != null; x = Up(x))
             {
@@ -311,6 +328,17 @@ namespace phone
 
         void Pick(object target, string which)
         {
+            AutoCompleteBox box = target as AutoCompleteBox;
+            if (box != null)
+            {
+                // One of the suggestions the box offers for the text typed.
+                List<object> sug = box.Suggestions();
+                int n;
+                object o = int.TryParse(which, out n) ? sug.ElementAtOrDefault(n) : sug.FirstOrDefault(x => box.ValueOf(x).IndexOf(which, StringComparison.CurrentCultureIgnoreCase) >= 0);
+                if (o == null) throw new PhoneException("no suggestion '" + which + "'");
+                PhoneHost.Run(() => box.SelectedItem = o);
+                return;
+            }
             ItemsControl list = AsList(target);
             Selector sel = list as Selector;
             if (sel == null) throw new PhoneException("that is not a list");
@@ -457,7 +485,12 @@ namespace phone
             if (fe is TextBlock) return ((TextBlock)fe).Text;
             if (fe is TextBox) return "[" + ((TextBox)fe).Text + "]";
             if (fe is PasswordBox) return "[" + new string('*', ((PasswordBox)fe).Password.Length) + "]";
-            if (fe is AutoCompleteBox) return "[" + ((AutoCompleteBox)fe).Text + "]";
+            if (fe is AutoCompleteBox)
+            {
+                AutoCompleteBox a = (AutoCompleteBox)fe;
+                List<object> sug = a.SelectedItem == null ? a.Suggestions() : new List<object>();
+                return "[" + a.Text + "]" + (sug.Count > 0 ? " suggests: " + string.Join(" | ", sug.Select(a.ValueOf)) : "");
+            }
             if (fe is WebBrowser) return "browser " + (((WebBrowser)fe).Source == null ? "(empty)" : ((WebBrowser)fe).Source.OriginalString);
             if (fe is Image) { BitmapImage bi = ((Image)fe).Source as BitmapImage; return "image " + (bi != null && bi.UriSource != null ? bi.UriSource.OriginalString : ((Image)fe).Source == null ? "(none)" : "(picture)"); }
             if (fe is Shape) { SolidColorBrush f = ((Shape)fe).Fill as SolidColorBrush; return "shape " + (f == null ? "" : f.Color.ToString()); }

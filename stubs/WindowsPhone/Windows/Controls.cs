@@ -54,7 +54,9 @@ namespace System.Windows.Controls
         }
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
-        public bool Focus() { RaiseGotFocus(); return true; }
+        // One control has the focus: taking it raises LostFocus on the one that had it, as on the phone.
+        static Control focused;
+        public bool Focus() { Control old = focused; focused = this; if (old != null && old != this) old.RaiseLostFocus(); RaiseGotFocus(); return true; }
         public bool ApplyTemplate() { return true; }
     }
 
