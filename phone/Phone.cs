@@ -488,7 +488,7 @@ namespace phone
             if (fe is AutoCompleteBox)
             {
                 AutoCompleteBox a = (AutoCompleteBox)fe;
-                List<object> sug = a.SelectedItem == null ? a.Suggestions() : new List<object>();
+                List<object> sug = a.SelectedItem == null ? a.Suggestions().Where(x => a.ValueOf(x) != a.Text).ToList() : new List<object>();
                 return "[" + a.Text + "]" + (sug.Count > 0 ? " suggests: " + string.Join(" | ", sug.Select(a.ValueOf)) : "");
             }
             if (fe is WebBrowser) return "browser " + (((WebBrowser)fe).Source == null ? "(empty)" : ((WebBrowser)fe).Source.OriginalString);
