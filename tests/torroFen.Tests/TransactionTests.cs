@@ -128,31 +128,43 @@ namespace torroFen.Tests
         }
 
         [Fact]
-        public void ANoteAndAPhotographedReceiptCroppedAndTurnedAreSavedWithTheExpenseThenTheReceiptIsDeleted()
+        public void ANoteAndAPhotographedReceiptCroppedAndTurnedAreSavedDownloadedFromDropboxAndDeleted()
         {
             using (PhoneSession phone = new PhoneSession())
             {
                 string photo = Path.Combine(AppContext.BaseDirectory, "data", "receipt.jpg");
                 string scan = phone.Run(Steps(StartTests.FirstRun, new[] {
-                    "button New", "tap 8", "menu Notes...", "type note Team lunch", "camera " + photo, "tap btnScan.btn", "wait 1", "show",
-                    "button Save", "wait 1", "show", "button Save", "wait 1", "tap btnrotate.btn", "show", "button Save", "button Save", "wait 1" }));
+                    "button New", "tap 8", "type title Receipt test", "menu Notes...", "type note Team lunch", "camera " + photo, "tap btnScan.btn", "wait 1", "show",
+                    "button Save", "wait 1", "show", "button Save", "wait 1", "tap btnrotate.btn", "show", "button Save", "button Save", "wait 1",
+                    "cat __ApplicationSettings", "open /settings.xaml", "pick pivot 1", "tap opDrop", "type drop_login user@example.com", "type drop_pwd secret",
+                    "button Save", "wait 2" }));
                 Assert.Contains("camera photo bytes=978", scan);
                 Assert.Contains("app bar: [0] Save  [1] rect  [2] perspective  [3] Cancel", After(scan, "show"));
                 Assert.Contains("pick2: [x]", After(scan, "show", 2));
                 Assert.Contains("btnrotate:", After(scan, "show", 3));
                 XElement t = Tra(phone.StoreFile(YearFile)).Single();
                 Assert.Equal("Team lunch", A(t, "dsc"));
-                string name = "receipts\\" + DateTime.Today.ToString("yyyy-M-d") + " Daily stuff (" + A(t, "ID") + ").jpg";
-                Assert.Contains("<Key>" + name + "</Key><Value i:type=\"a:boolean\" xmlns:a=\"http://www.w3.org/2001/XMLSchema\">false</Value>", phone.StoreFile("__ApplicationSettings"));
+                string file = DateTime.Today.ToString("yyyy-M-d") + " Receipt test (" + A(t, "ID") + ").jpg", name = "receipts\\" + file;
+                string queued = "<Key>" + name + "</Key><Value i:type=\"a:boolean\" xmlns:a=\"http://www.w3.org/2001/XMLSchema\">";
+                Assert.Contains(queued + "false</Value>", After(scan, "cat __ApplicationSettings"));
                 // The 64 x 48 photo, cropped by the frame's default insets at the fitted zoom (7.5), then turned: 38 x 54.
-                byte[] jpeg = File.ReadAllBytes(StorePath(phone, name));
-                Assert.Equal((38, 54), JpegSize(jpeg));
+                string local = StorePath(phone, name);
+                Assert.Equal((38, 54), JpegSize(File.ReadAllBytes(local)));
+                Assert.Matches("name=\"dropkey\" value=\"\\w+\"", phone.StoreFile("appsettings.xml"));
 
-                string del = phone.Run("tap lista[0]", "tap latest[0]", "menu Notes...", "show", "tap btnTrash.btn", "button Save", "wait 1", "button Save", "wait 1");
+                // As a restore leaves it on another phone: the receipt only in the Dropbox folder, an empty file here. Download it, keep it, delete it.
+                string cloud = Path.Combine(PhoneSession.ServerData, "dropbox", "user@example.com", "My receipts");
+                Directory.CreateDirectory(cloud);
+                File.Copy(local, Path.Combine(cloud, file), true);
+                File.WriteAllBytes(local, new byte[0]);
+                string del = phone.Run("tap lista[0]", "tap latest[0]", "menu Notes...", "show", "tap getfile", "wait 2", "show", "button Save", "wait 1",
+                    "menu Notes...", "show", "tap btnTrash.btn", "button Save", "wait 1", "button Save", "wait 1");
                 Assert.Contains("note: [Team lunch]", After(del, "show"));
-                Assert.Contains("img: image (picture)", After(del, "show"));
+                Assert.Contains("img: image (none)", After(del, "show"));
+                Assert.Contains("img: image (picture)", After(del, "show", 2));
+                Assert.Contains("img: image (picture)", After(del, "show", 3));
                 Assert.Null(StorePath(phone, name));
-                Assert.Contains("<Key>" + name + "</Key><Value i:type=\"a:boolean\" xmlns:a=\"http://www.w3.org/2001/XMLSchema\">true</Value>", phone.StoreFile("__ApplicationSettings"));
+                Assert.Contains(queued + "true</Value>", phone.StoreFile("__ApplicationSettings"));
             }
         }
 
