@@ -31,7 +31,7 @@ namespace phone
     {
         const string Help = @"commands:
   show [all]              the page: named elements with their text, checked state, selection and list items
-  tap NAME                tap an element (NAME, NAME[i] for a list's item i, NAME[i].CHILD, NAME.CHILD)
+  tap NAME                tap an element (NAME, NAME[i] for a list's item i, NAME[i].CHILD, NAME.CHILD; a button with no name by its text)
   hold NAME               tap and hold
   type NAME TEXT          type into a text box (an empty TEXT clears it)
   key NAME KEY            press a key (Enter, Back) in a text box
@@ -202,7 +202,9 @@ namespace phone
             if (o != null) return o;
             o = Named(p, name);
             if (o != null) return o;
-            return p.Resources.Contains(name) ? p.Resources[name] : null;
+            if (p.Resources.Contains(name)) return p.Resources[name];
+            // A button with no name, by what it shows (the keypad's "7").
+            return Descendants(p, false).OfType<ButtonBase>().FirstOrDefault(b => string.Equals(b.Content as string, name));
         }
 
         static object Named(FrameworkElement root, string name)
