@@ -46,7 +46,7 @@ namespace torroFen.Tests
         // receipt has been backed up.
         static string[] ExpenseWithReceipt(string amount, string name)
         {
-            string photo = Path.Combine(Path.GetTempPath(), "torroFen-receipt-" + Environment.ProcessId + ".jpg");
+            string photo = Path.Combine(PhoneSession.ServerData, "receipt.jpg");
             lock (typeof(BackupTests))
                 if (!File.Exists(photo))
                     using (FileStream f = File.Create(photo))
