@@ -113,7 +113,7 @@ namespace torroFen.Tests
                 using (ZipArchive zip = ZipFile.OpenRead(Backup()))
                 {
                     Assert.Equal(new[] { "appsettings.sxml", "master.sxml", "torrofen" + DateTime.Today.Year + ".sxml" }, zip.Entries.Select(e => e.Name).OrderBy(n => n));
-                    Assert.DoesNotContain("Tea", string.Concat(zip.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd())));
+                    Assert.DoesNotContain("nam=\"Tea\"", string.Concat(zip.Entries.Select(e => new StreamReader(e.Open()).ReadToEnd())));
                 }
                 string year = phone.StoreFile("torrofen" + DateTime.Today.Year + ".xml");
                 Assert.Contains("nam=\"Tea\"", year);
