@@ -13,7 +13,7 @@ namespace System.IO.IsolatedStorage
 
         IsolatedStorageFile(Bcl.IsolatedStorageFile store) { Store = store; }
 
-        internal static string P(string path) { return path == null ? null : path.Replace('\\', '/'); }
+        internal static string P(string path) { return path == null ? null : path.Replace('\\', '/').TrimStart('/'); }
 
         public static IsolatedStorageFile GetUserStoreForApplication() { return new IsolatedStorageFile(Bcl.IsolatedStorageFile.GetUserStoreForApplication()); }
 
