@@ -31,7 +31,7 @@ namespace phone
     {
         const string Help = @"commands:
   show [all]              the page: named elements with their text, checked state, selection and list items
-  tap NAME                tap an element (NAME, NAME[i] for a list's item i, NAME[i].CHILD, NAME.CHILD)
+  tap NAME                tap an element (NAME, NAME[i] for a list's item i or a panel's child i, NAME[i].CHILD, NAME.CHILD)
   hold NAME               tap and hold
   type NAME TEXT          type into a text box (an empty TEXT clears it)
   key NAME KEY            press a key (Enter, Back) in a text box
@@ -123,8 +123,8 @@ namespace phone
                     case "type": Type(Find(a1), rest); break;
                     case "key": Key(Find(a1), (Key)Enum.Parse(typeof(Key), rest, true)); break;
                     case "pick": Pick(Find(a1), rest); break;
-                    case "button": Bar(Page.ApplicationBar.Buttons, a1 + (rest.Length > 0 ? " " + rest : "")); break;
-                    case "menu": Bar(Page.ApplicationBar.MenuItems, a1 + (rest.Length > 0 ? " " + rest : "")); break;
+                    case "button": Bar(Page.ApplicationBar == null ? null : Page.ApplicationBar.Buttons, a1 + (rest.Length > 0 ? " " + rest : "")); break;
+                    case "menu": Bar(Page.ApplicationBar == null ? null : Page.ApplicationBar.MenuItems, a1 + (rest.Length > 0 ? " " + rest : "")); break;
                     case "back": Back(); break;
                     case "rotate":
                         PageOrientation o = a1 == "landscape" ? PageOrientation.LandscapeLeft : PageOrientation.PortraitUp;
@@ -134,7 +134,7 @@ namespace phone
                     case "answer": answer = a1.ToLowerInvariant(); break;
                     case "camera": PhoneHost.CameraPhoto = a1 == "none" ? null : File.ReadAllBytes(a1); break;
                     case "agent": RunAgent(); break;
-                    case "tiles": foreach (ShellTile t in ShellTile.ActiveTiles) Say("  tile " + t.Describe()); break;
+                    case "tiles": foreach (ShellTile t in ShellTile.ActiveTiles) Say("  tile " + t.Describe().Replace("\n", " / ")); break;
                     case "scheduled": Scheduled(); break;
                     case "deactivate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseDeactivated()); break;
                     case "activate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseActivated()); break;
@@ -188,6 +188,9 @@ namespace phone
                 {
                     ItemsControl list = AsList(cur);
                     DependencyObject c = list == null ? null : list.ItemContainerGenerator.ContainerFromIndex(index);
+                    // Not a list: child i of a panel (a reminder option, a calendar day).
+                    Panel panel = cur as Panel;
+                    if (list == null && panel != null && index < panel.Children.Count) c = panel.Children[index];
                     if (c == null) throw new PhoneException("'" + name + "' has no item " + index);
                     cur = c;
                 }
@@ -327,6 +330,7 @@ namespace phone
 
         void Bar(IList items, string which)
         {
+            if (items == null) throw new PhoneException("this page has no app bar");
             int i;
             object item = int.TryParse(which, out i) && i < items.Count ? items[i] : null;
             if (item == null)
@@ -357,14 +361,21 @@ namespace phone
             Closed = true;
         }
 
+        // As the system: the agent starts anew each time (its own load of the agent assembly, so its statics start
+        // empty, as in the phone's separate agent process) and OnInvoke runs off the UI thread, which is pumped.
         void RunAgent()
         {
             XElement agent = manifest.Descendants("BackgroundServiceAgent").First();
-            Type t = Assembly.Load(agent.Attribute("Source").Value).GetType(agent.Attribute("Type").Value, true);
+            string dll = System.IO.Path.Combine(AppContext.BaseDirectory, agent.Attribute("Source").Value + ".dll");
+            Type t = new System.Runtime.Loader.AssemblyLoadContext("agent").LoadFromAssemblyPath(dll).GetType(agent.Attribute("Type").Value, true);
             ScheduledTaskAgent a = (ScheduledTaskAgent)Activator.CreateInstance(t);
             ScheduledTask task = ScheduledActionService.Find("torroFen_Agent") as ScheduledTask ?? new PeriodicTask("torroFen_Agent");
-            PhoneHost.Run(() => a.Invoke(task));
-            if (!PhoneHost.PumpUntil(() => a.IsCompleted, 60000)) Say("the agent did not finish");
+            Exception crash = null;
+            System.Threading.Thread run = new System.Threading.Thread(() => { try { a.Invoke(task); } catch (Exception ex) { crash = ex; } });
+            run.IsBackground = true;
+            run.Start();
+            if (!PhoneHost.PumpUntil(() => a.IsCompleted || crash != null, 60000)) Say("the agent did not finish");
+            if (crash != null) Say("the agent stopped: " + crash.GetType().Name + ": " + crash.Message);
         }
 
         void Scheduled()
