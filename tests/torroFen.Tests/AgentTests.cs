@@ -96,7 +96,7 @@ namespace torroFen.Tests
                 Assert.Contains("name=\"dobackup\" value=\"1\"", sets);
                 Assert.DoesNotContain("lastBU", sets);
                 if (hour == DateTime.Now.Hour)
-                    Assert.Equal(hour > 20 && hour < 23 ? 1 : 0, Count(o, ">> toast title=No transactions today? content="));
+                    Assert.Equal(hour > 20 && hour < 23, o.Contains(">> toast title=No transactions today? content="));
             }
         }
     }
