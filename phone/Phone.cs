@@ -31,11 +31,12 @@ namespace phone
     {
         const string Help = @"commands:
   show [all]              the page: named elements with their text, checked state, selection and list items
-  tap NAME                tap an element (NAME, NAME[i] for a list's item i or a panel's child i, NAME[i].CHILD, NAME.CHILD)
+  tap NAME                tap an element (NAME, NAME[i] for a list's item i or a panel's child i, NAME[i].CHILD, NAME.CHILD; or the
+                          text an unnamed button shows)
   hold NAME               tap and hold
   type NAME TEXT          type into a text box (an empty TEXT clears it)
   key NAME KEY            press a key (Enter, Back) in a text box
-  pick NAME N|TEXT        pick item N, or the item showing TEXT, of a list
+  pick NAME N|TEXT        pick item N, or the item showing TEXT, of a list (or of a text box's suggestions)
   button N|TEXT           tap an app-bar button;  menu N|TEXT  an app-bar menu item
   back                    press back;  rotate landscape|portrait  turn the phone
   open URI                open a deep link, as a Start tile does (/expense.xaml?tpl=3)
@@ -118,13 +119,13 @@ namespace phone
                 {
                     case "help": Say(Help); break;
                     case "show": Show(a1 == "all"); break;
-                    case "tap": Tap(Find(a1)); break;
-                    case "hold": Gesture(Find(a1), (u, e) => u.RaiseHold(e)); break;
-                    case "type": Type(Find(a1), rest); break;
-                    case "key": Key(Find(a1), (Key)Enum.Parse(typeof(Key), rest, true)); break;
-                    case "pick": Pick(Find(a1), rest); break;
-                    case "button": Bar(Page.ApplicationBar == null ? null : Page.ApplicationBar.Buttons, a1 + (rest.Length > 0 ? " " + rest : "")); break;
-                    case "menu": Bar(Page.ApplicationBar == null ? null : Page.ApplicationBar.MenuItems, a1 + (rest.Length > 0 ? " " + rest : "")); break;
+                    case "tap": Tap(Seen(a1)); break;
+                    case "hold": Gesture(Seen(a1), (u, e) => u.RaiseHold(e)); break;
+                    case "type": Type(Seen(a1), rest); break;
+                    case "key": Key(Seen(a1), (Key)Enum.Parse(typeof(Key), rest, true)); break;
+                    case "pick": Pick(Seen(a1), rest); break;
+                    case "button": Bar(AppBar().Buttons, a1 + (rest.Length > 0 ? " " + rest : "")); break;
+                    case "menu": Bar(AppBar().MenuItems, a1 + (rest.Length > 0 ? " " + rest : "")); break;
                     case "back": Back(); break;
                     case "rotate":
                         PageOrientation o = a1 == "landscape" ? PageOrientation.LandscapeLeft : PageOrientation.PortraitUp;
@@ -182,20 +183,33 @@ namespace phone
                     name = step.Substring(0, b);
                     index = int.Parse(step.Substring(b + 1).TrimEnd(']'));
                 }
-                cur = cur == null ? FindOnPage(name) : Named(cur as FrameworkElement, name);
+                cur = cur == null ? FindOnPage(name) : Named(cur as FrameworkElement, name) ?? Labelled(cur as FrameworkElement, name);
                 if (cur == null) throw new PhoneException("no element '" + name + "' on this page");
                 if (index >= 0)
                 {
                     ItemsControl list = AsList(cur);
-                    DependencyObject c = list == null ? null : list.ItemContainerGenerator.ContainerFromIndex(index);
-                    // Not a list: child i of a panel (a reminder option, a calendar day).
                     Panel panel = cur as Panel;
-                    if (list == null && panel != null && index < panel.Children.Count) c = panel.Children[index];
+                    DependencyObject c = list != null ? list.ItemContainerGenerator.ContainerFromIndex(index) : panel != null && index < panel.Children.Count ? panel.Children[index] : null;
                     if (c == null) throw new PhoneException("'" + name + "' has no item " + index);
                     cur = c;
                 }
             }
             return cur;
+        }
+
+        // An element the user can see: none of it or its parents is collapsed or in a closed popup.
+        object Seen(string spec)
+        {
+            object o = Find(spec);
+            for (FrameworkElement x = o as FrameworkElement; x != null; x = x.Parent as FrameworkElement)
+                if (x.Visibility == Visibility.Collapsed || x is Popup && !((Popup)x).IsOpen) throw new PhoneException("'" + spec + "' is not in view");
+            return o;
+        }
+
+        IApplicationBar AppBar()
+        {
+            if (Page.ApplicationBar == null || !Page.ApplicationBar.IsVisible) throw new PhoneException("this page shows no app bar");
+            return Page.ApplicationBar;
         }
 
         object FindOnPage(string name)
@@ -205,7 +219,8 @@ namespace phone
             if (o != null) return o;
             o = Named(p, name);
             if (o != null) return o;
-            return p.Resources.Contains(name) ? p.Resources[name] : null;
+            if (p.Resources.Contains(name)) return p.Resources[name];
+            return Labelled(p, name);
         }
 
         static object Named(FrameworkElement root, string name)
@@ -213,6 +228,12 @@ namespace phone
             if (root == null) return null;
             foreach (FrameworkElement fe in Descendants(root, true)) if (fe.Name == name && fe != root) return fe;
             return null;
+        }
+
+        // A button with no name, by the text it shows (the keypad's digits, a calendar's days).
+        static object Labelled(FrameworkElement root, string text)
+        {
+            return root == null ? null : Descendants(root, false).OfType<ButtonBase>().FirstOrDefault(b => b.Content as string == text);
         }
 
         static ItemsControl AsList(object o)
@@ -273,6 +294,14 @@ namespace phone
                 int i = list.ItemContainerGenerator.IndexFromContainer(x);
                 if (i >= 0) { PhoneHost.Run(() => list.SelectedIndex = i); break; }
             }
+            // The control under the finger takes the focus (a text box, button or list item; not a page or user control).
+            for (UIElement x = u; x != null; x = Up(x))
+            {
+                Control c = x as Control;
+                if (c == null || c is UserControl) continue;
+                if (c.IsTabStop && c.IsEnabled) PhoneHost.Run(() => c.Focus());
+                break;
+            }
             Gesture(u, (x, e) => x.RaiseTap(e));
             for (UIElement x = u; x != null; x = Up(x))
             {
@@ -314,6 +343,17 @@ namespace phone
 
         void Pick(object target, string which)
         {
+            AutoCompleteBox box = target as AutoCompleteBox;
+            if (box != null)
+            {
+                // One of the suggestions the box offers for the text typed.
+                List<object> sug = box.Suggestions();
+                int n;
+                object o = int.TryParse(which, out n) ? sug.ElementAtOrDefault(n) : sug.FirstOrDefault(x => box.ValueOf(x).IndexOf(which, StringComparison.CurrentCultureIgnoreCase) >= 0);
+                if (o == null) throw new PhoneException("no suggestion '" + which + "'");
+                PhoneHost.Run(() => box.SelectedItem = o);
+                return;
+            }
             ItemsControl list = AsList(target);
             Selector sel = list as Selector;
             if (sel == null) throw new PhoneException("that is not a list");
@@ -330,7 +370,6 @@ namespace phone
 
         void Bar(IList items, string which)
         {
-            if (items == null) throw new PhoneException("this page has no app bar");
             int i;
             object item = int.TryParse(which, out i) && i < items.Count ? items[i] : null;
             if (item == null)
@@ -468,7 +507,12 @@ namespace phone
             if (fe is TextBlock) return ((TextBlock)fe).Text;
             if (fe is TextBox) return "[" + ((TextBox)fe).Text + "]";
             if (fe is PasswordBox) return "[" + new string('*', ((PasswordBox)fe).Password.Length) + "]";
-            if (fe is AutoCompleteBox) return "[" + ((AutoCompleteBox)fe).Text + "]";
+            if (fe is AutoCompleteBox)
+            {
+                AutoCompleteBox a = (AutoCompleteBox)fe;
+                List<object> sug = a.SelectedItem == null ? a.Suggestions().Where(x => a.ValueOf(x) != a.Text).ToList() : new List<object>();
+                return "[" + a.Text + "]" + (sug.Count > 0 ? " suggests: " + string.Join(" | ", sug.Select(a.ValueOf)) : "");
+            }
             if (fe is WebBrowser) return "browser " + (((WebBrowser)fe).Source == null ? "(empty)" : ((WebBrowser)fe).Source.OriginalString);
             if (fe is Image) { BitmapImage bi = ((Image)fe).Source as BitmapImage; return "image " + (bi != null && bi.UriSource != null ? bi.UriSource.OriginalString : ((Image)fe).Source == null ? "(none)" : "(picture)"); }
             if (fe is Shape) { SolidColorBrush f = ((Shape)fe).Fill as SolidColorBrush; return "shape " + (f == null ? "" : f.Color.ToString()); }

@@ -54,7 +54,9 @@ namespace System.Windows.Controls
         }
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
-        public bool Focus() { RaiseGotFocus(); return true; }
+        // One control has the focus: taking it raises LostFocus on the one that had it, as on the phone.
+        static Control focused;
+        public bool Focus() { Control old = focused; focused = this; if (old != null && old != this) old.RaiseLostFocus(); RaiseGotFocus(); return true; }
         public bool ApplyTemplate() { return true; }
     }
 
@@ -144,7 +146,8 @@ namespace System.Windows.Controls
         public string Text
         {
             get { return inlines.Count > 0 ? string.Concat(inlines.Select(i => i is Run ? ((Run)i).Text : i is LineBreak ? "\n" : "")) : text; }
-            set { inlines.Clear(); text = value ?? ""; }
+            // As in Silverlight, the text becomes one Run, so inlines added later follow it.
+            set { inlines.Clear(); text = value ?? ""; inlines.Add(new System.Windows.Documents.Run { Text = text }); }
         }
         public InlineCollection Inlines { get { return inlines; } }
         public Brush Foreground { get; set; }
