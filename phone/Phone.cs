@@ -135,7 +135,7 @@ namespace phone
                     case "answer": answer = a1.ToLowerInvariant(); break;
                     case "camera": PhoneHost.CameraPhoto = a1 == "none" ? null : File.ReadAllBytes(a1); break;
                     case "agent": RunAgent(); break;
-                    case "tiles": foreach (ShellTile t in ShellTile.ActiveTiles) Say("  tile " + t.Describe()); break;
+                    case "tiles": foreach (ShellTile t in ShellTile.ActiveTiles) Say("  tile " + t.Describe().Replace("\n", " / ")); break;
                     case "scheduled": Scheduled(); break;
                     case "deactivate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseDeactivated()); break;
                     case "activate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseActivated()); break;
@@ -400,14 +400,21 @@ namespace phone
             Closed = true;
         }
 
+        // As the system: the agent starts anew each time (its own load of the agent assembly, so its statics start
+        // empty, as in the phone's separate agent process) and OnInvoke runs off the UI thread, which is pumped.
         void RunAgent()
         {
             XElement agent = manifest.Descendants("BackgroundServiceAgent").First();
-            Type t = Assembly.Load(agent.Attribute("Source").Value).GetType(agent.Attribute("Type").Value, true);
+            string dll = System.IO.Path.Combine(AppContext.BaseDirectory, agent.Attribute("Source").Value + ".dll");
+            Type t = new System.Runtime.Loader.AssemblyLoadContext("agent").LoadFromAssemblyPath(dll).GetType(agent.Attribute("Type").Value, true);
             ScheduledTaskAgent a = (ScheduledTaskAgent)Activator.CreateInstance(t);
             ScheduledTask task = ScheduledActionService.Find("torroFen_Agent") as ScheduledTask ?? new PeriodicTask("torroFen_Agent");
-            PhoneHost.Run(() => a.Invoke(task));
-            if (!PhoneHost.PumpUntil(() => a.IsCompleted, 60000)) Say("the agent did not finish");
+            Exception crash = null;
+            System.Threading.Thread run = new System.Threading.Thread(() => { try { a.Invoke(task); } catch (Exception ex) { crash = ex; } });
+            run.IsBackground = true;
+            run.Start();
+            if (!PhoneHost.PumpUntil(() => a.IsCompleted || crash != null, 60000)) Say("the agent did not finish");
+            if (crash != null) Say("the agent stopped: " + crash.GetType().Name + ": " + crash.Message);
         }
 
         void Scheduled()
