@@ -9,6 +9,7 @@ namespace torroFen.Tests
 {
     // The background agent as the system runs it (the phone's "agent" command), and what the app leaves for it on
     // deactivation: the payment reminder, the periodic task, the Start tiles, toasts and the auto-backup.
+    [Collection("dropbox account")]
     public class AgentTests
     {
         // The agent shows its summary toast only between 08:00 and 22:59, the evening nudge from 21:00; the code reads

@@ -10,10 +10,11 @@ namespace torroFen.Tests
 {
     // Backups to the stand-in server's Dropbox account and e-mail relay, the CSV export, receipts in the cloud, and the
     // crash recovery of the start. The tests of this class run one after another, so each restore takes its own backup.
+    [Collection("dropbox account")]
     public class BackupTests
     {
         // From the main page: log in to Dropbox in the settings, back to the main page.
-        static readonly string[] DropLogin = { "menu •••", "tap opDrop", "type drop_login user@example.com", "type drop_pwd secret", "button 0", "wait 1", "back" };
+        static readonly string[] DropLogin = { "open /settings.xaml", "tap opDrop", "type drop_login user@example.com", "type drop_pwd secret", "button 0", "wait 1", "back" };
 
         static string Dropbox(string path)
         {
@@ -61,16 +62,16 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string a = phone.Run(Run(StartTests.FirstRun,
-                    new[] { "menu •••", "tap opDrop", "type drop_login user@example.com", "type drop_pwd wrong", "button 0", "wait 1" },
+                    new[] { "open /settings.xaml", "tap opDrop", "type drop_login user@example.com", "type drop_pwd wrong", "button 0", "wait 1" },
                     new[] { "type drop_pwd secret", "button 0", "wait 1", "back" },
                     ExpenseWithReceipt("3", "Book"),
-                    new[] { "menu •••", "pick pivot 1", "tap opDrop", "show", "tap btnBackup", "wait 2", "back" },
-                    new[] { "menu Transactions", "menu Export", "wait 2", "back" },
+                    new[] { "open /settings.xaml", "pick pivot 1", "tap opDrop", "show", "tap btnBackup", "wait 2", "back" },
+                    new[] { "open /log.xaml?f=3", "menu Export", "wait 2", "back" },
                     Expense("5", "Dinner"),
-                    new[] { "menu •••", "tap opDrop", "tap btnRestore", "wait 3", "show" }));
+                    new[] { "open /settings.xaml", "tap opDrop", "tap btnRestore", "wait 3", "show" }));
                 Assert.Contains("message [Dropbox]: Could not reach Dropbox", a);
                 Assert.Contains("lbreceipts: 1 receipts to back up", a);
-                Assert.Contains("message [Dropbox]: Uploaded to Dropbox.", Between(a, "> tap btnBackup", "> menu Transactions"));
+                Assert.Contains("message [Dropbox]: Uploaded to Dropbox.", Between(a, "> tap btnBackup", "> open /log.xaml?f=3"));
                 Assert.Contains("message [Dropbox]: Uploaded to Dropbox.", Between(a, "> menu Export", "> button 1"));
                 Assert.Contains("message [Backup restored]", a);
                 Assert.Contains("actualOut: $3", a.Substring(a.IndexOf("> tap btnRestore")));
@@ -85,7 +86,7 @@ namespace torroFen.Tests
                 using (PhoneSession other = new PhoneSession())
                 {
                     string b = other.Run(Run(StartTests.FirstRun, DropLogin,
-                        new[] { "menu •••", "tap opDrop", "tap btnRestore", "wait 3", "open /expense.xaml?ID=" + id, "menu Notes...", "show all", "tap getfile", "wait 2", "show" }));
+                        new[] { "open /settings.xaml", "tap opDrop", "tap btnRestore", "wait 3", "open /expense.xaml?ID=" + id, "menu Notes...", "show all", "tap getfile", "wait 2", "show" }));
                     Assert.Contains("message [Backup restored]", b);
                     Assert.Contains("lbtitle: Notes: Book", b);
                     string before = b.Substring(0, b.IndexOf("> tap getfile")), after = b.Substring(b.IndexOf("> tap getfile"));
@@ -104,10 +105,10 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string first = phone.Run(Run(StartTests.FirstRun, DropLogin, ExpenseWithReceipt("4", "Tea"),
-                    new[] { "menu •••", "tap uselock", "type pwd abc", "type pwd2 abc", "button 0" },
-                    new[] { "menu •••", "pick pivot 1", "tap opDrop", "type pwdBackup abc", "tap btnBackup", "wait 2", "back" },
+                    new[] { "open /settings.xaml", "tap uselock", "type pwd abc", "type pwd2 abc", "button 0" },
+                    new[] { "open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdBackup abc", "tap btnBackup", "wait 2", "back" },
                     Expense("5", "Dinner"),
-                    new[] { "menu •••", "pick pivot 1", "tap opDrop", "type pwdRestore abc", "tap btnRestore", "wait 3" }));
+                    new[] { "open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdRestore abc", "tap btnRestore", "wait 3" }));
                 Assert.Contains("message [Dropbox]: Uploaded to Dropbox.", first);
                 Assert.Contains("message [Backup restored]", first);
                 using (ZipArchive zip = ZipFile.OpenRead(Backup()))
@@ -119,7 +120,7 @@ namespace torroFen.Tests
                 Assert.Contains("nam=\"Tea\"", year);
                 Assert.DoesNotContain("Dinner", year);
 
-                string second = phone.Run("menu •••", "pick pivot 1", "tap opDrop", "type pwdRestore abd", "tap btnRestore", "wait 3");
+                string second = phone.Run("open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdRestore abd", "tap btnRestore", "wait 3");
                 Assert.Contains("message: The backup could not be decrypted. Check the password.", second);
                 Assert.DoesNotContain("Backup restored", second);
             }
@@ -132,13 +133,13 @@ namespace torroFen.Tests
             {
                 string to = "backup-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
                 string first = phone.Run(Run(StartTests.FirstRun, Expense("7", "Taxi"),
-                    new[] { "menu •••", "pick pivot 1", "type email " + to, "tap btnBackup", "wait 2" }));
+                    new[] { "open /settings.xaml", "pick pivot 1", "type email " + to, "tap btnBackup", "wait 2" }));
                 Assert.Contains("message [Sent to]: " + to, first);
                 string mail = Directory.GetFiles(Path.Combine(PhoneSession.ServerData, "outbox")).Select(File.ReadAllText).Single(m => m.Contains("To: " + to));
                 Assert.Contains("Attachment: " + DateTime.Today.ToString("MMM_dd_yyyy", new CultureInfo("en-US")) + ".mobak", mail);
                 string token = mail.Substring(mail.IndexOf("Token: ") + 7).Trim();
 
-                string second = phone.Run(Run(Expense("9", "Cab"), new[] { "menu •••", "pick pivot 1", "type token " + token, "tap btnRestore", "wait 3", "show" }));
+                string second = phone.Run(Run(Expense("9", "Cab"), new[] { "open /settings.xaml", "pick pivot 1", "type token " + token, "tap btnRestore", "wait 3", "show" }));
                 Assert.Contains("message [Backup restored]", second);
                 Assert.Contains("actualOut: $7", second.Substring(second.IndexOf("> tap btnRestore")));
                 Assert.DoesNotContain("Cab", phone.StoreFile("torrofen" + DateTime.Today.Year + ".xml"));
@@ -151,7 +152,7 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 // Saving the settings loads the app again: the .auto copies follow 3 s later.
-                phone.Run(Run(StartTests.FirstRun, Expense("4", "Tea"), new[] { "menu •••", "button 0", "wait 4" }));
+                phone.Run(Run(StartTests.FirstRun, Expense("4", "Tea"), new[] { "open /settings.xaml", "button 0", "wait 4" }));
                 Assert.Contains("nam=\"Tea\"", phone.StoreFile("torrofen.auto"));
                 Assert.Contains("Wallet", phone.StoreFile("master.auto"));
 
@@ -176,8 +177,8 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run(Run(StartTests.FirstRun,
-                    new[] { "answer cancel", "menu Transactions", "menu Export", "answer ok", "back" },
-                    new[] { "menu •••", "pick pivot 1", "tap opDrop", "button 1", "tap btnBackup", "show", "button 1" },
+                    new[] { "answer cancel", "open /log.xaml?f=3", "menu Export", "answer ok", "back" },
+                    new[] { "open /settings.xaml", "pick pivot 1", "tap opDrop", "button 1", "tap btnBackup", "show", "button 1" },
                     new[] { "tap opEmail", "type pwdBackup abc", "tap btnBackup" },
                     new[] { "type token NOSUCHTOKEN", "tap btnRestore", "wait 3" }));
                 Assert.Contains("message [Cloud settings]: Edit settings?", o);
