@@ -45,6 +45,14 @@ namespace WindowsPhone
         {
             Deployment.Current.Dispatcher.uiThread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
+            // As on the phone, an exception that escapes the app's code on another thread goes to
+            // Application.UnhandledException on the UI thread; that thread stops there, the app goes on.
+            AppDomain.CurrentDomain.UnhandledException += (s, e) =>
+            {
+                Exception ex = (Exception)e.ExceptionObject;
+                Deployment.Current.Dispatcher.BeginInvoke(() => { throw new TargetInvocationException(ex); });
+                Thread.Sleep(Timeout.Infinite);
+            };
         }
 
         // Runs app code as the phone does: an exception that escapes it goes to Application.UnhandledException.
