@@ -262,8 +262,8 @@ namespace phone
             PhoneHost.Run(() => { for (UIElement x = u; x != null && !down.Handled; x = Up(x)) x.RaiseMouseDown(down); });
             MouseButtonEventArgs up = new MouseButtonEventArgs { OriginalSource = u };
             PhoneHost.Run(() => { for (UIElement x = u; x != null && !up.Handled; x = Up(x)) x.RaiseMouseUp(up); });
-            // A tap on a list's item selects it.
-            for (UIElement x = u; x != null; x = Up(x))
+            // A tap on a list's item selects it, unless a button inside the item takes the tap.
+            for (UIElement x = u; x != null && !(x is ButtonBase); x = Up(x))
             {
                 Selector list = Up(x) as Selector;
                 if (list == null || list is Panorama || list is Pivot) continue;
