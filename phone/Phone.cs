@@ -43,6 +43,7 @@ namespace phone
   camera FILE|none        the photo the camera takes next
   agent                   run the background agent once, as the system does
   tiles | scheduled       list the Start tiles | the reminders and tasks scheduled
+  unpin URI               remove the Start tile that opens URI, as the user does on Start
   deactivate | activate   leave the app (Start key) | come back to it
   wait SECONDS            let the app work (network answers, timers)
   proxy URL               send the app's web traffic through URL (the stand-in server)
@@ -136,6 +137,11 @@ namespace phone
                     case "agent": RunAgent(); break;
                     case "tiles": foreach (ShellTile t in ShellTile.ActiveTiles) Say("  tile " + t.Describe()); break;
                     case "scheduled": Scheduled(); break;
+                    case "unpin":
+                        ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.OriginalString == a1);
+                        if (tile == null) throw new PhoneException("no tile opens " + a1);
+                        PhoneHost.Run(tile.Delete);
+                        break;
                     case "deactivate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseDeactivated()); break;
                     case "activate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseActivated()); break;
                     case "wait": PhoneHost.Pump((int)(double.Parse(a1, System.Globalization.CultureInfo.InvariantCulture) * 1000), (int)(double.Parse(a1, System.Globalization.CultureInfo.InvariantCulture) * 1000)); break;
