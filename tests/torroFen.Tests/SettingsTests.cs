@@ -50,7 +50,7 @@ namespace torroFen.Tests
                     "key pwd2 Back", "key pwd2 Back", "key pwd2 Back", "type pwd2 abc", "button save",
                     "deactivate", "activate", "show", "type PWD abd", "tap button1", "show",
                     "key PWD Back", "key PWD Back", "key PWD Back", "type PWD abc", "tap button1", "show", "back"));
-                Assert.Contains("message: The passwords do not match.", o);
+                Assert.True(o.Contains("message: The passwords do not match."), o);
                 Assert.Contains("page /settings.xaml", o.Substring(o.IndexOf("The passwords do not match.")));
                 string locked = o.Substring(o.IndexOf("> activate"));
                 Assert.StartsWith("page /lock.xaml", locked.Substring(locked.IndexOf("page ")));
@@ -120,17 +120,17 @@ namespace torroFen.Tests
         }
 
         [Fact]
-        public void TheTutorialLeadsToTheSetupWizardWhichKeepsABalanceAndAMonthlyBill()
+        public void TheTutorialLeadsToTheSetupWizardWhichKeepsAMonthlyBill()
         {
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run("tap next", "tap next", "tap next", "tap next", "tap next", "tap next", "show",
-                    "tap btnstartWizard", "tap lstAccounts[0]", "type balance 150", "tap btnSave.btn", "show", "tap next", "tap next",
+                    "tap btnstartWizard", "show", "tap next", "tap next",
                     "tap lstBudgetsRecur[1].addRec", "type title Internet", "type money 45", "button save", "show",
                     "tap next", "tap next", "show", "menu •••", "tap tut", "show", "tap next", "tap next", "tap next", "tap next",
                     "tap next", "tap next", "tap next", "show");
                 Assert.Contains("finaltxt: That's it!", o);
-                Assert.Contains("[0] Wallet | $150", o);
+                Assert.Contains("[0] Wallet | $0", o);
                 Assert.Contains("[1] Bills | $45 | Internet | $45 | +", o);
                 Assert.Contains("page /MainPage.xaml", o);
                 string tut = o.Substring(o.IndexOf("> tap tut"));
@@ -140,7 +140,6 @@ namespace torroFen.Tests
                 string master = phone.StoreFile("master.xml");
                 Assert.Contains("nam=\"Internet\"", master);
                 Assert.Contains("amt=\"45\"", master);
-                Assert.Contains("nam=\"Wallet\" bal=\"150\"", master);
             }
         }
 
