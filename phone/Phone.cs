@@ -44,6 +44,7 @@ namespace phone
   camera FILE|none        the photo the camera takes next
   agent                   run the background agent once, as the system does
   tiles | scheduled       list the Start tiles | the reminders and tasks scheduled
+  unpin URI               remove the Start tile that opens URI, as the user does on Start
   deactivate | activate   leave the app (Start key) | come back to it
   wait SECONDS            let the app work (network answers, timers)
   proxy URL               send the app's web traffic through URL (the stand-in server)
@@ -137,6 +138,11 @@ namespace phone
                     case "agent": RunAgent(); break;
                     case "tiles": foreach (ShellTile t in ShellTile.ActiveTiles) Say("  tile " + t.Describe().Replace("\n", " / ")); break;
                     case "scheduled": Scheduled(); break;
+                    case "unpin":
+                        ShellTile tile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.OriginalString == a1);
+                        if (tile == null) throw new PhoneException("no tile opens " + a1);
+                        PhoneHost.Run(tile.Delete);
+                        break;
                     case "deactivate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseDeactivated()); break;
                     case "activate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseActivated()); break;
                     case "wait": PhoneHost.Pump((int)(double.Parse(a1, System.Globalization.CultureInfo.InvariantCulture) * 1000), (int)(double.Parse(a1, System.Globalization.CultureInfo.InvariantCulture) * 1000)); break;
@@ -286,8 +292,8 @@ namespace phone
             PhoneHost.Run(() => { for (UIElement x = u; x != null && !down.Handled; x = Up(x)) x.RaiseMouseDown(down); });
             MouseButtonEventArgs up = new MouseButtonEventArgs { OriginalSource = u };
             PhoneHost.Run(() => { for (UIElement x = u; x != null && !up.Handled; x = Up(x)) x.RaiseMouseUp(up); });
-            // A tap on a list's item selects it.
-            for (UIElement x = u; x != null; x = Up(x))
+            // A tap on a list's item selects it, unless a button inside the item takes the tap.
+            for (UIElement x = u; x != null && !(x is ButtonBase); x = Up(x))
             {
                 Selector list = Up(x) as Selector;
                 if (list == null || list is Panorama || list is Pivot) continue;
