@@ -46,5 +46,17 @@ namespace torroFen.Tests
                 Assert.Contains("monthName: " + DateTime.Today.ToString("MMMM", us), output.Substring(moved));
             }
         }
+
+        [Fact]
+        public void APinnedAccountShowsOnTheMainPagesAccountsPane()
+        {
+            using (PhoneSession phone = new PhoneSession())
+            {
+                string output = phone.Run(FirstRun.Concat(new[] { "open /settings.xaml", "tap tabAccounts", "button save",
+                    "open /funds.xaml", "hold listCash[0]", "tap pinned", "tap btnSave.btn", "back", "show" }).ToArray());
+                string main = output.Substring(output.LastIndexOf("> show"));
+                Assert.Contains("listAccounts: 1 items\n       [0] Wallet (USD) | $0.00", main);
+            }
+        }
     }
 }
