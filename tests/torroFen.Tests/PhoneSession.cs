@@ -5,6 +5,9 @@ using System.Linq;
 using System.Text;
 using torroFen.Server;
 
+// The phone runs are whole processes with timers of their own: one at a time, as a user runs them.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace torroFen.Tests
 {
     // Runs the phone program as a user does: its commands piped in, what it prints read back. Each session has its own

@@ -52,10 +52,9 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                string output = phone.Run(FirstRun.Concat(new[] { "open /settings.xaml", "tap tabAccounts", "button save",
-                    "open /funds.xaml", "hold listCash[0]", "tap pinned", "tap btnSave.btn", "back", "show" }).ToArray());
-                string main = output.Substring(output.LastIndexOf("> show"));
-                Assert.Contains("listAccounts: 1 items\n       [0] Wallet (USD) | $0.00", main);
+                phone.Run(FirstRun.Concat(new[] { "open /settings.xaml", "tap tabAccounts", "button save",
+                    "open /funds.xaml", "hold listCash[0]", "tap pinned", "tap btnSave.btn" }).ToArray());
+                Assert.Contains("listAccounts: 1 items\n       [0] Wallet (USD) | $0.00", phone.Run("show"));
             }
         }
     }
