@@ -109,6 +109,7 @@ namespace torroFen
         /// </summary>
         public string getSetting(string name)
         {
+            lock (this)
             foreach(setting s in this)
             if(s.name==name)
             {
@@ -118,6 +119,7 @@ namespace torroFen
         }
         public string getSetting(string name, string defval)
         {
+            lock (this)
             foreach (setting s in this)
                 if (s.name == name)
                 {
@@ -130,7 +132,9 @@ namespace torroFen
         public void setSetting(string name, string value)
         {
             // An existing name is updated and saved straight away, even when manualSave is true.
-            // Names stay unique.
+            // Names stay unique. The lock keeps the save thread's writes from meeting the UI thread's.
+            lock (this)
+            {
             foreach(setting s in this)
             if(s.name==name)
             {
@@ -140,6 +144,7 @@ namespace torroFen
             }
             Add(new setting(name, value));
             if (manualSave==false) Save();
+            }
         }
     }
 }
