@@ -290,9 +290,7 @@ namespace phone
             if (u == null) throw new PhoneException("that cannot be tapped");
             MouseButtonEventArgs down = new MouseButtonEventArgs { OriginalSource = u };
             PhoneHost.Run(() => { for (UIElement x = u; x != null && !down.Handled; x = Up(x)) x.RaiseMouseDown(down); });
-            MouseButtonEventArgs up = new MouseButtonEventArgs { OriginalSource = u };
-            PhoneHost.Run(() => { for (UIElement x = u; x != null && !up.Handled; x = Up(x)) x.RaiseMouseUp(up); });
-            // A tap on a list's item selects it, unless a button inside the item takes the tap.
+            // The finger down on a list's item selects it, unless a button inside the item takes the tap.
             for (UIElement x = u; x != null && !(x is ButtonBase); x = Up(x))
             {
                 Selector list = Up(x) as Selector;
@@ -300,6 +298,8 @@ namespace phone
                 int i = list.ItemContainerGenerator.IndexFromContainer(x);
                 if (i >= 0) { PhoneHost.Run(() => list.SelectedIndex = i); break; }
             }
+            MouseButtonEventArgs up = new MouseButtonEventArgs { OriginalSource = u };
+            PhoneHost.Run(() => { for (UIElement x = u; x != null && !up.Handled; x = Up(x)) x.RaiseMouseUp(up); });
             // The control under the finger takes the focus (a text box, button or list item; not a page or user control).
             for (UIElement x = u; x != null; x = Up(x))
             {
@@ -370,6 +370,17 @@ namespace phone
                 for (int n = 0; n < sel.Items.Count && i < 0; n++)
                     if (ItemText(sel, n).IndexOf(which, StringComparison.CurrentCultureIgnoreCase) >= 0) i = n;
                 if (i < 0) throw new PhoneException("no item showing '" + which + "'");
+            }
+            // The app's drop-down (a list in a popup): the user opens it with a tap on what it shows, then taps the item,
+            // which takes the focus, so the drop-down closes.
+            Popup pop = null;
+            for (UIElement x = sel; x != null && pop == null; x = Up(x)) pop = x as Popup;
+            if (pop != null)
+            {
+                FrameworkElement face = (FrameworkElement)target;
+                if (!pop.IsOpen) Tap(Descendants(face, false).First(x => x is TextBlock && InView(x, face)));
+                Tap(sel.ItemContainerGenerator.ContainerFromIndex(i));
+                return;
             }
             PhoneHost.Run(() => sel.SelectedIndex = i);
         }
@@ -567,13 +578,22 @@ namespace phone
                 if (args[i] == "--culture") Culture = args[i + 1];
             }
             Phone phone = new Phone(Console.Out);
-            phone.Start();
-            if (!phone.Closed) phone.Execute("show");
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            try
             {
-                Console.WriteLine("> " + line);
-                if (!phone.Execute(line)) break;
+                phone.Start();
+                if (!phone.Closed) phone.Execute("show");
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    Console.WriteLine("> " + line);
+                    if (!phone.Execute(line)) break;
+                }
+            }
+            catch (Exception ex)
+            {
+                // An exception in the app's own UnhandledException handler: the phone ends the app.
+                Console.WriteLine("app ended: " + ex.GetType().Name + ": " + ex.Message);
+                return 1;
             }
             return 0;
         }

@@ -188,7 +188,7 @@ namespace torroFen.Tests
             {
                 string o = phone.Run(AfterFirstRun("open /expense.xaml?gr=2", "type money 40", "button 0",
                     "open /expense.xaml?gr=1", "type title Coffee", "type money 3", "button 0",
-                    "menu Transactions", "show", "type search cof", "show", "open /log.xaml?f=2", "show"));
+                    "menu Transactions", "show", "type search cof", "show", "tap listTrans[0]", "show", "open /log.xaml?f=2", "show"));
                 string week = After(o, "menu Transactions");
                 Assert.Contains("from: " + DateTime.Today.AddDays(-7).ToString("d | MMM | yyyy", new CultureInfo("en-US")), week);
                 Assert.Contains("lbtotal: Total $43.00", week);
@@ -197,6 +197,7 @@ namespace torroFen.Tests
                 Assert.Contains("listTrans: 1 items", found);
                 Assert.Contains("Coffee | $3.00", found);
                 Assert.Contains("lbtotal: Total $3.00", found);
+                Assert.Contains("title: [Coffee]", After(o, "tap listTrans[0]"));
                 Assert.Contains("listTrans: 0 items", After(o, "open /log.xaml?f=2"));
             }
         }

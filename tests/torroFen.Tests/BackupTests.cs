@@ -168,6 +168,12 @@ namespace torroFen.Tests
                 Assert.Contains("message [Auto recover]: torroFen closed unexpectedly last time.", next);
                 Assert.Contains("actualOut: $4", next);
                 Assert.Contains("name=\"crash\" value=\"\"", phone.StoreFile("appsettings.xml"));
+
+                // Both master.xml and its .auto copy cut short: the crash handler itself fails, and the phone ends the app.
+                foreach (string f in new[] { "master.xml", "master.auto" })
+                    File.WriteAllText(Path.Combine(Path.GetDirectoryName(year), f), phone.StoreFile(f).Substring(0, 100));
+                Assert.Contains("app ended: XmlException", phone.Run("show"));
+                Assert.NotEqual(0, phone.ExitCode);
             }
         }
 

@@ -22,6 +22,7 @@ namespace torroFen.Tests
         public readonly string Home = Path.Combine(Path.GetTempPath(), "torroFen-test-" + Guid.NewGuid().ToString("N"));
         // Where the phone sends its web traffic: the stand-in server unless a test says otherwise.
         public string Proxy;
+        public int ExitCode;
 
         public PhoneSession()
         {
@@ -56,6 +57,7 @@ namespace torroFen.Tests
                 foreach (string c in commands) p.StandardInput.WriteLine(c);
                 p.StandardInput.Close();
                 if (!p.WaitForExit(180000)) { p.Kill(true); throw new TimeoutException("the phone did not stop: " + output.Result); }
+                ExitCode = p.ExitCode;
                 return output.Result + err;
             }
         }

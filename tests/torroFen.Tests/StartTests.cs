@@ -38,12 +38,17 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 CultureInfo us = new CultureInfo("en-US");
-                string output = phone.Run(FirstRun.Concat(new[] { "button Next month", "show", "menu 0", "show" }).ToArray());
+                string output = phone.Run(FirstRun.Concat(new[] { "button Next month", "show", "menu 0", "show",
+                    "button Previous month", "tap dashb_deficit.detail[2]", "show", "back", "show" }).ToArray());
                 DateTime next = DateTime.Today.AddMonths(1);
                 string shown = next.Year == DateTime.Today.Year ? next.ToString("MMMM", us) : next.ToString("MMMM yyyy", us);
                 int moved = output.IndexOf("monthName: " + shown);
                 Assert.True(moved > 0, output);
                 Assert.Contains("monthName: " + DateTime.Today.ToString("MMMM", us), output.Substring(moved));
+                // The last month's result links to the balance pane; back returns to the dashboard.
+                int see = output.IndexOf("> tap dashb_deficit");
+                Assert.Contains("pano: pane 2 of 3", output.Substring(see, output.IndexOf("> back") - see));
+                Assert.Contains("pano: pane 0 of 3", output.Substring(output.IndexOf("> back")));
             }
         }
 

@@ -40,7 +40,7 @@ namespace torroFen.Tests
             {
                 string add = phone.Run(Steps(StartTests.FirstRun, new[] {
                     "button New", "tap 1", "tap 2", "tap dot", "tap 5", "tap group.title", "tap group.list[1]", "show", "button Save", "wait 1", "show",
-                    "button New", "tap 1", "tap 0", "tap 0", "tap operation.title", "tap operation.list[1]", "button Save", "wait 1",
+                    "button New", "tap 1", "tap 0", "tap 0", "pick operation Income", "button Save", "wait 1",
                     "button New", "tap 5", "tap 0", "tap operation.title", "tap operation.list[2]", "tap group.title", "tap group.list[1]", "button Save", "wait 1", "show" }));
                 string form = After(add, "show");
                 Assert.Contains("money: 12.5", form);

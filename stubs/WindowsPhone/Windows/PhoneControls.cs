@@ -60,8 +60,10 @@ namespace Microsoft.Phone.Controls
     // Panorama and Pivot: their items are the panes; the host can pick one (SelectedIndex).
     public class Panorama : Selector
     {
+        object defaultItem;
         public object Title { get; set; }
-        public object DefaultItem { get; set; }
+        // One of the panes, set as the default, comes into view.
+        public object DefaultItem { get { return defaultItem; } set { defaultItem = value; if (Items.Contains(value)) SelectedItem = value; } }
         public object Background2 { get; set; }
         internal override void OnItemsChanged()
         {
