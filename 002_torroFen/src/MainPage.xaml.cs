@@ -1499,10 +1499,11 @@ namespace torroFen
                     case '1': NavigationService.Navigate(new Uri("/charts/chart.xaml?t=budgetPie&op=0", UriKind.Relative)); break;
                     case '2': NavigationService.Navigate(new Uri("/charts/chart.xaml?t=budgetBar&op=1", UriKind.Relative)); break;
                     case '4':
-                        // First throws when no account is pinned. The accounts page lists only
-                        // pinned accounts.
-                        _account acc = Global.mybud.accounts.First(o => o.pinned);
-                        NavigationService.Navigate(new Uri("/charts/chart.xaml?t=dots&acc=" + acc.ID + "&op=" + acc.type, UriKind.Relative));
+                        // The accounts page lists only pinned accounts; with none there is no
+                        // account chart to open.
+                        _account acc = Global.mybud.accounts.FirstOrDefault(o => o.pinned);
+                        if (acc != null)
+                            NavigationService.Navigate(new Uri("/charts/chart.xaml?t=dots&acc=" + acc.ID + "&op=" + acc.type, UriKind.Relative));
                         break;
                 }
             }

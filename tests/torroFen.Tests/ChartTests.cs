@@ -60,7 +60,11 @@ namespace torroFen.Tests
                 Assert.Contains("Highcharts", phone.StoreFile("highcharts.js"));
                 Assert.Contains("jQuery", phone.StoreFile("jquery.js"));
 
-                o = phone.Run("pick pano 2", "rotate landscape", Vars).Replace("\r", "");
+                // With no pinned account, the accounts pane has no chart to open.
+                o = phone.Run("menu •••", "tap tabAccounts", "button save", "pick pano 3", "rotate landscape", "show", "pick pano 2", "rotate landscape", Vars).Replace("\r", "");
+                Assert.Contains("page /MainPage.xaml (MainPage) landscape", After(o, "rotate landscape"));
+                Assert.Contains("pano: pane 3 of 4", After(o, "rotate landscape"));
+                Assert.DoesNotContain("Something went wrong", o);
                 Assert.Contains(">> browser area.htm base=charts", o);
                 Assert.Contains("'" + month + "'", o);
                 string expense = o.Substring(o.IndexOf("{name:'Expense',data:[", StringComparison.Ordinal) + 22);
@@ -102,15 +106,21 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                string o = phone.Run(Start("tap lista[1]", "rotate landscape", "show", Vars)).Replace("\r", "");
+                string o = phone.Run(Start("tap lista[1]", "rotate landscape", "show", Vars, "menu Previous month", Vars, "menu Next month", Vars)).Replace("\r", "");
                 Assert.Contains("page /charts/chart.xaml?t=dots&op=0&bdg=2 (chart) landscape", o);
                 Assert.Contains(">> browser dots.htm base=charts", After(o, "rotate landscape"));
                 Assert.Contains("SERIES=[{name:'Food',color:'#6699FF',data:[{x:", o);
                 Assert.Contains("{x:" + Today + ",y:40,name:'Groceries'}", o);
                 Assert.Contains("{x:" + Today + ",y:30,name:'Dinner',marker:{fillColor:'#CD98A6'}}", o);
                 Assert.DoesNotContain("Lunch", After(o, "rotate landscape"));
+                // The arrows page the category's month.
+                Assert.Contains("SERIES=[];", After(o, "menu Previous month"));
+                Assert.Contains("name:'Groceries'", After(o, "menu Next month"));
 
-                o = phone.Run("menu Transactions", "rotate landscape", "show", Vars).Replace("\r", "");
+                // A transfer of 50 from Wallet to Bank today, charted on the log's transfers.
+                o = phone.Run("button New", "tap operation.title", "tap operation.list[2]", "type money 50", "type title Savings", "tap group.title", "tap group.list[1]", "button Save",
+                    "menu Transactions", "rotate landscape", "show", Vars, "rotate portrait", "tap operation.title", "tap operation.list[2]", "rotate landscape", Vars).Replace("\r", "");
+                Assert.Contains("SERIES=[{name:'Transfer',data:[{x:" + Today + ",y:50,name:'Savings'}]}];", o);
                 Assert.Contains(">> browser dots.htm base=charts", After(o, "rotate landscape"));
                 Assert.Contains("SERIES=[{name:'Daily stuff',data:[{x:" + Today + ",y:25,name:'Lunch'}]},{name:'Food',data:[", o);
                 Assert.Contains("{x:" + Today + ",y:30,name:'Dinner',marker:{symbol:'square',radius:8}}", o);

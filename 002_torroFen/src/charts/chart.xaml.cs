@@ -385,9 +385,8 @@ namespace torroFen.charts
             // CUSTOM is passed to the page as a JavaScript expression for today's date, not as a
             // number. Date.UTC counts months from 0.
             CUSTOM = "Date.UTC(" + DateTime.Today.Year + "," + (DateTime.Today.Month - 1) + "," + DateTime.Today.Day + ")";
-            // Only expense (op 0) or income (op 1) groups are pre-registered here. Each
-            // transaction is then appended under its groupID, so a transaction's group must
-            // already be a key.
+            // Expense (op 0) or income (op 1) groups are pre-registered here, transfers (op 2,
+            // stored with group 0) under 0. Each transaction is then appended under its groupID.
             if (op < 2)
             {
                 Global.mybud.groupMaster.groups.ForEach(o =>
@@ -398,6 +397,7 @@ namespace torroFen.charts
                     }
                 });
             }
+            else list.Add(0, "");
 
             List<_transac> l = bdg == 0 //0 - все транзакции
                 ? op == 2 ? Global.mybud.getLogTransfer(d1, d2) : Global.mybud.getLog(d1, d2, op == 0)
@@ -416,7 +416,7 @@ namespace torroFen.charts
             SERIES_AR =
                 (from i in list
                  where i.Value.Length > 0
-                 select "{name:'" + Global.mybud.groupMaster.getGroupByID(i.Key).name + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
+                 select "{name:'" + (i.Key == 0 ? torroFen.locals.AppResources.transfer : Global.mybud.groupMaster.getGroupByID(i.Key).name) + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
                         + ",data:[" + i.Value.Substring(1) + "]}").ToArray();
         }
 
@@ -628,7 +628,7 @@ namespace torroFen.charts
             lb.Visibility = Visibility.Visible;
             BR.Visibility = Visibility.Collapsed;
             //1. pie/notlimit   2.pie/bar/notlimit
-            if (type_mem == "budgetBar" || type_mem == "budgetPie" || (type_mem == "dots" && acc > -1))
+            if (type_mem == "budgetBar" || type_mem == "budgetPie" || (type_mem == "dots" && (acc > -1 || bdg > 0)))
             {
                 Global.monthcursor++;
                 Global.moveMonth(Global.monthcursor, 0);
@@ -649,7 +649,7 @@ namespace torroFen.charts
             lb.Visibility = Visibility.Visible;
             BR.Visibility = Visibility.Collapsed;
             //1. pie/notlimit   2.pie/bar/notlimit
-            if (type_mem == "budgetBar" || type_mem == "budgetPie" || (type_mem == "dots" && acc > -1))
+            if (type_mem == "budgetBar" || type_mem == "budgetPie" || (type_mem == "dots" && (acc > -1 || bdg > 0)))
             {
                 Global.monthcursor--;
                 Global.moveMonth(Global.monthcursor, 0);
