@@ -178,6 +178,16 @@ namespace torroFen
                 return;
             }
 
+            if (pwdSet || uselock.IsChecked.Value)
+            {
+                // When the lock is on or a new password was typed, both entries must match and the
+                // box must be non-empty, or nothing is saved.
+                if (pwd_1 != pwd_2 || pwd.Text == "")
+                {
+                    MessageBox.Show(torroFen.locals.SettResources.pwdNoMatch);
+                    return;
+                }
+            }
             App.settings.manualSave = true;
             App.settings.setSetting("tabPipe", tabPipe.IsChecked.Value.ToString());
             App.settings.setSetting("tabBalance", tabBalance.IsChecked.Value.ToString());
@@ -196,17 +206,6 @@ namespace torroFen
                 App.lockWhen = -1;
             }
 
-            if (pwdSet || uselock.IsChecked.Value)
-            {
-                // When the lock is on or a new password was typed, both entries must match and the
-                // box must be non-empty, or nothing after this point is saved. The settings
-                // written above remain set but are not saved here.
-                if (pwd_1 != pwd_2 || pwd.Text == "")
-                {
-                    MessageBox.Show(torroFen.locals.SettResources.pwdNoMatch);
-                    return;
-                }
-            }
             // Only a newly typed password replaces the stored one. It is stored in encrypted form.
             if (pwdSet)
                 App.settings.setSetting("pwd", lic.Encrypt(pwd_1)); 

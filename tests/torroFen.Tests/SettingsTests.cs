@@ -46,13 +46,17 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run(Steps("menu •••", "tap uselock", "pick lockWhen immediately", "pick protectmode lock the app",
-                    "type pwd abc", "type pwd2 abd", "button save", "show",
+                    "type pwd abc", "type pwd2 abd", "button save", "show", "deactivate", "activate", "cat appsettings.xml",
                     "key pwd2 Back", "key pwd2 Back", "key pwd2 Back", "type pwd2 abc", "button save",
                     "deactivate", "activate", "show", "type PWD abd", "tap button1", "show",
                     "key PWD Back", "key PWD Back", "key PWD Back", "type PWD abc", "tap button1", "show", "back"));
                 Assert.True(o.Contains("message: The passwords do not match."), o);
                 Assert.Contains("page /settings.xaml", o.Substring(o.IndexOf("The passwords do not match.")));
-                string locked = o.Substring(o.IndexOf("> activate"));
+                // The passwords differ: the lock is not kept, leaving and coming back does not turn it on.
+                string left = o.Substring(o.IndexOf("> deactivate"), o.IndexOf("> key pwd2 Back") - o.IndexOf("> deactivate"));
+                Assert.DoesNotContain("Something went wrong", left);
+                Assert.DoesNotContain("name=\"lockWhen\" value=\"1\"", left);
+                string locked = o.Substring(o.LastIndexOf("> activate"));
                 Assert.StartsWith("page /lock.xaml", locked.Substring(locked.IndexOf("page ")));
                 string wrong = o.Substring(o.IndexOf("> tap button1"));
                 Assert.StartsWith("page /lock.xaml", wrong.Substring(wrong.IndexOf("page ")));
