@@ -403,6 +403,8 @@ namespace torroFen
                             queue[index] = "";
                         }
                         index++;
+                        // The file just sent is closed before the next one is opened or the backup ends.
+                        memstr.Close();
                         if (index >= queue.Count)
                         {
                             string er = "";
@@ -417,8 +419,6 @@ namespace torroFen
                             });
                             return;
                         }
-                        // The previous file stream is closed before the next file is opened.
-                        memstr.Close();
                         memstr = store.OpenFile(queue[index], FileMode.Open);
                         // The receipts\ prefix is removed, so receipts land directly in the chosen
                         // cloud folder.

@@ -43,8 +43,7 @@ namespace torroFen.Tests
             return new[] { "button 1", "tap " + amount, "type title " + name, "button 0" };
         }
 
-        // The same with a photographed receipt. A Dropbox restore lists the receipts folder, which is there once a
-        // receipt has been backed up.
+        // The same with a photographed receipt.
         static string[] ExpenseWithReceipt(string amount, string name)
         {
             string photo = Path.Combine(PhoneSession.ServerData, "receipt.jpg");
@@ -104,12 +103,19 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                string first = phone.Run(Run(StartTests.FirstRun, DropLogin, ExpenseWithReceipt("4", "Tea"),
+                // No receipt: the receipts folder is not on Dropbox. Two backups in one run.
+                string dir = "receipts-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                string first = phone.Run(Run(StartTests.FirstRun,
+                    new[] { "open /settings.xaml", "tap opDrop", "type drop_login user@example.com", "type drop_pwd secret", "type drop_dir " + dir, "button 0", "wait 1", "back" },
+                    Expense("4", "Tea"),
                     new[] { "open /settings.xaml", "tap uselock", "type pwd abc", "type pwd2 abc", "button 0" },
+                    new[] { "open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdBackup abc", "tap btnBackup", "wait 2", "back" },
                     new[] { "open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdBackup abc", "tap btnBackup", "wait 2", "back" },
                     Expense("5", "Dinner"),
                     new[] { "open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdRestore abc", "tap btnRestore", "wait 3" }));
-                Assert.Contains("message [Dropbox]: Uploaded to Dropbox.", first);
+                Assert.Equal(2, first.Split("message [Dropbox]: Uploaded to Dropbox.").Length - 1);
+                Assert.DoesNotContain("Something went wrong", first);
+                Assert.False(Directory.Exists(Dropbox(dir)));
                 Assert.Contains("message [Backup restored]", first);
                 using (ZipArchive zip = ZipFile.OpenRead(Backup()))
                 {

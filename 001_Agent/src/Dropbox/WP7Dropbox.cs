@@ -102,7 +102,7 @@ namespace Dropbox
 
         /// <summary>
         /// Lists path (given without a leading "/") and raises MetadataComplete, or Failed on any
-        /// error (a missing folder too).
+        /// error. A folder that does not exist yet is listed empty.
         /// </summary>
         public void metadata(string path, string hash, bool list, int fileLimit)
         {
@@ -119,7 +119,7 @@ namespace Dropbox
                     if (MetadataComplete != null) MetadataComplete(m);
                 }
                 else if (Failed != null) Failed();
-            });
+            }, "{\"contents\":[]}");
         }
 
         /// <summary>
@@ -145,12 +145,12 @@ namespace Dropbox
             }
         }
 
-        // GET, then the answer's text, or null on any error.
-        private void get(string url, Action<string> done)
+        // GET, then the answer's text, or null on any error (notFound when the path does not exist).
+        private void get(string url, Action<string> done, string notFound = null)
         {
             try
             {
-                Helper.HttpWebRequestGet(r => done(read(r)), url);
+                Helper.HttpWebRequestGet(r => done(read(r, notFound)), url);
             }
             catch
             {
@@ -158,7 +158,7 @@ namespace Dropbox
             }
         }
 
-        private static string read(IAsyncResult r)
+        private static string read(IAsyncResult r, string notFound = null)
         {
             try
             {
@@ -166,6 +166,10 @@ namespace Dropbox
                 using (WebResponse response = request.EndGetResponse(r))
                 using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                     return reader.ReadToEnd();
+            }
+            catch (WebException e) when (e.Response is HttpWebResponse h && h.StatusCode == HttpStatusCode.NotFound)
+            {
+                return notFound;
             }
             catch
             {
