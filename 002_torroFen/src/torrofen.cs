@@ -74,9 +74,8 @@ namespace torroFen
                 }
                 else
                 {
-                    IsolatedStorageFileStream stream = new IsolatedStorageFileStream("master.xml", FileMode.OpenOrCreate, isoStore);
-                    rec = XDocument.Load(stream);
-                    stream.Close();
+                    using (IsolatedStorageFileStream stream = new IsolatedStorageFileStream("master.xml", FileMode.OpenOrCreate, isoStore))
+                        rec = XDocument.Load(stream);
                 }
                 XElement xmaster = rec.Element("master");
 
@@ -157,9 +156,8 @@ namespace torroFen
             }
             else
             {
-                IsolatedStorageFileStream stream = new IsolatedStorageFileStream(pathFile, FileMode.OpenOrCreate, isoStore);
-                doc = XDocument.Load(stream);
-                stream.Close();
+                using (IsolatedStorageFileStream stream = new IsolatedStorageFileStream(pathFile, FileMode.OpenOrCreate, isoStore))
+                    doc = XDocument.Load(stream);
             }
 
             groupMaster = new _groupMaster(ref doc);

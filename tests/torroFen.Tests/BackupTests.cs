@@ -174,6 +174,12 @@ namespace torroFen.Tests
                 Assert.Contains("message [Auto recover]: torroFen closed unexpectedly last time.", next);
                 Assert.Contains("actualOut: $4", next);
                 Assert.Contains("name=\"crash\" value=\"\"", phone.StoreFile("appsettings.xml"));
+
+                // A master.xml cut short, which does not load as XML: put back from master.auto as well.
+                string master = Directory.GetFiles(phone.Home, "master.xml", SearchOption.AllDirectories).Single();
+                File.WriteAllText(master, File.ReadAllText(master).Substring(0, 200));
+                Assert.Contains("message [torroFen]: Something went wrong. Send an error report?", phone.Run("show"));
+                Assert.EndsWith("</master>", phone.StoreFile("master.xml").Trim());
             }
         }
 
