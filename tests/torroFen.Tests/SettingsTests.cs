@@ -133,6 +133,8 @@ namespace torroFen.Tests
                     "tap lstBudgetsRecur[1].addRec", "type title Internet", "type money 45", "button save", "show",
                     "tap next", "tap next", "show", "menu •••", "tap tut", "show", "tap next", "tap next", "tap next", "tap next",
                     "tap next", "tap next", "tap next", "show");
+                Assert.Contains("p1: Welcome | torroFen helps you plan your month", o);
+                Assert.Contains("p7: Set a monthly budget for each category. | Add your transactions", o);
                 Assert.Contains("finaltxt: That's it!", o);
                 Assert.Contains("[0] Wallet | $0", o);
                 Assert.Contains("[1] Bills | $45 | Internet | $45 | +", o);
