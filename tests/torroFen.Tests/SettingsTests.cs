@@ -129,16 +129,18 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run("tap next", "tap next", "tap next", "tap next", "tap next", "tap next", "show",
-                    "tap btnstartWizard", "show", "tap next", "tap next",
+                    "tap btnstartWizard", "show", "tap next", "tap next", "tap next",
                     "tap lstBudgetsRecur[1].addRec", "type title Internet", "type money 45", "button save", "show",
                     "tap next", "tap next", "show", "menu •••", "tap tut", "show", "tap next", "tap next", "tap next", "tap next",
                     "tap next", "tap next", "tap next", "show");
                 Assert.Contains("p1: Welcome | torroFen helps you plan your month", o);
                 Assert.Contains("p7: Set a monthly budget for each category. | Add your transactions", o);
                 Assert.Contains("finaltxt: That's it!", o);
+                Assert.Contains("message [Recurring]: Add your recurring bills", o);
                 Assert.Contains("[0] Wallet | $0", o);
                 Assert.Contains("[1] Bills | $45 | Internet | $45 | +", o);
                 Assert.Contains("page /MainPage.xaml", o);
+                Assert.Contains("[2] Bills | spent | $0 | of | $45 |", o);
                 string tut = o.Substring(o.IndexOf("> tap tut"));
                 Assert.Contains("page /tutorial.xaml", tut);
                 Assert.StartsWith("page /settings.xaml", tut.Substring(tut.LastIndexOf("page ")));
