@@ -46,13 +46,17 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run(Steps("menu •••", "tap uselock", "pick lockWhen immediately", "pick protectmode lock the app",
-                    "type pwd abc", "type pwd2 abd", "button save", "show",
+                    "type pwd abc", "type pwd2 abd", "button save", "show", "deactivate", "activate", "cat appsettings.xml",
                     "key pwd2 Back", "key pwd2 Back", "key pwd2 Back", "type pwd2 abc", "button save",
                     "deactivate", "activate", "show", "type PWD abd", "tap button1", "show",
                     "key PWD Back", "key PWD Back", "key PWD Back", "type PWD abc", "tap button1", "show", "back"));
                 Assert.True(o.Contains("message: The passwords do not match."), o);
                 Assert.Contains("page /settings.xaml", o.Substring(o.IndexOf("The passwords do not match.")));
-                string locked = o.Substring(o.IndexOf("> activate"));
+                // The passwords differ: the lock is not kept, leaving and coming back does not turn it on.
+                string left = o.Substring(o.IndexOf("> deactivate"), o.IndexOf("> key pwd2 Back") - o.IndexOf("> deactivate"));
+                Assert.DoesNotContain("Something went wrong", left);
+                Assert.DoesNotContain("name=\"lockWhen\" value=\"1\"", left);
+                string locked = o.Substring(o.LastIndexOf("> activate"));
                 Assert.StartsWith("page /lock.xaml", locked.Substring(locked.IndexOf("page ")));
                 string wrong = o.Substring(o.IndexOf("> tap button1"));
                 Assert.StartsWith("page /lock.xaml", wrong.Substring(wrong.IndexOf("page ")));
@@ -125,14 +129,18 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run("tap next", "tap next", "tap next", "tap next", "tap next", "tap next", "show",
-                    "tap btnstartWizard", "show", "tap next", "tap next",
+                    "tap btnstartWizard", "show", "tap next", "tap next", "tap next",
                     "tap lstBudgetsRecur[1].addRec", "type title Internet", "type money 45", "button save", "show",
                     "tap next", "tap next", "show", "menu •••", "tap tut", "show", "tap next", "tap next", "tap next", "tap next",
                     "tap next", "tap next", "tap next", "show");
+                Assert.Contains("p1: Welcome | torroFen helps you plan your month", o);
+                Assert.Contains("p7: Set a monthly budget for each category. | Add your transactions", o);
                 Assert.Contains("finaltxt: That's it!", o);
+                Assert.Contains("message [Recurring]: Add your recurring bills", o);
                 Assert.Contains("[0] Wallet | $0", o);
                 Assert.Contains("[1] Bills | $45 | Internet | $45 | +", o);
                 Assert.Contains("page /MainPage.xaml", o);
+                Assert.Contains("[2] Bills | spent | $0 | of | $45 |", o);
                 string tut = o.Substring(o.IndexOf("> tap tut"));
                 Assert.Contains("page /tutorial.xaml", tut);
                 Assert.StartsWith("page /settings.xaml", tut.Substring(tut.LastIndexOf("page ")));
