@@ -604,12 +604,16 @@ namespace torroFen
                 App.msg = torroFen.locals.AppResources.transDeleted;
 
                 IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
-                // Only a receipt named "<ID>.jpg" is deleted here. The dated names built by
-                // fileName are not matched.
-                if (isf.FileExists("receipts\\" + editID + ".jpg"))
-                {
-                    isf.DeleteFile("receipts\\" + editID + ".jpg");
-                }
+                // The receipt is found by "(ID)" in its name, as the notes page finds it, and its
+                // deletion is queued for sync.
+                if (isf.DirectoryExists("receipts"))
+                    foreach (string path in isf.GetFileNames("receipts\\*.*"))
+                        if (path.Contains("(" + editID + ")"))
+                        {
+                            isf.DeleteFile("receipts\\" + path);
+                            App.queueSync("receipts\\" + path, true);
+                            break;
+                        }
                 isf.Dispose();
                 if (this.NavigationService.CanGoBack) this.NavigationService.GoBack();
                 else throw new Exception("quit");

@@ -165,6 +165,14 @@ namespace torroFen.Tests
                 Assert.Contains("img: image (picture)", After(del, "show", 3));
                 Assert.Null(StorePath(phone, name));
                 Assert.Contains(queued + "true</Value>", phone.StoreFile("__ApplicationSettings"));
+
+                // A receipt again, its upload still queued: deleting the record deletes it and queues the deletion.
+                File.WriteAllBytes(local, new byte[0]);
+                string settings = StorePath(phone, "__ApplicationSettings");
+                File.WriteAllText(settings, File.ReadAllText(settings).Replace(queued + "true", queued + "false"));
+                phone.Run("tap lista[0]", "tap latest[0]", "menu Delete record", "wait 1");
+                Assert.Null(StorePath(phone, name));
+                Assert.Contains(queued + "true</Value>", phone.StoreFile("__ApplicationSettings"));
             }
         }
 
