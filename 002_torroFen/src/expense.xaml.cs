@@ -100,7 +100,7 @@ namespace torroFen
                 {
                     // An uncommitted transaction dated today or earlier opens in pay mode, so the
                     // user can confirm the payment with one tap instead of editing every field.
-                    if (!T.commited && T.Date <= DateTime.Today)
+                    if (!T.commited && T.Date.Date <= DateTime.Today)
                     {
                         mode(true);
                         load(false, T);

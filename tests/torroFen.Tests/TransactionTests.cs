@@ -79,13 +79,16 @@ namespace torroFen.Tests
                 // Unpaid, due on the 1st of this month (on the 1st itself the calendar asks for a reminder first).
                 string output = phone.Run(Steps(StartTests.FirstRun, new[] { "button New", "tap 9", "tap paid", "tap date.hit", "tap date.1" },
                     DateTime.Today.Day == 1 ? new[] { "tap date.save" } : new string[0],
-                    new[] { "wait 1", "show", "button Save", "wait 1", "cat " + YearFile, "tap lista[0]", "tap latest[0]", "show", "tap btnPay", "wait 1", "show" }));
+                    new[] { "wait 1", "show", "button Save", "wait 1", "cat " + YearFile, "tap lista[0]", "tap latest[0]", "show", "tap btnPay", "wait 1", "show",
+                        "button New", "tap 7", "tap paid", "button Save", "wait 1", "open /expense.xaml?ID=" + (DateTime.Today.Year - 2000) + "2", "show" }));
                 Assert.Contains("paid: [ ] Paid", After(output, "show"));
                 Assert.Matches("amt=\"9\"[^>]*com=\"false\"", After(output, "cat " + YearFile));
                 string pay = After(output, "show", 2);
                 Assert.Contains("btnPay: (Pay)", pay);
                 Assert.Contains("paid: [x] Paid", pay);
                 Assert.Contains("bigmonth: Transaction edited", After(output, "show", 3));
+                // Unpaid and due today (stored with the time of day): pay mode too.
+                Assert.Contains("btnPay: (Pay)", After(output, "show", 4));
                 XElement t = Tra(phone.StoreFile(YearFile)).Single(x => A(x, "amt") == "9");
                 Assert.Equal("true", A(t, "com"));
                 Assert.Equal(new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), DateTime.Parse(A(t, "dat"), new System.Globalization.CultureInfo("en-US")));
