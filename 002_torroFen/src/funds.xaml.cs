@@ -424,8 +424,6 @@ namespace torroFen
                 // stores an empty string, and showDetail reads anything other than "no" as
                 // checked.
                 ac.statement = (ac.type == 1 && !ckStatement.IsChecked.Value) ? "no" : "";
-                Global.mybud.saveMaster = true;
-                Global.mybud.save();
                 App.msg = "";
             }
             else
@@ -463,21 +461,27 @@ namespace torroFen
             }
             //reorder
             int nn;
+            Global.mybud.accounts.Remove(ac);
             for (nn = 0; nn < Global.mybud.accounts.Count; nn++)
             {
-                // Sets the order of every account from its list index. Accounts whose index is
-                // above the 1-based position "sort" shift up by one, and the edited account then
-                // gets sort - 1. For example, with sort = 3 and five accounts, indexes 0..4 get
-                // orders 0,1,2,4,5 and the edited account gets 2.
-                Global.mybud.accounts[nn].order = ((nn > sort) ? nn + 1 : nn);
+                // Sets the order of every other account from its list index. Accounts from the
+                // 1-based position "sort" on shift up by one, and the edited account then gets
+                // sort - 1. For example, with sort = 3 and four other accounts, indexes 0..3 get
+                // orders 0,1,3,4 and the edited account gets 2.
+                Global.mybud.accounts[nn].order = ((nn >= sort - 1) ? nn + 1 : nn);
             }
+            Global.mybud.accounts.Add(ac);
             ac.order = sort - 1;
             // The list is ordered by the values just assigned, so the list index is the display
-            // order used later by showDetail.
+            // order used later by showDetail. The sorted list is what master.xml keeps.
             Global.mybud.accounts.Sort(delegate(_account t1, _account t2)
             {
                 return (t1.order.CompareTo(t2.order));
             });
+            Global.mybud.saveMaster = true;
+            Global.mybud.save();
+            // Like AddAccount's own save, it ends before the lists are read again.
+            while (Global.mybud.saving) System.Threading.Thread.Sleep(100);
 
             if (openedLocal)
             {

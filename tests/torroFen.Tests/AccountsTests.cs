@@ -25,7 +25,8 @@ namespace torroFen.Tests
                 string o = phone.Run(AfterFirstRun("menu Accounts", "show",
                     "pick pivot 2", "hold listSavings[0]", "type name Bank2", "type balance 99", "tap btnSave.btn",
                     "button 0", "type name Piggy", "type balance 150.5", "tap btnSave.btn",
-                    "pick pivot 1", "button 0", "type name Visa", "type cutoff 20", "tap btnSave.btn", "show"));
+                    "pick pivot 1", "button 0", "type name Visa", "type cutoff 20", "tap btnSave.btn", "show",
+                    "pick pivot 2", "hold listSavings[0]", "tap ordDown", "tap btnSave.btn"));
                 string first = After(o, "menu Accounts");
                 Assert.Contains("[0] Wallet (USD) | $0.00", first);
                 Assert.Contains("[0] Bank (USD) | $0.00", first);
@@ -38,6 +39,8 @@ namespace torroFen.Tests
                 Assert.Matches("<acc ID=\"3\" typ=\"2\" cur=\"\" nam=\"Piggy\" bal=\"150.5\"", master);
                 Assert.Matches("<acc ID=\"4\" typ=\"1\" cur=\"\" nam=\"Visa\" [^>]*ctf=\"20\"", master);
                 Assert.Matches("<acc ID=\"2\" typ=\"2\" cur=\"\" nam=\"Bank2\" bal=\"99\"", master);
+                // New accounts go first (the place offered); then Piggy one place down.
+                Assert.Matches("nam=\"Visa\"[\\s\\S]*nam=\"Wallet\"[\\s\\S]*nam=\"Piggy\"[\\s\\S]*nam=\"Bank2\"", master);
             }
         }
 
@@ -117,9 +120,9 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                // The cutoff is today: a payment planned for today still counts.
+                // The cutoff is today: a payment planned for today still counts. The card goes second, so the Wallet stays the first (paying) account.
                 string day = DateTime.Today.Day.ToString();
-                string o = phone.Run(AfterFirstRun("menu Accounts", "pick pivot 1", "button 0", "type name Visa", "type cutoff " + day, "tap btnSave.btn",
+                string o = phone.Run(AfterFirstRun("menu Accounts", "pick pivot 1", "button 0", "type name Visa", "type cutoff " + day, "tap ordDown", "tap btnSave.btn",
                     "open /expense.xaml?ac=3", "type money 40", "button 0", "open /MainPage.xaml", "show",
                     "menu Accounts", "pick pivot 1", "tap listCredit[0]", "pick pivot 1", "show",
                     "open /expense.xaml?ac=3", "pick operation 2", "tap paid", "type money 40", "button 0", "open /MainPage.xaml", "show"));
