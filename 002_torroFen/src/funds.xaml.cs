@@ -723,10 +723,14 @@ namespace torroFen
                         // saved further down, after the account itself is removed.
                         mb.save();
                     }
+                    // The current year's save reads the other years' files, so their saves finish first.
+                    foreach (torrofen mb in yearMBs) while (mb.saving) System.Threading.Thread.Sleep(100);
                 }
                 Global.mybud.accounts.Remove(ac);
                 Global.mybud.saveMaster = true;
                 Global.mybud.save();
+                // The lists below read those files too.
+                while (Global.mybud.saving) System.Threading.Thread.Sleep(100);
                 GC.Collect();
 
                 closeDetail();

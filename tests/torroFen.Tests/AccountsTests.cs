@@ -49,19 +49,21 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                phone.Run(AfterFirstRun("open /expense.xaml?ac=2", "type money 30", "button 0", "quit"));
-                // A year file of last year holding one expense of account 2.
+                // A goal: saves read its transactions from the year files of its year on.
+                phone.Run(AfterFirstRun("open /expense.xaml?ac=2", "type money 30", "button 0", "menu Accounts", "pick pivot 3", "button 0", "type name Trip", "tap btnSave.btn", "quit"));
+                // A year file of next year holding one expense of account 2, in March.
                 string dir = Store(phone);
                 int year = DateTime.Today.Year;
-                string y = Regex.Replace(File.ReadAllText(Path.Combine(dir, "torrofen" + year + ".xml")), "<tra [^>]*/>", "").Replace("yrr=\"" + year + "\"", "yrr=\"" + (year - 1) + "\"");
-                y = new Regex("<grp ID=\"2\" bdg=\"400\" />").Replace(y, "<grp ID=\"2\" bdg=\"400\"><tra ID=\"9901\" rec=\"0\" acc=\"2\" nam=\"Old\" dsc=\"\" dat=\"3/3/" + (year - 1) + " 12:00:00 PM\" amt=\"12\" com=\"true\" /></grp>", 1);
-                File.WriteAllText(Path.Combine(dir, "torrofen" + (year - 1) + ".xml"), y);
+                string y = Regex.Replace(File.ReadAllText(Path.Combine(dir, "torrofen" + year + ".xml")), "<tra [^>]*/>", "").Replace("yrr=\"" + year + "\"", "yrr=\"" + (year + 1) + "\"");
+                y = new Regex("(num=\"3\"[\\s\\S]*?)<grp ID=\"2\" bdg=\"400\" />").Replace(y, "$1<grp ID=\"2\" bdg=\"400\"><tra ID=\"9901\" rec=\"0\" acc=\"2\" nam=\"Next\" dsc=\"\" dat=\"3/3/" + (year + 1) + " 12:00:00 PM\" amt=\"12\" com=\"true\" /></grp>", 1);
+                File.WriteAllText(Path.Combine(dir, "torrofen" + (year + 1) + ".xml"), y);
 
                 string o = phone.Run("menu Accounts", "pick pivot 2", "hold listSavings[0]", "answer ok", "tap btnDelete.btn", "show");
                 Assert.Contains("message [2 transactions involved]", o);
+                Assert.DoesNotContain("Something went wrong", o);
                 Assert.Contains("listSavings: 1 items", After(o, "show"));
                 Assert.DoesNotContain("ID=\"2\"", phone.StoreFile("master.xml"));
-                foreach (int n in new[] { year, year - 1 })
+                foreach (int n in new[] { year, year + 1 })
                 {
                     string f = phone.StoreFile("torrofen" + n + ".xml");
                     Assert.Contains("acc=\"1\"", f);
