@@ -761,6 +761,8 @@ namespace torroFen
             }
 
             groupMaster.groups.Remove(groupMaster.getGroupByID(ID));
+            recurrents.RemoveAll(x => x.groupID == ID);
+            saveMaster = true;
             save_TR();
 
         }

@@ -145,6 +145,7 @@ namespace torroFen.Tests
             {
                 string o = phone.Run(AfterFirstRun("menu Add category", "show", "type name Pets", "type budget 120", "tap img", "pick icons 7", "button 0", "show",
                     "hold lista[1]", "show", "type budget 450", "button 0", "show",
+                    "open /expense.xaml?gr=6", "type money 5", "menu Recurrence...", "button OK", "button 0",
                     "hold lista[4]", "answer ok", "button 1", "show"));
                 Assert.Contains("app bar: [0] Save  [1] Delete (disabled)", After(o, "menu Add category"));
                 string added = After(o, "pick icons 7");
@@ -162,6 +163,8 @@ namespace torroFen.Tests
                 Assert.Contains("nam=\"Food\" dsc=\"Groceries and eating out\" bdg=\"450\"", y);
                 Assert.DoesNotContain("Pets", y);
                 Assert.Contains("<grnum>6</grnum>", phone.StoreFile("master.xml"));
+                // Its monthly payment went with it.
+                Assert.Contains("<recur />", phone.StoreFile("master.xml"));
             }
         }
 
