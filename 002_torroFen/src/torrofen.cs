@@ -513,7 +513,7 @@ namespace torroFen
             List<_transac> outs = new List<_transac>();
 
             for (int m = startMonth; m <= endMonth; m++)
-                outs.AddRange(getMonth_transfers(m).transac.Where(t => t.effectiveDate >= from && t.effectiveDate <= to).ToList());
+                outs.AddRange(getMonth_transfers(m).transac.Where(t => t.effectiveDate >= from && t.effectiveDate < to).ToList());
 
             outs.Sort((t1, t2) => t1.effectiveDate.CompareTo(t2.effectiveDate));
             return outs;
