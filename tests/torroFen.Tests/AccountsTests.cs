@@ -25,7 +25,8 @@ namespace torroFen.Tests
                 string o = phone.Run(AfterFirstRun("menu Accounts", "show",
                     "pick pivot 2", "hold listSavings[0]", "type name Bank2", "type balance 99", "tap btnSave.btn",
                     "button 0", "type name Piggy", "type balance 150.5", "tap btnSave.btn",
-                    "pick pivot 1", "button 0", "type name Visa", "type cutoff 20", "tap btnSave.btn", "show"));
+                    "pick pivot 1", "button 0", "type name Visa", "type cutoff 20", "tap btnSave.btn", "show",
+                    "pick pivot 2", "hold listSavings[0]", "tap ordDown", "tap btnSave.btn"));
                 string first = After(o, "menu Accounts");
                 Assert.Contains("[0] Wallet (USD) | $0.00", first);
                 Assert.Contains("[0] Bank (USD) | $0.00", first);
@@ -38,6 +39,8 @@ namespace torroFen.Tests
                 Assert.Matches("<acc ID=\"3\" typ=\"2\" cur=\"\" nam=\"Piggy\" bal=\"150.5\"", master);
                 Assert.Matches("<acc ID=\"4\" typ=\"1\" cur=\"\" nam=\"Visa\" [^>]*ctf=\"20\"", master);
                 Assert.Matches("<acc ID=\"2\" typ=\"2\" cur=\"\" nam=\"Bank2\" bal=\"99\"", master);
+                // New accounts go first (the place offered); then Piggy one place down.
+                Assert.Matches("nam=\"Visa\"[\\s\\S]*nam=\"Wallet\"[\\s\\S]*nam=\"Piggy\"[\\s\\S]*nam=\"Bank2\"", master);
             }
         }
 
@@ -46,19 +49,21 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                phone.Run(AfterFirstRun("open /expense.xaml?ac=2", "type money 30", "button 0", "quit"));
-                // A year file of last year holding one expense of account 2.
+                // A goal: saves read its transactions from the year files of its year on.
+                phone.Run(AfterFirstRun("open /expense.xaml?ac=2", "type money 30", "button 0", "menu Accounts", "pick pivot 3", "button 0", "type name Trip", "tap btnSave.btn", "quit"));
+                // A year file of next year holding one expense of account 2, in March.
                 string dir = Store(phone);
                 int year = DateTime.Today.Year;
-                string y = Regex.Replace(File.ReadAllText(Path.Combine(dir, "torrofen" + year + ".xml")), "<tra [^>]*/>", "").Replace("yrr=\"" + year + "\"", "yrr=\"" + (year - 1) + "\"");
-                y = new Regex("<grp ID=\"2\" bdg=\"400\" />").Replace(y, "<grp ID=\"2\" bdg=\"400\"><tra ID=\"9901\" rec=\"0\" acc=\"2\" nam=\"Old\" dsc=\"\" dat=\"3/3/" + (year - 1) + " 12:00:00 PM\" amt=\"12\" com=\"true\" /></grp>", 1);
-                File.WriteAllText(Path.Combine(dir, "torrofen" + (year - 1) + ".xml"), y);
+                string y = Regex.Replace(File.ReadAllText(Path.Combine(dir, "torrofen" + year + ".xml")), "<tra [^>]*/>", "").Replace("yrr=\"" + year + "\"", "yrr=\"" + (year + 1) + "\"");
+                y = new Regex("(num=\"3\"[\\s\\S]*?)<grp ID=\"2\" bdg=\"400\" />").Replace(y, "$1<grp ID=\"2\" bdg=\"400\"><tra ID=\"9901\" rec=\"0\" acc=\"2\" nam=\"Next\" dsc=\"\" dat=\"3/3/" + (year + 1) + " 12:00:00 PM\" amt=\"12\" com=\"true\" /></grp>", 1);
+                File.WriteAllText(Path.Combine(dir, "torrofen" + (year + 1) + ".xml"), y);
 
                 string o = phone.Run("menu Accounts", "pick pivot 2", "hold listSavings[0]", "answer ok", "tap btnDelete.btn", "show");
                 Assert.Contains("message [2 transactions involved]", o);
+                Assert.DoesNotContain("Something went wrong", o);
                 Assert.Contains("listSavings: 1 items", After(o, "show"));
                 Assert.DoesNotContain("ID=\"2\"", phone.StoreFile("master.xml"));
-                foreach (int n in new[] { year, year - 1 })
+                foreach (int n in new[] { year, year + 1 })
                 {
                     string f = phone.StoreFile("torrofen" + n + ".xml");
                     Assert.Contains("acc=\"1\"", f);
@@ -117,9 +122,9 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                // The cutoff is today: a payment planned for today still counts.
+                // The cutoff is today: a payment planned for today still counts. The card goes second, so the Wallet stays the first (paying) account.
                 string day = DateTime.Today.Day.ToString();
-                string o = phone.Run(AfterFirstRun("menu Accounts", "pick pivot 1", "button 0", "type name Visa", "type cutoff " + day, "tap btnSave.btn",
+                string o = phone.Run(AfterFirstRun("menu Accounts", "pick pivot 1", "button 0", "type name Visa", "type cutoff " + day, "tap ordDown", "tap btnSave.btn",
                     "open /expense.xaml?ac=3", "type money 40", "button 0", "open /MainPage.xaml", "show",
                     "menu Accounts", "pick pivot 1", "tap listCredit[0]", "pick pivot 1", "show",
                     "open /expense.xaml?ac=3", "pick operation 2", "tap paid", "type money 40", "button 0", "open /MainPage.xaml", "show"));
@@ -140,6 +145,7 @@ namespace torroFen.Tests
             {
                 string o = phone.Run(AfterFirstRun("menu Add category", "show", "type name Pets", "type budget 120", "tap img", "pick icons 7", "button 0", "show",
                     "hold lista[1]", "show", "type budget 450", "button 0", "show",
+                    "open /expense.xaml?gr=6", "type money 5", "menu Recurrence...", "button OK", "button 0",
                     "hold lista[4]", "answer ok", "button 1", "show"));
                 Assert.Contains("app bar: [0] Save  [1] Delete (disabled)", After(o, "menu Add category"));
                 string added = After(o, "pick icons 7");
@@ -157,6 +163,8 @@ namespace torroFen.Tests
                 Assert.Contains("nam=\"Food\" dsc=\"Groceries and eating out\" bdg=\"450\"", y);
                 Assert.DoesNotContain("Pets", y);
                 Assert.Contains("<grnum>6</grnum>", phone.StoreFile("master.xml"));
+                // Its monthly payment went with it.
+                Assert.Contains("<recur />", phone.StoreFile("master.xml"));
             }
         }
 
@@ -188,7 +196,8 @@ namespace torroFen.Tests
             {
                 string o = phone.Run(AfterFirstRun("open /expense.xaml?gr=2", "type money 40", "button 0",
                     "open /expense.xaml?gr=1", "type title Coffee", "type money 3", "button 0",
-                    "menu Transactions", "show", "type search cof", "show", "tap listTrans[0]", "show", "open /log.xaml?f=2", "show"));
+                    "open /expense.xaml?ac=2", "tap operation.title", "tap operation.list[2]", "type money 5", "tap paid", "tap date.hit", "tap date." + DateTime.Today.Day, "tap date.save", "button 0",
+                    "menu Transactions", "show", "type search cof", "show", "tap listTrans[0]", "show", "open /log.xaml?f=2", "show", "tap operation.title", "tap operation.list[2]", "show"));
                 string week = After(o, "menu Transactions");
                 Assert.Contains("from: " + DateTime.Today.AddDays(-7).ToString("d | MMM | yyyy", new CultureInfo("en-US")), week);
                 Assert.Contains("lbtotal: Total $43.00", week);
@@ -198,7 +207,9 @@ namespace torroFen.Tests
                 Assert.Contains("Coffee | $3.00", found);
                 Assert.Contains("lbtotal: Total $3.00", found);
                 Assert.Contains("title: [Coffee]", After(o, "tap listTrans[0]"));
-                Assert.Contains("listTrans: 0 items", After(o, "open /log.xaml?f=2"));
+                // Yesterday: no expense, and not today's transfer due at midnight either.
+                Assert.Equal(2, Regex.Matches(After(o, "open /log.xaml?f=2"), "listTrans: 0 items").Count);
+                Assert.Contains("operation: transfer", After(o, "tap operation.list[2]"));
             }
         }
 
