@@ -196,8 +196,8 @@ namespace torroFen.Tests
             {
                 string o = phone.Run(AfterFirstRun("open /expense.xaml?gr=2", "type money 40", "button 0",
                     "open /expense.xaml?gr=1", "type title Coffee", "type money 3", "button 0",
-                    "open /expense.xaml?ac=2", "tap operation.title", "tap operation.list[2]", "type money 5", "tap paid", "tap date.hit", "tap date." + DateTime.Today.Day, "tap date.save", "button 0",
-                    "menu Transactions", "show", "type search cof", "show", "tap listTrans[0]", "show", "open /log.xaml?f=2", "show", "tap operation.title", "tap operation.list[2]", "show"));
+                    "open /expense.xaml?ac=2", "pick operation 2", "type money 5", "tap paid", "tap date.hit", "tap date." + DateTime.Today.Day, "tap date.save", "button 0",
+                    "menu Transactions", "show", "type search cof", "show", "tap listTrans[0]", "show", "open /log.xaml?f=2", "show", "pick operation 2", "show"));
                 string week = After(o, "menu Transactions");
                 Assert.Contains("from: " + DateTime.Today.AddDays(-7).ToString("d | MMM | yyyy", new CultureInfo("en-US")), week);
                 Assert.Contains("lbtotal: Total $43.00", week);
@@ -209,7 +209,7 @@ namespace torroFen.Tests
                 Assert.Contains("title: [Coffee]", After(o, "tap listTrans[0]"));
                 // Yesterday: no expense, and not today's transfer due at midnight either.
                 Assert.Equal(2, Regex.Matches(After(o, "open /log.xaml?f=2"), "listTrans: 0 items").Count);
-                Assert.Contains("operation: transfer", After(o, "tap operation.list[2]"));
+                Assert.Contains("operation: transfer", After(o, "pick operation 2"));
             }
         }
 

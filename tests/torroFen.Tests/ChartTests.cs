@@ -118,8 +118,8 @@ namespace torroFen.Tests
                 Assert.Contains("name:'Groceries'", After(o, "menu Next month"));
 
                 // A transfer of 50 from Wallet to Bank today, charted on the log's transfers.
-                o = phone.Run("button New", "tap operation.title", "tap operation.list[2]", "type money 50", "type title Savings", "tap group.title", "tap group.list[1]", "button Save",
-                    "menu Transactions", "rotate landscape", "show", Vars, "rotate portrait", "tap operation.title", "tap operation.list[2]", "rotate landscape", Vars).Replace("\r", "");
+                o = phone.Run("button New", "pick operation 2", "type money 50", "type title Savings", "pick group 1", "button Save",
+                    "menu Transactions", "rotate landscape", "show", Vars, "rotate portrait", "pick operation 2", "rotate landscape", Vars).Replace("\r", "");
                 Assert.Contains("SERIES=[{name:'Transfer',data:[{x:" + Today + ",y:50,name:'Savings'}]}];", o);
                 Assert.Contains(">> browser dots.htm base=charts", After(o, "rotate landscape"));
                 Assert.Contains("SERIES=[{name:'Daily stuff',data:[{x:" + Today + ",y:25,name:'Lunch'}]},{name:'Food',data:[", o);
