@@ -170,7 +170,7 @@ namespace torroFen
             lbtitle.Text = torroFen.locals.AppResources.addnew;
             curr.selectedItem = Global.CURR;
 
-            account.selectedValue = Global.mybud.accounts[0].ID;
+            account.selectedValue = Global.mybud.accounts.First(x => x.type != (int)accType.goal).ID;
  
             string s = null;
             this.NavigationContext.QueryString.TryGetValue("gr", out s);

@@ -413,7 +413,7 @@ namespace torroFen {
 			// A pinned tile is backed by a recurrence tagged "_PN_BDG" for this group, and only
 			// one is allowed per group.
 			if (Global.mybud.recurrents.Count(o => o.descrip == "_PN_BDG" && o.groupID.ToString() == itemID) == 0) {
-				_recurrent newrecur = Global.mybud.addRecurrence(DateTime.MinValue, DateTime.MinValue, -1, 0, int.Parse(itemID), Global.mybud.groupMaster.groups.First(o => o.ID.ToString() == itemID).name, "_PN_BDG", 0, false, Global.CURR, Global.mybud.accounts.First().ID, 0, 0, 0, -1);
+				_recurrent newrecur = Global.mybud.addRecurrence(DateTime.MinValue, DateTime.MinValue, -1, 0, int.Parse(itemID), Global.mybud.groupMaster.groups.First(o => o.ID.ToString() == itemID).name, "_PN_BDG", 0, false, Global.CURR, Global.mybud.accounts.First(x => x.type != (int)accType.goal).ID, 0, 0, 0, -1);
 				Global.mybud.save();
 
 				ThreadPool.QueueUserWorkItem(delegate {

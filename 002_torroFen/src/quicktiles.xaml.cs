@@ -270,7 +270,7 @@ namespace torroFen
         }
 
         /// <summary>
-        /// Creates a recurrence using the first outgoing group and the first account; budgetTile
+        /// Creates a recurrence using the first outgoing group and the first account that is not a goal; budgetTile
         /// picks the "_PN_BDG" kind with amount 0 or the "_PN" kind with amount 2. Both calls to
         /// First throw when no outgoing group or no account exists.
         /// </summary>
@@ -280,7 +280,7 @@ namespace torroFen
             _recurrent newrecur = Global.mybud.addRecurrence(DateTime.MinValue, DateTime.MinValue, -1, 0,           
                 Global.mybud.groupMaster.groups.First(o => o.outc).ID, budgetTile ? 
                 Global.mybud.groupMaster.groups.First(o => o.outc).name : locals.SettResources.coke, budgetTile ? "_PN_BDG" : "_PN",
-                budgetTile ? 0:2 , false, Global.CURR, Global.mybud.accounts.First().ID, 0, 0, 0, -1);
+                budgetTile ? 0:2 , false, Global.CURR, Global.mybud.accounts.First(x => x.type != (int)accType.goal).ID, 0, 0, 0, -1);
             Global.mybud.save();
 
             _uiTile newtile = new _uiTile
@@ -288,7 +288,7 @@ namespace torroFen
                 ID = newrecur.ID,
                 t_name = newrecur.name,
                 t_budget = Global.mybud.groupMaster.groups.First(o => o.outc).name,
-                t_account = Global.mybud.accounts.First().name,                
+                t_account = Global.mybud.accounts.First(x => x.type != (int)accType.goal).name,                
                 t_operation = new BitmapImage(new Uri("/icons/p/pigout.png", UriKind.Relative)),
                 t_budget_img = new BitmapImage(new Uri("/icons/a/" + Global.mybud.groupMaster.groups.First(o => o.outc).icon + ".png", UriKind.Relative)),                
                 t_account_img = new BitmapImage(new Uri("/icons/a/" + Global.mybud.accounts.FirstOrDefault(a => a.ID == newrecur.acc).iconID + ".png", UriKind.Relative)),

@@ -130,6 +130,7 @@ namespace torroFen.Tests
             {
                 string o = phone.Run("tap next", "tap next", "tap next", "tap next", "tap next", "tap next", "show",
                     "tap btnstartWizard", "show", "tap next", "tap next", "tap next",
+                    "tap lstBudgetsRecur[0]", "type budget 80", "button 0", "tap lstBudgetsRecur[0]", "show", "type budget 0", "button 0",
                     "tap lstBudgetsRecur[1].addRec", "type title Internet", "type money 45", "button save", "show",
                     "tap next", "tap next", "show", "menu •••", "tap tut", "show", "tap next", "tap next", "tap next", "tap next",
                     "tap next", "tap next", "tap next", "show");
@@ -137,6 +138,8 @@ namespace torroFen.Tests
                 Assert.Contains("p7: Set a monthly budget for each category. | Add your transactions", o);
                 Assert.Contains("finaltxt: That's it!", o);
                 Assert.Contains("message [Recurring]: Add your recurring bills", o);
+                // A row just edited opens again: its list was refilled, so the selection was cleared.
+                Assert.Contains("> tap lstBudgetsRecur[0]\n> show\npage /groupedit.xaml?ID=3", o);
                 Assert.Contains("[0] Wallet | $0", o);
                 Assert.Contains("[1] Bills | $45 | Internet | $45 | +", o);
                 Assert.Contains("page /MainPage.xaml", o);

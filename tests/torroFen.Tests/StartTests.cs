@@ -7,8 +7,8 @@ namespace torroFen.Tests
 {
     public class StartTests
     {
-        // First run: skip the tutorial, then give the setup wizard the sample income and recurring budgets (Bills first: the
-        // stand-in keeps the income page's selection when the list is refilled) and keep the sample accounts and budgets.
+        // First run: skip the tutorial, then give the setup wizard the sample income and recurring budgets and keep the
+        // sample accounts and budgets.
         public static readonly string[] FirstRun = { "tap back", "tap btnstartWizard", "tap next",
             "tap lstBudgetsRecur[0]", "type budget 2500", "button 0", "tap next",
             "tap lstBudgetsRecur[1]", "type budget 250", "button 0", "tap lstBudgetsRecur[0]", "type budget 800", "button 0",

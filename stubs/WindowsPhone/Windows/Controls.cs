@@ -626,6 +626,7 @@ namespace System.Windows.Controls.Primitives
     public class Selector : ItemsControl
     {
         int selectedIndex = -1;
+        object selected;
         public event SelectionChangedEventHandler SelectionChanged;
 
         public int SelectedIndex
@@ -643,28 +644,39 @@ namespace System.Windows.Controls.Primitives
         public string SelectedValuePath { get; set; }
 
         // The first pane of a Panorama or Pivot is selected without a SelectionChanged, as the control starts.
-        internal void SelectQuiet(int index) { selectedIndex = index; }
+        internal void SelectQuiet(int index) { selectedIndex = index; selected = SelectedItem; }
 
         internal void Select(int index)
         {
             if (index >= Items.Count) index = -1;
             if (index == selectedIndex) return;
-            object old = SelectedItem;
+            object old = selected;
             selectedIndex = index;
-            object now = SelectedItem;
-            for (int i = 0; i < containers.Count; i++)
-            {
-                ListBoxItem li = containers[i] as ListBoxItem;
-                if (li != null) li.IsSelected = i == index;
-            }
+            object now = selected = SelectedItem;
+            MarkSelected();
             if (SelectionChanged != null)
                 SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new List<object>() : new List<object> { old }, now == null ? new List<object>() : new List<object> { now }) { OriginalSource = this });
         }
 
+        void MarkSelected()
+        {
+            for (int i = 0; i < containers.Count; i++)
+            {
+                ListBoxItem li = containers[i] as ListBoxItem;
+                if (li != null) li.IsSelected = i == selectedIndex;
+            }
+        }
+
+        // As on the phone, the selection follows its item when the items change, and is cleared
+        // (with a SelectionChanged) when the item is no longer among them.
         internal override void OnItemsChanged()
         {
             base.OnItemsChanged();
-            if (selectedIndex >= Items.Count) selectedIndex = -1;
+            if (selectedIndex < 0) return;
+            int i = Items.IndexOf(selected);
+            if (i < 0) { Select(-1); return; }
+            selectedIndex = i;
+            MarkSelected();
         }
     }
 
