@@ -270,9 +270,9 @@ namespace torroFen
         }
 
         /// <summary>
-        /// Creates a recurrence using the first outgoing group and the first account that is not a goal; budgetTile
-        /// picks the "_PN_BDG" kind with amount 0 or the "_PN" kind with amount 2. Both calls to
-        /// First throw when no outgoing group or no account exists.
+        /// Creates a recurrence using the first outgoing group and the first account that is not
+        /// a goal; budgetTile picks the "_PN_BDG" kind with amount 0 or the "_PN" kind with amount
+        /// 2. Both calls to First throw when no outgoing group or no such account exists.
         /// </summary>
         private void add()
         {
@@ -288,7 +288,7 @@ namespace torroFen
                 ID = newrecur.ID,
                 t_name = newrecur.name,
                 t_budget = Global.mybud.groupMaster.groups.First(o => o.outc).name,
-                t_account = Global.mybud.accounts.First(x => x.type != (int)accType.goal).name,                
+                t_account = Global.mybud.accounts.First(a => a.ID == newrecur.acc).name,                
                 t_operation = new BitmapImage(new Uri("/icons/p/pigout.png", UriKind.Relative)),
                 t_budget_img = new BitmapImage(new Uri("/icons/a/" + Global.mybud.groupMaster.groups.First(o => o.outc).icon + ".png", UriKind.Relative)),                
                 t_account_img = new BitmapImage(new Uri("/icons/a/" + Global.mybud.accounts.FirstOrDefault(a => a.ID == newrecur.acc).iconID + ".png", UriKind.Relative)),

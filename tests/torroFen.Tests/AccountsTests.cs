@@ -55,9 +55,10 @@ namespace torroFen.Tests
                     "open /expense.xaml", "type money 5", "button 0", "quit"));
                 string dir = Store(phone);
                 int year = DateTime.Today.Year;
-                Assert.Matches("<tra [^>]*acc=\"1\" [^>]*amt=\"5\"", File.ReadAllText(Path.Combine(dir, "torrofen" + year + ".xml")));
+                string thisYear = File.ReadAllText(Path.Combine(dir, "torrofen" + year + ".xml"));
+                Assert.Matches("<tra [^>]*acc=\"1\" [^>]*amt=\"5\"", thisYear);
                 // A year file of next year holding one expense of account 2, in March.
-                string y = Regex.Replace(File.ReadAllText(Path.Combine(dir, "torrofen" + year + ".xml")), "<tra [^>]*/>", "").Replace("yrr=\"" + year + "\"", "yrr=\"" + (year + 1) + "\"");
+                string y = Regex.Replace(thisYear, "<tra [^>]*/>", "").Replace("yrr=\"" + year + "\"", "yrr=\"" + (year + 1) + "\"");
                 y = new Regex("(num=\"3\"[\\s\\S]*?)<grp ID=\"2\" bdg=\"400\" />").Replace(y, "$1<grp ID=\"2\" bdg=\"400\"><tra ID=\"9901\" rec=\"0\" acc=\"2\" nam=\"Next\" dsc=\"\" dat=\"3/3/" + (year + 1) + " 12:00:00 PM\" amt=\"12\" com=\"true\" /></grp>", 1);
                 File.WriteAllText(Path.Combine(dir, "torrofen" + (year + 1) + ".xml"), y);
 
