@@ -50,6 +50,16 @@ namespace torroFen.Tests
                 Assert.Equal(bdg.Groups[1].Value, bdg.Groups[2].Value);
                 Assert.Contains(">> tile update uri=/expense.xaml?tpl=" + bdg.Groups[1].Value + " title=Food", o.Substring(o.IndexOf("> agent")));
                 Assert.NotNull(phone.StoreFile("Shared/ShellContent/" + bdg.Groups[1].Value + ".jpg"));
+
+                // Gym, not paid, due in two days with no reminder: upcoming, not yet overdue, so the summary stays
+                // as it was (the calendar shows 35 days from the Sunday on or before the 1st; a later day is on the next page)
+                DateTime due = DateTime.Today.AddDays(2), first = DateTime.Today.AddDays(1 - DateTime.Today.Day);
+                bool next = (due - first).Days + (int)first.DayOfWeek >= 35;
+                if (next) first = first.AddMonths(1);
+                string later = phone.Run("button New", "type money 45", "type title Gym", "tap date.hit", next ? "tap date.nextM" : "wait 0",
+                    "tap date.daypad[" + (7 + (due - first).Days + (int)first.DayOfWeek) + "]", "tap date.save", "wait 1", "button Save", "wait 1", "agent");
+                Assert.Contains(">> tile update uri=/ title= count=" + (due.Year == DateTime.Today.Year ? 3 : 2) + " ", later);
+                Assert.DoesNotContain("2 overdue", later);
             }
         }
 

@@ -55,10 +55,13 @@ namespace Agent
                 // upcoming window.
                 if (trans.Date < date.AddDays(trans.remind) || trans.Date < date.AddDays(Global.daysUpcom))
                 {
-                    // remind of -1 always counts as overdue; otherwise it is overdue when even
-                    // today plus the reminder lead is still before the date.
+                    // Outside its own reminder window (or with remind -1) it is overdue only once
+                    // its day has come; before that it only counts as upcoming.
                     if (trans.remind == -1 || date.AddDays(trans.remind) < trans.Date)
-                        overdue++;
+                    {
+                        if (trans.Date < date.AddDays(1))
+                            overdue++;
+                    }
                     else
                         reminder++;
                     upcoming++;
