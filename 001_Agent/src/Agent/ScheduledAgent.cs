@@ -219,8 +219,8 @@ namespace Agent
                     if (res)
                     {
                         setts.setSetting("dobackup", "");
-                        // lastBU uses 12-hour hh with no AM/PM marker.
-                        setts.setSetting("lastBU", DateTime.Now.ToString("MM-dd-yyyy hh:mm:ss"));
+                        // lastBU uses 24-hour HH, so it reads back as the same time of day.
+                        setts.setSetting("lastBU", DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss"));
                     }
 
                     ShellToast s = new ShellToast();
@@ -283,7 +283,7 @@ namespace Agent
                     // Zips every .xml file in the store root, or .sxml when format_simple is set.
                     izip.CreateZip(filename, "", false, ".*\\." + (format_simple ? "s" : "") + "xml");
                     queue.Add(filename);
-                    box.fileUploadedGeneric += (bool res) => { finished.Invoke(res); };
+                    box.fileUploadedGeneric += (bool res) => { memstr.Close(); finished.Invoke(res); };
                     memstr = store.OpenFile(filename, FileMode.Open);
                     box.postFile(memstr, "torroFen_data", filename);
                 }
@@ -304,17 +304,16 @@ namespace Agent
                     {
                         if (res)
                         {
-                            // The key is removed on a worker thread and blanked in the queue, so
-                            // only failed entries stay non-empty.
+                            // The key is removed and saved before the next upload starts, and
+                            // blanked in the queue, so only failed entries stay non-empty.
                             string toRemove = queue[index];
-                            ThreadPool.QueueUserWorkItem((d) =>
-                            {
-                                IsolatedStorageSettings.ApplicationSettings.Remove(toRemove);
-                                IsolatedStorageSettings.ApplicationSettings.Save();
-                            });
+                            IsolatedStorageSettings.ApplicationSettings.Remove(toRemove);
+                            IsolatedStorageSettings.ApplicationSettings.Save();
                             queue[index] = "";
                         }
                         index++;
+                        // The file just sent is closed before the next one is opened or the backup ends.
+                        memstr.Close();
                         if (index >= queue.Count)
                         {
                             string output = "";
@@ -326,7 +325,6 @@ namespace Agent
                             finished.Invoke(output.Length == 0);
                             return;
                         }
-                        memstr.Close();
                         memstr = store.OpenFile(queue[index], FileMode.Open);
                         // Strips the receipts\ folder prefix so files land flat in the cloud
                         // folder.
