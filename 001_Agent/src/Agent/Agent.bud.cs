@@ -63,13 +63,13 @@ namespace Agent
                 // A saved master.xml takes priority over the one bundled with the app.
                 if (!myISF.FileExists("master.xml"))
                 {
-                    xmldoc = XDocument.Load(Application.GetResourceStream(new Uri("master.xml", UriKind.Relative)).Stream);
+                    using (Stream rs = Application.GetResourceStream(new Uri("master.xml", UriKind.Relative)).Stream)
+                        xmldoc = XDocument.Load(rs);
                 }
                 else
                 {
-                    fs = new IsolatedStorageFileStream("master.xml", FileMode.OpenOrCreate, myISF);
-                    xmldoc = XDocument.Load(fs);
-                    fs.Close();
+                    using (fs = new IsolatedStorageFileStream("master.xml", FileMode.OpenOrCreate, myISF))
+                        xmldoc = XDocument.Load(fs);
                 }
 
                 master = xmldoc.Element("master");
@@ -106,9 +106,8 @@ namespace Agent
                     String filename0 = "torrofen" + (year - 1).ToString() + ".xml";
                     if (myISF.FileExists(filename0))
                     {
-                        fs = new IsolatedStorageFileStream(filename0, FileMode.OpenOrCreate, myISF);
-                        xmldoc = XDocument.Load(fs);
-                        fs.Close();
+                        using (fs = new IsolatedStorageFileStream(filename0, FileMode.OpenOrCreate, myISF))
+                            xmldoc = XDocument.Load(fs);
 
                         // The previous year's December is renamed month 0 in memory only. It is
                         // shown for reports, and startMonth widens to 0 to cover it.
@@ -122,9 +121,8 @@ namespace Agent
                     String filename0 = "torrofen" + (year + 1).ToString() + ".xml";
                     if (myISF.FileExists(filename0))
                     {
-                        fs = new IsolatedStorageFileStream(filename0, FileMode.OpenOrCreate, myISF);
-                        xmldoc = XDocument.Load(fs);
-                        fs.Close();
+                        using (fs = new IsolatedStorageFileStream(filename0, FileMode.OpenOrCreate, myISF))
+                            xmldoc = XDocument.Load(fs);
 
                         // This is a copy of the next year's first month, renamed 13. endMonth
                         // widens to 13.
@@ -138,13 +136,13 @@ namespace Agent
             // Without a saved file for the year, the bundled default budget is used.
             if (!myISF.FileExists(filename))
             {
-                xmldoc = XDocument.Load(Application.GetResourceStream(new Uri("torrofen.xml", UriKind.Relative)).Stream);
+                using (Stream rs = Application.GetResourceStream(new Uri("torrofen.xml", UriKind.Relative)).Stream)
+                    xmldoc = XDocument.Load(rs);
             }
             else
             {
-                fs = new IsolatedStorageFileStream(filename, FileMode.OpenOrCreate, myISF);
-                xmldoc = XDocument.Load(fs);
-                fs.Close();
+                using (fs = new IsolatedStorageFileStream(filename, FileMode.OpenOrCreate, myISF))
+                    xmldoc = XDocument.Load(fs);
             }
 
             groupMaster = new _groupMaster(ref xmldoc);
