@@ -115,9 +115,8 @@ namespace TileHelper
 
                 wb.Render(can, new TranslateTransform() { X = 0, Y = 0 });
                 wb.Invalidate();
-                fileStream = new IsolatedStorageFileStream("Shared/ShellContent/tile.jpg", System.IO.FileMode.Create, userStore);
-                wb.SaveJpeg(fileStream, 173, 173, 0, 100);
-                fileStream.Close();
+                using (fileStream = new IsolatedStorageFileStream("Shared/ShellContent/tile.jpg", System.IO.FileMode.Create, userStore))
+                    wb.SaveJpeg(fileStream, 173, 173, 0, 100);
 
 
                 tile.BackgroundImage = new Uri("isostore:/Shared/ShellContent/tile.jpg");
@@ -145,13 +144,16 @@ namespace TileHelper
 
             if (dispatch)
             {
+                // The image is drawn on the UI thread; the tile is returned once it is written.
+                bool drawn = false;
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     _createBdgTile(tileID, iconID, txtBlue, txtPink, txtGreen, barBlue, barPink, barGreen, isRed, moretext);
+                    drawn = true;
                 }
 
                 );
-                Thread.Sleep(2000);
+                while (!drawn) Thread.Sleep(100);
             }
             else {
                 _createBdgTile(tileID, iconID, txtBlue, txtPink, txtGreen, barBlue, barPink, barGreen, isRed, moretext);
@@ -304,10 +306,8 @@ namespace TileHelper
                                                 wb.Invalidate();
 
                                                 IsolatedStorageFile userStore = IsolatedStorageFile.GetUserStoreForApplication();
-                                                IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream("Shared/ShellContent/" + tileID + ".jpg", System.IO.FileMode.Create, userStore);
-
-                                                wb.SaveJpeg(fileStream, 173, 173, 0, 100);
-                                                fileStream.Close();
+                                                using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream("Shared/ShellContent/" + tileID + ".jpg", System.IO.FileMode.Create, userStore))
+                                                    wb.SaveJpeg(fileStream, 173, 173, 0, 100);
                                             }
                                         }
                                     }
