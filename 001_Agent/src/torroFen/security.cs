@@ -15,7 +15,8 @@ namespace torroFen
             MemoryStream memoryStream = null;
             CryptoStream cryptoStream = null;
             
-            string paw=shuffle(password.ToUpper()) + password + shuffle(password.ToLower());
+            // The salt is made at least 8 bytes long, as Rfc2898DeriveBytes requires.
+            string paw=(shuffle(password.ToUpper()) + password + shuffle(password.ToLower())).PadRight(8);
             try
             {
                 
@@ -50,7 +51,7 @@ namespace torroFen
             AesManaged aes = null;
             MemoryStream memoryStream = null;
             CryptoStream cryptoStream = null;
-            string paw = shuffle(password.ToUpper()) + password + shuffle(password.ToLower());
+            string paw = (shuffle(password.ToUpper()) + password + shuffle(password.ToLower())).PadRight(8);
            
             try
             {
