@@ -382,11 +382,13 @@ namespace torroFen
         public _transac EditExpense(int ID, DateTime date, string name, string descrip, double amount, bool commited, string curr, int acc,
             int group, int accFrom, DateTime dateCom, int goalID, int remind)
         {
-            // If the date moves to another month or year, the record is taken from its old month
-            // (possibly in another year file, which is saved) and added to this instance's month
-            // for the new date.
+            // If the date moves to another month or year, or the group moves the record to another
+            // list (transfers, outgoing or incoming), the record is taken from its old month's list
+            // (possibly in another year file, which is saved) and added to this instance's list
+            // for the new date and group.
             _transac trans = getTransaction(ID);
-            if (trans == null || date.Month != trans.Date.Month || date.Year != trans.Date.Year)
+            if (trans == null || date.Month != trans.Date.Month || date.Year != trans.Date.Year
+                || !((group == 0) ? getMonth_transfers(date) : getMonth(date, groupMaster.getGroupByID(group).outc)).transac.Contains(trans))
             {
                 torrofen bud = this;
                 if (trans == null || date.Year != trans.Date.Year)
@@ -396,15 +398,16 @@ namespace torroFen
                     bud = new torrofen(1, trans.Date.Year, false);
                 }
                 //if moved toa different month get he transaction, move it to the other on and save it
+                // It leaves the list of its old group, which may be another list than the new one's.
+                _transac old = bud.getTransaction(ID);
+                ((old.groupID == 0) ? bud.getMonth_transfers(old.Date) : bud.getMonth(old.Date, bud.groupMaster.getGroupByID(old.groupID).outc)).transac.Remove(old);
                 if (group == 0)
                 {
-                    bud.getMonth_transfers(trans.Date).transac.Remove(bud.getTransaction(ID));
                     getMonth_transfers(date).transac.Add(trans);
                 }
                 else
                 {
                     bool outc = groupMaster.getGroupByID(group).outc;
-                    bud.getMonth(trans.Date, outc).transac.Remove(bud.getTransaction(ID));
                     getMonth(date, outc).transac.Add(trans);
                 }
                 if (bud != this)

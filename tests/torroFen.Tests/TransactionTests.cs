@@ -68,6 +68,16 @@ namespace torroFen.Tests
                 Assert.Contains("line1: $20", After(edit, "show", 4));
                 XElement left = Tra(phone.StoreFile(YearFile)).Single(t => A(t, "nam").StartsWith("Dinner"));
                 Assert.Equal("20", A(left, "amt"));
+
+                // An unpaid transfer made an expense of another month, and Dinner made income: each is stored once, in its new list.
+                string[] otherMonth = DateTime.Today.Month == 1 ? new[] { "tap date.hit", "tap date.nextM", "tap date.1", "tap date.save" }
+                    : new[] { "tap date.hit", "tap date.prevM", "tap date.1" };
+                phone.Run(Steps(new[] { "button New", "tap 7", "pick operation 2", "pick group 1", "tap paid", "button Save", "wait 1",
+                    "open /expense.xaml?ID=" + (DateTime.Today.Year - 2000) + "5", "tap btnEdit", "pick operation 0" }, otherMonth,
+                    new[] { "wait 1", "button Save", "wait 1", "tap lista[1]", "tap latest[0]", "pick operation Income", "button Save", "wait 1" }));
+                tra = Tra(phone.StoreFile(YearFile));
+                Assert.Equal("1", A(tra.Single(t => A(t, "amt") == "7").Parent, "ID"));
+                Assert.Equal("5", A(tra.Single(t => A(t, "nam").StartsWith("Dinner")).Parent, "ID"));
             }
         }
 
