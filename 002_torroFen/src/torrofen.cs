@@ -359,12 +359,13 @@ namespace torroFen
             if (accFrom == 0 && groupMaster.getGroupByID(groupID) == null)
                 AddGroup(new _groupMaster._group("Unnamed", "Auto created as not present on this year", groupID, amount, true, false, outc, 10, 0));
 
-            // A missing month is created on demand, numbered by calendar month, and appended to
-            // the matching list.
+            // A missing month is created on demand and appended to the matching list. It takes the
+            // number getMonth looks for: the calendar month, or 13 for January next year and 0 for
+            // December last year, which are not counted or saved as this year's.
             _month tMonth = (accFrom > 0) ? getMonth_transfers(date) : getMonth(date, outc);
             if (tMonth == null)
             {
-                tMonth = new _month(date.Month, false);
+                tMonth = new _month((date.Year == YEAR) ? date.Month : ((date.Month == 1) ? 13 : 0), false);
                 if (accFrom > 0)
                     transfers.Add(tMonth);
                 else
@@ -1299,7 +1300,8 @@ namespace torroFen
         }
 
         /// <summary>
-        /// True when no instance in this year is committed. Other years are not checked.
+        /// True when no instance in this year (outgoing, incoming or transfer) is committed. Other
+        /// years are not checked.
         /// </summary>
         public bool RecurrenceIsVirgin(int ID)
         {
@@ -1310,7 +1312,7 @@ namespace torroFen
             }
             if (i == 0)
             {
-                foreach (_month m in monthsIn)
+                foreach (_month m in monthsIn.Concat(transfers))
                 {
                     i += m.transac.Count(x => x.recID == ID && x.commited);
                 }

@@ -137,6 +137,22 @@ namespace torroFen.Tests
                 Assert.Empty(Tra(phone.StoreFile("master.xml")));
                 XElement single = Tra(phone.StoreFile(YearFile)).Single(t => A(t, "nam") == "Bills");
                 Assert.Equal(new[] { "0", "35", "false" }, new[] { A(single, "rec"), A(single, "amt"), A(single, "com") });
+
+                // A transfer on the 1st of every month, its first occurrence paid: removing the series asks about the paid one.
+                phone.Run("button New", "type money 50", "pick operation 2", "pick group 1", "menu Recurrence...", "tap recStart.hit", "tap recStart.1", "wait 1",
+                    "pick month_day 1", "button OK", "button Save", "wait 1");
+                string year = phone.StoreFile(YearFile);
+                string paidID = A(Tra(year).First(t => A(t, "acf") == "2" && A(t, "rec") != "0"), "ID");
+                File.WriteAllText(StorePath(phone, YearFile), new Regex("(ID=\"" + paidID + "\"[^>]*com=\")false").Replace(year, "${1}true"));
+                // An expense every month from last year to next year: last December and next January are not this year's months, so
+                // this year's balance chart opens.
+                string remove = phone.Run(Steps(new[] { "open /expense.xaml?ID=" + paidID, "tap btnseries", "menu Delete record", "wait 1",
+                    "button New", "type money 9", "menu Recurrence...", "tap recStart.hit" }, Enumerable.Repeat("tap recStart.prevM", 12),
+                    new[] { "tap recStart.1", "wait 1", "tap recEnd.hit" }, Enumerable.Repeat("tap recEnd.nextM", 6),
+                    new[] { "tap recEnd.1", "wait 1", "button OK", "button Save", "wait 1", "pick pano 2", "rotate landscape" }));
+                Assert.Contains("message [Some transactions of this series are already paid]", remove);
+                Assert.Contains(">> browser area.htm", remove);
+                Assert.DoesNotContain("Something went wrong", remove);
             }
         }
 
