@@ -708,6 +708,9 @@ namespace torroFen
             {
                 GROUPID++;
                 g.ID = GROUPID;
+                // Only a new ID changes master.xml (its group counter). A group given its ID, as
+                // AddExpense gives it in a year loaded without master data, leaves master.xml alone.
+                saveMaster = true;
             }
             for (int x = 0; x < groupMaster.groups.Count; x++)
             {
@@ -720,11 +723,10 @@ namespace torroFen
             if (!g.yearly)
             {
                 if (g.outc)
-                    foreach (_month m in months) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in months) m.ensureHasBudget(g.ID, g.budget);
                 else
-                    foreach (_month m in monthsIn) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in monthsIn) m.ensureHasBudget(g.ID, g.budget);
             }
-            saveMaster = true;
             save();
             //### save for remaining years
 
@@ -735,9 +737,9 @@ namespace torroFen
                 mb.groupMaster.groups.Add(g);
 
                 if (g.outc)
-                    foreach (_month m in mb.months) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in mb.months) m.ensureHasBudget(g.ID, g.budget);
                 else
-                    foreach (_month m in mb.monthsIn) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in mb.monthsIn) m.ensureHasBudget(g.ID, g.budget);
                 mb.save();
             }
         }
