@@ -1004,9 +1004,9 @@ namespace torroFen
         //########## save block
         public void save()
         {
-            // Only one background save runs at a time. A call made while one runs is dropped, not
-            // queued.
-            if (saving) return;
+            // Only one background save runs at a time. A call made while one runs waits for it to
+            // end, so the changes made since still reach the file.
+            while (saving) Thread.Sleep(100);
             saving = true;
             new Thread(new ThreadStart(save_TR)).Start();
         }
