@@ -359,12 +359,13 @@ namespace torroFen
             if (accFrom == 0 && groupMaster.getGroupByID(groupID) == null)
                 AddGroup(new _groupMaster._group("Unnamed", "Auto created as not present on this year", groupID, amount, true, false, outc, 10, 0));
 
-            // A missing month is created on demand, numbered by calendar month, and appended to
-            // the matching list.
+            // A missing month is created on demand and appended to the matching list. It takes the
+            // number getMonth looks for: the calendar month, or 13 for January next year and 0 for
+            // December last year, which are not counted or saved as this year's.
             _month tMonth = (accFrom > 0) ? getMonth_transfers(date) : getMonth(date, outc);
             if (tMonth == null)
             {
-                tMonth = new _month(date.Month, false);
+                tMonth = new _month((date.Year == YEAR) ? date.Month : ((date.Month == 1) ? 13 : 0), false);
                 if (accFrom > 0)
                     transfers.Add(tMonth);
                 else
@@ -382,11 +383,13 @@ namespace torroFen
         public _transac EditExpense(int ID, DateTime date, string name, string descrip, double amount, bool commited, string curr, int acc,
             int group, int accFrom, DateTime dateCom, int goalID, int remind)
         {
-            // If the date moves to another month or year, the record is taken from its old month
-            // (possibly in another year file, which is saved) and added to this instance's month
-            // for the new date.
+            // If the date moves to another month or year, or the group moves the record to another
+            // list (transfers, outgoing or incoming), the record is taken from its old month's list
+            // (possibly in another year file, which is saved) and added to this instance's list
+            // for the new date and group.
             _transac trans = getTransaction(ID);
-            if (trans == null || date.Month != trans.Date.Month || date.Year != trans.Date.Year)
+            if (trans == null || date.Month != trans.Date.Month || date.Year != trans.Date.Year
+                || !((group == 0) ? getMonth_transfers(date) : getMonth(date, groupMaster.getGroupByID(group).outc)).transac.Contains(trans))
             {
                 torrofen bud = this;
                 if (trans == null || date.Year != trans.Date.Year)
@@ -396,15 +399,16 @@ namespace torroFen
                     bud = new torrofen(1, trans.Date.Year, false);
                 }
                 //if moved toa different month get he transaction, move it to the other on and save it
+                // It leaves the list of its old group, which may be another list than the new one's.
+                _transac old = bud.getTransaction(ID);
+                ((old.groupID == 0) ? bud.getMonth_transfers(old.Date) : bud.getMonth(old.Date, bud.groupMaster.getGroupByID(old.groupID).outc)).transac.Remove(old);
                 if (group == 0)
                 {
-                    bud.getMonth_transfers(trans.Date).transac.Remove(bud.getTransaction(ID));
                     getMonth_transfers(date).transac.Add(trans);
                 }
                 else
                 {
                     bool outc = groupMaster.getGroupByID(group).outc;
-                    bud.getMonth(trans.Date, outc).transac.Remove(bud.getTransaction(ID));
                     getMonth(date, outc).transac.Add(trans);
                 }
                 if (bud != this)
@@ -704,6 +708,9 @@ namespace torroFen
             {
                 GROUPID++;
                 g.ID = GROUPID;
+                // Only a new ID changes master.xml (its group counter). A group given its ID, as
+                // AddExpense gives it in a year loaded without master data, leaves master.xml alone.
+                saveMaster = true;
             }
             for (int x = 0; x < groupMaster.groups.Count; x++)
             {
@@ -716,11 +723,10 @@ namespace torroFen
             if (!g.yearly)
             {
                 if (g.outc)
-                    foreach (_month m in months) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in months) m.ensureHasBudget(g.ID, g.budget);
                 else
-                    foreach (_month m in monthsIn) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in monthsIn) m.ensureHasBudget(g.ID, g.budget);
             }
-            saveMaster = true;
             save();
             //### save for remaining years
 
@@ -731,9 +737,9 @@ namespace torroFen
                 mb.groupMaster.groups.Add(g);
 
                 if (g.outc)
-                    foreach (_month m in mb.months) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in mb.months) m.ensureHasBudget(g.ID, g.budget);
                 else
-                    foreach (_month m in mb.monthsIn) m.ensureHasBudget(GROUPID, g.budget);
+                    foreach (_month m in mb.monthsIn) m.ensureHasBudget(g.ID, g.budget);
                 mb.save();
             }
         }
@@ -998,9 +1004,9 @@ namespace torroFen
         //########## save block
         public void save()
         {
-            // Only one background save runs at a time. A call made while one runs is dropped, not
-            // queued.
-            if (saving) return;
+            // Only one background save runs at a time. A call made while one runs waits for it to
+            // end, so the changes made since still reach the file.
+            while (saving) Thread.Sleep(100);
             saving = true;
             new Thread(new ThreadStart(save_TR)).Start();
         }
@@ -1296,7 +1302,8 @@ namespace torroFen
         }
 
         /// <summary>
-        /// True when no instance in this year is committed. Other years are not checked.
+        /// True when no instance in this year (outgoing, incoming or transfer) is committed. Other
+        /// years are not checked.
         /// </summary>
         public bool RecurrenceIsVirgin(int ID)
         {
@@ -1307,7 +1314,7 @@ namespace torroFen
             }
             if (i == 0)
             {
-                foreach (_month m in monthsIn)
+                foreach (_month m in monthsIn.Concat(transfers))
                 {
                     i += m.transac.Count(x => x.recID == ID && x.commited);
                 }
