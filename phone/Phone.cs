@@ -143,13 +143,20 @@ namespace phone
                         if (tile == null) throw new PhoneException("no tile opens " + a1);
                         PhoneHost.Run(tile.Delete);
                         break;
-                    case "deactivate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseDeactivated()); break;
-                    case "activate": PhoneHost.Run(() => PhoneApplicationService.Current.RaiseActivated()); break;
+                    case "deactivate":
+                        PhoneHost.Run(() => app.RootFrame.NavigationService.Leave());
+                        PhoneHost.Run(() => PhoneApplicationService.Current.RaiseDeactivated());
+                        break;
+                    case "activate":
+                        PhoneHost.Run(() => PhoneApplicationService.Current.RaiseActivated());
+                        PhoneHost.Run(() => app.RootFrame.NavigationService.Return());
+                        break;
                     case "wait": PhoneHost.Pump((int)(double.Parse(a1, System.Globalization.CultureInfo.InvariantCulture) * 1000), (int)(double.Parse(a1, System.Globalization.CultureInfo.InvariantCulture) * 1000)); break;
                     case "proxy": SetProxy(a1); break;
                     case "store": Store(); break;
                     case "cat": Cat(a1); break;
                     case "quit":
+                        PhoneHost.Run(() => app.RootFrame.NavigationService.Leave());
                         PhoneHost.Run(() => PhoneApplicationService.Current.RaiseDeactivated());
                         PhoneHost.Run(() => PhoneApplicationService.Current.RaiseClosing());
                         Pump();

@@ -84,6 +84,23 @@ namespace System.Windows.Navigation
 
         public void StopLoading() { }
 
+        // The user leaves the app (the Start key): as on the phone, the page goes to app://external/, with no page to
+        // show; on coming back it is shown again.
+        internal void Leave()
+        {
+            Page old = frame.Content as Page;
+            if (old == null) return;
+            Uri external = new Uri("app://external/");
+            old.NavigatingFrom(new NavigatingCancelEventArgs(external, NavigationMode.New));
+            old.NavigatedFrom(new NavigationEventArgs(null, external) { NavigationMode = NavigationMode.New });
+        }
+
+        internal void Return()
+        {
+            Page page = frame.Content as Page;
+            if (page != null) page.NavigatedTo(new NavigationEventArgs(page, current) { NavigationMode = NavigationMode.Back });
+        }
+
         void DoNavigate(Uri source)
         {
             Page old = frame.Content as Page;
