@@ -37,7 +37,8 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                string o = phone.Run(Start("pick pano 1", "rotate landscape", "show", Vars, "menu Bar chart", Vars, "menu Previous month", "show", "menu Next month", "show"))
+                string o = phone.Run(Start("pick pano 1", "rotate landscape", "show", Vars, "menu Bar chart", Vars, "menu Previous month", "show", "menu Next month", "show",
+                    "deactivate", "activate", "show"))
                     .Replace("\r", "");
                 string pie = After(o, "rotate landscape");
                 Assert.Contains(">> browser budgetPie.htm base=charts", pie);
@@ -53,6 +54,9 @@ namespace torroFen.Tests
                 string next = After(o, "menu Next month");
                 Assert.Contains("title: Expenses " + month, next);
                 Assert.Contains("menu: [0] Previous month  [1] Next month  [2] Pie chart", next);
+                // Leaving the app from the chart (Start) and coming back finds the chart as it was.
+                Assert.DoesNotContain("Something went wrong", After(o, "deactivate"));
+                Assert.Contains("page /charts/chart.xaml?t=budgetPie&op=0 (chart) landscape", After(o, "activate"));
 
                 // The pages were copied into the store with the words filled in.
                 Assert.Contains("var AMOUNT = 'amount', DATE = 'date', COMMIT = 'Paid';", phone.StoreFile("dots.htm"));

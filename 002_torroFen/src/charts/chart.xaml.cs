@@ -276,9 +276,11 @@ namespace torroFen.charts
         {
             // e.Content is the page being returned to. It is forced to portrait, because this page
             // is landscape only. After 2 s it may rotate again, so the phone's position at that
-            // moment does not flip it straight back to landscape.
+            // moment does not flip it straight back to landscape. When the user leaves the app
+            // (Start), there is no such page and the chart stays as it is.
             var page = (PhoneApplicationPage)e.Content;
             base.OnNavigatedFrom(e);
+            if (page == null) return;
             page.Orientation = PageOrientation.Portrait;
             page.SupportedOrientations = SupportedPageOrientation.Portrait;
             ThreadPool.QueueUserWorkItem((o) =>
