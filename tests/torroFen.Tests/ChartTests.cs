@@ -73,6 +73,13 @@ namespace torroFen.Tests
                 Assert.Contains("'" + month + "'", o);
                 string expense = o.Substring(o.IndexOf("{name:'Expense',data:[", StringComparison.Ordinal) + 22);
                 Assert.Equal("95", expense.Substring(0, expense.IndexOf(']')).Split(',')[DateTime.Today.Month - 1]);
+
+                // With no expense category left, the pie and the bars are drawn empty.
+                o = phone.Run("answer ok", "hold bal_outcome[0]", "button Delete", "hold lista[0]", "button Delete", "hold lista[0]", "button Delete",
+                    "hold lista[0]", "button Delete", "pick pano 1", "rotate landscape", Vars, "menu Bar chart", Vars).Replace("\r", "");
+                Assert.DoesNotContain("Something went wrong", o);
+                Assert.Contains("SERIES=[];", After(o, "rotate landscape"));
+                Assert.Contains("SERIES=[];", After(o, "menu Bar chart"));
             }
         }
 

@@ -533,6 +533,12 @@ namespace torroFen.charts
                 }
             }
 
+            // With no group of this operation type there are no bars, and the page gets no series.
+            if (SERIES_AR[3] == null)
+            {
+                SERIES_AR = null;
+                return;
+            }
             // The index order is 0 Overspent, 1 Not spent, 2 To be spent, 3 Spent, and the page
             // draws the series in that order. The formatter hides 0 labels.
             SERIES_AR[3] = "{name:'Spent',data:[" + SERIES_AR[3].Substring(1) + "],color:'" + App.colorblue + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
@@ -568,7 +574,9 @@ namespace torroFen.charts
                 }
             }
 
-            SERIES_AR[0] = "{type:'pie',name:'Expenses share',data:[" + SERIES_AR[0].Substring(1) + "]}";
+            // This stays null when no group has this operation type.
+            if (SERIES_AR[0] != null)
+                SERIES_AR[0] = "{type:'pie',name:'Expenses share',data:[" + SERIES_AR[0].Substring(1) + "]}";
         }
 
         void getBalanceArea()
