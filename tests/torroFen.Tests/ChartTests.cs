@@ -136,6 +136,10 @@ namespace torroFen.Tests
                 Assert.Contains("SERIES=[{name:'Daily stuff',data:[{x:" + Today + ",y:25,name:'Lunch'}]},{name:'Food',data:[", o);
                 Assert.Contains("{x:" + Today + ",y:30,name:'Dinner',marker:{symbol:'square',radius:8}}", o);
                 Assert.DoesNotContain("menu: [0] Previous month", After(o, "show"));
+
+                // A quote in a record's name reaches the page as one.
+                o = phone.Run("button New", "type money 12", "pick group Food", "type title Joe's", "button Save", "tap lista[1]", "rotate landscape", Vars).Replace("\r", "");
+                Assert.Contains("{x:" + Today + ",y:12,name:'Joe\\'s'}", o);
             }
         }
 

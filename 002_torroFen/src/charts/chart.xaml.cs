@@ -412,13 +412,13 @@ namespace torroFen.charts
             {
                 list[t.groupID] +=
                     ",{x:Date.UTC(" + t.effectiveDate.Year + "," + (t.effectiveDate.Month - 1) + "," + t.effectiveDate.Day + "),y:" +
-                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (bdg == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
+                    t.amount + ",name:'" + jsString(t.name) + "'" + (t.commited ? "" : ",marker:{" + (bdg == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
             }
 
             SERIES_AR =
                 (from i in list
                  where i.Value.Length > 0
-                 select "{name:'" + (i.Key == 0 ? torroFen.locals.AppResources.transfer : Global.mybud.groupMaster.getGroupByID(i.Key).name) + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
+                 select "{name:'" + jsString(i.Key == 0 ? torroFen.locals.AppResources.transfer : Global.mybud.groupMaster.getGroupByID(i.Key).name) + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
                         + ",data:[" + i.Value.Substring(1) + "]}").ToArray();
         }
 
@@ -441,13 +441,13 @@ namespace torroFen.charts
                 {
                     d[t.acc] +=
                     ",{x:Date.UTC(" + t.effectiveDate.Year + "," + (t.effectiveDate.Month - 1) + "," + t.effectiveDate.Day + "),y:" +
-                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (acc == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
+                    t.amount + ",name:'" + jsString(t.name) + "'" + (t.commited ? "" : ",marker:{" + (acc == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
                 }
             }
             SERIES_AR =
             (from i in d
              where i.Value.Length > 0
-             select "{name:'" + Global.mybud.accounts.First(a => a.ID == i.Key).name + "'" + (acc == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
+             select "{name:'" + jsString(Global.mybud.accounts.First(a => a.ID == i.Key).name) + "'" + (acc == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
                     + ",data:[" + i.Value.Substring(1) + "]}").ToArray();
         }
 
@@ -462,7 +462,7 @@ namespace torroFen.charts
                 {
                     // Each account balance is rounded to 2 places, for example 1234.567 becomes
                     // 1234.57.
-                    SERIES_AR[0] += ",['" + a.name + "'," + Math.Round(a.balanceEst, 2).ToString() + "]";
+                    SERIES_AR[0] += ",['" + jsString(a.name) + "'," + Math.Round(a.balanceEst, 2).ToString() + "]";
                 }
             }
             // This stays null when no account has this type.
@@ -496,7 +496,7 @@ namespace torroFen.charts
                     // Names longer than 10 characters are cut to 7 characters plus "...", so a
                     // label is at most 10 characters. For example, "Entertainment" becomes
                     // "Entertai...".
-                    LABELS += ",'" + (g.name.Length > 10 ? g.name.Substring(0, 7) + "..." : g.name) + "'";
+                    LABELS += ",'" + jsString(g.name.Length > 10 ? g.name.Substring(0, 7) + "..." : g.name) + "'";
                     if (budget > 0)
                     {
                         if (g.yearly)
@@ -570,7 +570,7 @@ namespace torroFen.charts
                         // for the current month.
                         spent = Global.mybud.getAnualSpent(g.ID, ref notspent);
                     }
-                    SERIES_AR[0] += ",['" + g.name + "'," + Math.Round(spent + notspent, 2).ToString() + "]";
+                    SERIES_AR[0] += ",['" + jsString(g.name) + "'," + Math.Round(spent + notspent, 2).ToString() + "]";
                 }
             }
 
@@ -625,6 +625,13 @@ namespace torroFen.charts
                 SERIES_AR[2] += "," + cc;
             }//balance
             SERIES_AR[2] = "{name:'Balance',data:[" + SERIES_AR[2].Substring(1) + "],type:'spline',marker: {enabled: false},dataLabels: {enabled: true}}";
+        }
+
+        // A name is written into vars.js between single quotes, so its backslashes, quotes and line
+        // breaks are escaped. For example, Joe's is written Joe\'s.
+        static string jsString(string s)
+        {
+            return s.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029");
         }
 
         private void change_Click(object sender, EventArgs e)
