@@ -74,6 +74,13 @@ namespace torroFen.Tests
                 string expense = o.Substring(o.IndexOf("{name:'Expense',data:[", StringComparison.Ordinal) + 22);
                 Assert.Equal("95", expense.Substring(0, expense.IndexOf(']')).Split(',')[DateTime.Today.Month - 1]);
 
+                // Daily stuff made yearly with no budget has no bar and so no label; a quote in a name reaches the page as one.
+                o = phone.Run("hold lista[0]", "type budget 0", "tap yearly", "button Save", "hold lista[0]", "type name Mom's food", "button Save",
+                    "pick pano 1", "rotate landscape", Vars, "menu Bar chart", Vars).Replace("\r", "");
+                Assert.Contains("['Daily stuff',25],['Mom\\'s food',70],", After(o, "rotate landscape"));
+                Assert.Contains("LABELS=['Mom\\'s food','Household','Bills'];", After(o, "menu Bar chart"));
+                Assert.Contains("{name:'Spent',data:[40,0,0],", After(o, "menu Bar chart"));
+
                 // With no expense category left, the pie and the bars are drawn empty.
                 o = phone.Run("answer ok", "hold bal_outcome[0]", "button Delete", "hold lista[0]", "button Delete", "hold lista[0]", "button Delete",
                     "hold lista[0]", "button Delete", "pick pano 1", "rotate landscape", Vars, "menu Bar chart", Vars).Replace("\r", "");

@@ -495,8 +495,10 @@ namespace torroFen.charts
                     }
                     // Names longer than 10 characters are cut to 7 characters plus "...", so a
                     // label is at most 10 characters. For example, "Entertainment" becomes
-                    // "Entertai...".
-                    LABELS += ",'" + jsString(g.name.Length > 10 ? g.name.Substring(0, 7) + "..." : g.name) + "'";
+                    // "Enterta...".
+                    // A yearly group with no budget gets no bar, so it gets no label either.
+                    if (budget > 0 || !g.yearly)
+                        LABELS += ",'" + jsString(g.name.Length > 10 ? g.name.Substring(0, 7) + "..." : g.name) + "'";
                     if (budget > 0)
                     {
                         if (g.yearly)
