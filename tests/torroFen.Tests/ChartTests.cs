@@ -37,7 +37,8 @@ namespace torroFen.Tests
         {
             using (PhoneSession phone = new PhoneSession())
             {
-                string o = phone.Run(Start("pick pano 1", "rotate landscape", "show", Vars, "menu Bar chart", Vars, "menu Previous month", "show", "menu Next month", "show"))
+                string o = phone.Run(Start("pick pano 1", "rotate landscape", "show", Vars, "menu Bar chart", Vars, "menu Previous month", "show", "menu Next month", "show",
+                    "deactivate", "activate", "show"))
                     .Replace("\r", "");
                 string pie = After(o, "rotate landscape");
                 Assert.Contains(">> browser budgetPie.htm base=charts", pie);
@@ -53,6 +54,9 @@ namespace torroFen.Tests
                 string next = After(o, "menu Next month");
                 Assert.Contains("title: Expenses " + month, next);
                 Assert.Contains("menu: [0] Previous month  [1] Next month  [2] Pie chart", next);
+                // Leaving the app from the chart (Start) and coming back finds the chart as it was.
+                Assert.DoesNotContain("Something went wrong", After(o, "deactivate"));
+                Assert.Contains("page /charts/chart.xaml?t=budgetPie&op=0 (chart) landscape", After(o, "activate"));
 
                 // The pages were copied into the store with the words filled in.
                 Assert.Contains("var AMOUNT = 'amount', DATE = 'date', COMMIT = 'Paid';", phone.StoreFile("dots.htm"));
@@ -69,6 +73,20 @@ namespace torroFen.Tests
                 Assert.Contains("'" + month + "'", o);
                 string expense = o.Substring(o.IndexOf("{name:'Expense',data:[", StringComparison.Ordinal) + 22);
                 Assert.Equal("95", expense.Substring(0, expense.IndexOf(']')).Split(',')[DateTime.Today.Month - 1]);
+
+                // Daily stuff made yearly with no budget has no bar and so no label; a quote in a name reaches the page as one.
+                o = phone.Run("hold lista[0]", "type budget 0", "tap yearly", "button Save", "hold lista[0]", "type name Mom's food", "button Save",
+                    "pick pano 1", "rotate landscape", Vars, "menu Bar chart", Vars).Replace("\r", "");
+                Assert.Contains("['Daily stuff',25],['Mom\\'s food',70],", After(o, "rotate landscape"));
+                Assert.Contains("LABELS=['Mom\\'s food','Household','Bills'];", After(o, "menu Bar chart"));
+                Assert.Contains("{name:'Spent',data:[40,0,0],", After(o, "menu Bar chart"));
+
+                // With no expense category left, the pie and the bars are drawn empty.
+                o = phone.Run("answer ok", "hold bal_outcome[0]", "button Delete", "hold lista[0]", "button Delete", "hold lista[0]", "button Delete",
+                    "hold lista[0]", "button Delete", "pick pano 1", "rotate landscape", Vars, "menu Bar chart", Vars).Replace("\r", "");
+                Assert.DoesNotContain("Something went wrong", o);
+                Assert.Contains("SERIES=[];", After(o, "rotate landscape"));
+                Assert.Contains("SERIES=[];", After(o, "menu Bar chart"));
             }
         }
 
@@ -125,6 +143,10 @@ namespace torroFen.Tests
                 Assert.Contains("SERIES=[{name:'Daily stuff',data:[{x:" + Today + ",y:25,name:'Lunch'}]},{name:'Food',data:[", o);
                 Assert.Contains("{x:" + Today + ",y:30,name:'Dinner',marker:{symbol:'square',radius:8}}", o);
                 Assert.DoesNotContain("menu: [0] Previous month", After(o, "show"));
+
+                // A quote in a record's name reaches the page as one.
+                o = phone.Run("button New", "type money 12", "pick group Food", "type title Joe's", "button Save", "tap lista[1]", "rotate landscape", Vars).Replace("\r", "");
+                Assert.Contains("{x:" + Today + ",y:12,name:'Joe\\'s'}", o);
             }
         }
 

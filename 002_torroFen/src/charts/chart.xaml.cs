@@ -276,9 +276,11 @@ namespace torroFen.charts
         {
             // e.Content is the page being returned to. It is forced to portrait, because this page
             // is landscape only. After 2 s it may rotate again, so the phone's position at that
-            // moment does not flip it straight back to landscape.
+            // moment does not flip it straight back to landscape. When the user leaves the app
+            // (Start), there is no such page and the chart stays as it is.
             var page = (PhoneApplicationPage)e.Content;
             base.OnNavigatedFrom(e);
+            if (page == null) return;
             page.Orientation = PageOrientation.Portrait;
             page.SupportedOrientations = SupportedPageOrientation.Portrait;
             ThreadPool.QueueUserWorkItem((o) =>
@@ -410,13 +412,13 @@ namespace torroFen.charts
             {
                 list[t.groupID] +=
                     ",{x:Date.UTC(" + t.effectiveDate.Year + "," + (t.effectiveDate.Month - 1) + "," + t.effectiveDate.Day + "),y:" +
-                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (bdg == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
+                    t.amount + ",name:'" + jsString(t.name) + "'" + (t.commited ? "" : ",marker:{" + (bdg == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
             }
 
             SERIES_AR =
                 (from i in list
                  where i.Value.Length > 0
-                 select "{name:'" + (i.Key == 0 ? torroFen.locals.AppResources.transfer : Global.mybud.groupMaster.getGroupByID(i.Key).name) + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
+                 select "{name:'" + jsString(i.Key == 0 ? torroFen.locals.AppResources.transfer : Global.mybud.groupMaster.getGroupByID(i.Key).name) + "'" + (bdg == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
                         + ",data:[" + i.Value.Substring(1) + "]}").ToArray();
         }
 
@@ -439,13 +441,13 @@ namespace torroFen.charts
                 {
                     d[t.acc] +=
                     ",{x:Date.UTC(" + t.effectiveDate.Year + "," + (t.effectiveDate.Month - 1) + "," + t.effectiveDate.Day + "),y:" +
-                    t.amount + ",name:'" + t.name + "'" + (t.commited ? "" : ",marker:{" + (acc == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
+                    t.amount + ",name:'" + jsString(t.name) + "'" + (t.commited ? "" : ",marker:{" + (acc == 0 ? "symbol:'square',radius:8" : "fillColor:'#" + App.colorrose.Substring(1) + "'") + "}") + "}";
                 }
             }
             SERIES_AR =
             (from i in d
              where i.Value.Length > 0
-             select "{name:'" + Global.mybud.accounts.First(a => a.ID == i.Key).name + "'" + (acc == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
+             select "{name:'" + jsString(Global.mybud.accounts.First(a => a.ID == i.Key).name) + "'" + (acc == 0 ? "" : ",color:'#" + App.colorblue.Substring(1) + "'")
                     + ",data:[" + i.Value.Substring(1) + "]}").ToArray();
         }
 
@@ -460,7 +462,7 @@ namespace torroFen.charts
                 {
                     // Each account balance is rounded to 2 places, for example 1234.567 becomes
                     // 1234.57.
-                    SERIES_AR[0] += ",['" + a.name + "'," + Math.Round(a.balanceEst, 2).ToString() + "]";
+                    SERIES_AR[0] += ",['" + jsString(a.name) + "'," + Math.Round(a.balanceEst, 2).ToString() + "]";
                 }
             }
             // This stays null when no account has this type.
@@ -493,8 +495,10 @@ namespace torroFen.charts
                     }
                     // Names longer than 10 characters are cut to 7 characters plus "...", so a
                     // label is at most 10 characters. For example, "Entertainment" becomes
-                    // "Entertai...".
-                    LABELS += ",'" + (g.name.Length > 10 ? g.name.Substring(0, 7) + "..." : g.name) + "'";
+                    // "Enterta...".
+                    // A yearly group with no budget gets no bar, so it gets no label either.
+                    if (budget > 0 || !g.yearly)
+                        LABELS += ",'" + jsString(g.name.Length > 10 ? g.name.Substring(0, 7) + "..." : g.name) + "'";
                     if (budget > 0)
                     {
                         if (g.yearly)
@@ -531,6 +535,12 @@ namespace torroFen.charts
                 }
             }
 
+            // With no group of this operation type there are no bars, and the page gets no series.
+            if (SERIES_AR[3] == null)
+            {
+                SERIES_AR = null;
+                return;
+            }
             // The index order is 0 Overspent, 1 Not spent, 2 To be spent, 3 Spent, and the page
             // draws the series in that order. The formatter hides 0 labels.
             SERIES_AR[3] = "{name:'Spent',data:[" + SERIES_AR[3].Substring(1) + "],color:'" + App.colorblue + "',dataLabels:{formatter:function(){return this.y==0?'':this.y;}}}";
@@ -562,11 +572,13 @@ namespace torroFen.charts
                         // for the current month.
                         spent = Global.mybud.getAnualSpent(g.ID, ref notspent);
                     }
-                    SERIES_AR[0] += ",['" + g.name + "'," + Math.Round(spent + notspent, 2).ToString() + "]";
+                    SERIES_AR[0] += ",['" + jsString(g.name) + "'," + Math.Round(spent + notspent, 2).ToString() + "]";
                 }
             }
 
-            SERIES_AR[0] = "{type:'pie',name:'Expenses share',data:[" + SERIES_AR[0].Substring(1) + "]}";
+            // This stays null when no group has this operation type.
+            if (SERIES_AR[0] != null)
+                SERIES_AR[0] = "{type:'pie',name:'Expenses share',data:[" + SERIES_AR[0].Substring(1) + "]}";
         }
 
         void getBalanceArea()
@@ -615,6 +627,13 @@ namespace torroFen.charts
                 SERIES_AR[2] += "," + cc;
             }//balance
             SERIES_AR[2] = "{name:'Balance',data:[" + SERIES_AR[2].Substring(1) + "],type:'spline',marker: {enabled: false},dataLabels: {enabled: true}}";
+        }
+
+        // A name is written into vars.js between single quotes, so its backslashes, quotes and line
+        // breaks are escaped. For example, Joe's is written Joe\'s.
+        static string jsString(string s)
+        {
+            return s.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029");
         }
 
         private void change_Click(object sender, EventArgs e)
