@@ -279,8 +279,9 @@ namespace torroFen {
 			lt2.ForEach(a => { startAmount += a.amount; });
 
 			double sum = 0;
+			// The pending items still to plot are those after tonight, so tomorrow's are kept.
+			lt = lt.Where(x => x.effectiveDate > today && !x.commited).ToList();
 			today = today.AddDays(1);
-			lt = lt.Where(x => x.effectiveDate >= today && !x.commited).ToList();
 
 			int j = 0;
 			for (int i = 2; i <= 45; i++) {
@@ -320,7 +321,8 @@ namespace torroFen {
 			System.Windows.Controls.Canvas CashChart = new System.Windows.Controls.Canvas();
 			CashChart.Width = 420;
 			CashChart.Height = 80;
-			System.DateTime date = System.DateTime.Today.AddDays(-30);
+			// 23:00, as in CashFlowChart, so a transaction is plotted on its own day.
+			System.DateTime date = System.DateTime.Today.AddDays(-30).AddHours(23);
 			System.DateTime today = System.DateTime.Today;
 
 			System.Windows.Media.LinearGradientBrush lgb = null;
@@ -343,8 +345,9 @@ namespace torroFen {
 			lt.Sort((t1, t2) => t1.effectiveDate.CompareTo(t2.effectiveDate));
 
 			double max = 0;
+			// Scaled to the largest charge: the bars plot amounts negated, so a charge is positive.
 			lt.ForEach(Lamb2 => {
-				if (Lamb2.amount > max) { max = Lamb2.amount; }
+				if (-Lamb2.amount > max) { max = -Lamb2.amount; }
 			});
 
 			double multPix = 54d / max;
@@ -353,6 +356,8 @@ namespace torroFen {
 			bool todaySignal = true;
 			DateTime min = today.AddDays(-30);
 			DateTime max2 = today.AddDays(15);
+			// Transactions older than the window are all skipped here, so none takes up a day below.
+			while ((c6 < lt.Count) && (lt[c6].effectiveDate < min)) { c6++; }
 			for (int i = 0; i <= 45; i++) {
 				todaySignal = true;
 				if (c6 < lt.Count) {
@@ -392,7 +397,7 @@ namespace torroFen {
 				}
 
 				//today?
-				if (date == System.DateTime.Today) {
+				if (date.Date == System.DateTime.Today) {
 					CashChart.Children.Add(new TextBlock { Text = "▲", Margin = new System.Windows.Thickness(i * 9 - 4, 53, 0, 0), Foreground = new SolidColorBrush(Colors.White) });
 				}
 
