@@ -323,7 +323,8 @@ namespace torroFen
         private void CCchart()
         {
             ObservableCollection<row> lstEst = new ObservableCollection<row>();
-            DateTime today = DateTime.Today.AddDays(-30), start = DateTime.Today;
+            // 23:00, as in the cash flow, so a transaction is listed under its own day.
+            DateTime today = DateTime.Today.AddDays(-30).AddHours(23), start = DateTime.Today;
             int j = 0;
             // Month numbers passed to getTransactions are clamped at 0 so that early in the year
             // the window does not go negative.
@@ -336,6 +337,8 @@ namespace torroFen
             T.Sort((t1, t2) => t1.effectiveDate.CompareTo(t2.effectiveDate));
             double max = 0; T.ForEach(ac => { if (ac.amount > max) max = ac.amount; });
             DateTime limiti = start.AddDays(-30), limite = start.AddDays(15);
+            // Transactions older than the window are all skipped here, so none takes up a day below.
+            while (j < T.Count && T[j].effectiveDate < limiti) j++;
             // 46 days, i = 0 to 45, starting 30 days before today.
             for (int i = 0; i <= 45; i++)
             {
@@ -351,7 +354,8 @@ namespace torroFen
                                 pig = T[j].groupID == 0 ? App.pigTr : T[j].amount > 0 ? App.pigIn : App.pigOut,
                                 color = T[j].commited ? App.colorblue : App.colorrose,
                                 ID = T[j].ID,
-                                vis = T[j].recID == 0 ? "Collapsed" : "Visisble"
+                                vis = T[j].recID == 0 ? "Collapsed" : "Visisble",
+                                Reconciled = T[j].recons
                             });
                         }
                     else j++;
@@ -424,7 +428,8 @@ namespace torroFen
                     pig = t.groupID == 0 ? App.pigTr : t.amount > 0 ? App.pigIn : App.pigOut,
                     color = t.commited ? App.colorblue : App.colorrose,
                     ID = t.ID,
-                    vis = t.recID == 0 ? "Collapsed" : "Visisble"
+                    vis = t.recID == 0 ? "Collapsed" : "Visisble",
+                    Reconciled = t.recons
                 });
             });
             // A cutoff of zero divides by zero here and gives Infinity or NaN percentages.
@@ -701,7 +706,9 @@ namespace torroFen
             double newval=double.NaN; 
             if (double.TryParse(txtRecons.Text, out newval))
             {
-                a.balance = newval; a.updated = reconsDate; Global.mybud.saveMaster = true; Global.mybud.save();
+                // The ticks are saved with the balance (saveRecons saves every year, this one with
+                // master.xml): turning the mode off below rebuilds the list without them.
+                a.balance = newval; a.updated = reconsDate; Global.mybud.saveMaster = true; saveRecons();
                 Global.mybud.CalculateBalances(false);
                 pnRecons.Visibility = Visibility.Collapsed;
                 pivot.Margin = new Thickness(0, 55, 0, 72);

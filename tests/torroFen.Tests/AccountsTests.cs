@@ -94,6 +94,8 @@ namespace torroFen.Tests
                 Assert.Contains("Wallet: Balance as of " + DateTime.Today.ToString("M/d/yyyy", new CultureInfo("en-US")), o);
                 Assert.Contains("Updated on | " + DateTime.Today.ToString("dd MMM", new CultureInfo("en-US")).ToUpper() + " | -$40.00", After(o, "tap btnRecons"));
                 Assert.Matches("<acc ID=\"1\" [^>]*bal=\"-40\" [^>]*upd=\"" + DateTime.Today.ToString("M/d/yyyy", new CultureInfo("en-US")) + " 11:00:00.PM\"", phone.StoreFile("master.xml"));
+                // The ticked item is kept as reconciled.
+                Assert.Matches("<tra [^>]*acc=\"1\" [^>]*amt=\"40\" [^>]*rcn=\"true\"", phone.StoreFile("torrofen" + DateTime.Today.Year + ".xml"));
             }
         }
 
@@ -139,6 +141,21 @@ namespace torroFen.Tests
                 Assert.Contains(DateTime.Today.ToString("dd MMM", new CultureInfo("en-US")) + " | ‣ Cutoff", card);
                 Assert.Contains("| Daily stuff | -$40.00", card);
                 Assert.Matches("<tra [^>]*acc=\"3\" [^>]*amt=\"40\" [^>]*com=\"false\" acf=\"1\"", phone.StoreFile("torrofen" + DateTime.Today.Year + ".xml"));
+
+                // Forty card expenses of a month before the card's 30 days (none in January): today's still shows under today.
+                // Its items are reconciled, and opening reconcile again and leaving keeps them so.
+                string file = Path.Combine(Store(phone), "torrofen" + DateTime.Today.Year + ".xml");
+                DateTime old = DateTime.Today.AddDays(-31);
+                if (old.Year == DateTime.Today.Year)
+                {
+                    string d = old.ToString("M/d/yyyy", new CultureInfo("en-US")) + " 12:00:00 PM";
+                    string tras = string.Concat(Enumerable.Range(9000, 40).Select(id => "<tra ID=\"" + id + "\" rec=\"0\" acc=\"3\" nam=\"Old\" dsc=\"\" dat=\"" + d + "\" amt=\"2\" com=\"true\" acf=\"0\" cdt=\"" + d + "\" />"));
+                    File.WriteAllText(file, new Regex("(<mth num=\"" + old.Month + "\"[\\s\\S]*?)<grp ID=\"1\" bdg=\"200\" />").Replace(File.ReadAllText(file), "$1<grp ID=\"1\" bdg=\"200\">" + tras + "</grp>", 1));
+                }
+                o = phone.Run("menu Accounts", "pick pivot 1", "tap listCredit[0]", "pick pivot 1", "show",
+                    "menu 3", "tap sumall", "back", "tap listCredit[0]", "menu 3", "back", "quit");
+                Assert.Matches("detailPage: [^\n]*" + DateTime.Today.ToString("dd MMM", new CultureInfo("en-US")) + " \\| Daily stuff \\| -\\$40\\.00", After(o, "pick pivot 1"));
+                Assert.Matches("<tra [^>]*acc=\"3\" nam=\"Daily stuff\" [^>]*rcn=\"true\"", File.ReadAllText(file));
             }
         }
 
