@@ -650,7 +650,7 @@ namespace torroFen
                 imgCash.Source = chart();
                 balanceEst.Text = locals.AppResources.balanceToday + ": " + formatAccountCurr(ac.balanceEst, ac.curr);
             }
-            else
+            else if (!Double.TryParse(balance.Text, out x))
             {
                 balance.Foreground = new SolidColorBrush(App.getColor(4));
             }
