@@ -61,6 +61,9 @@ namespace torroFen
             {
                 // Each result string is "name,id,path". The path is used as the host name for the
                 // logo URL, and the id is the marketplace content identifier opened on selection.
+                // A failed call (offline) has no result: the list stays empty.
+                if (b.Error != null)
+                    return;
                 foreach(string a in b.Result)
                 {
                     string[] ss = a.Split(',');

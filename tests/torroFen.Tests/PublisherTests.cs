@@ -70,7 +70,7 @@ namespace torroFen.Tests
         }
 
         [Fact]
-        public void WithTheServiceUnreachableTheLaunchLeavesTheLicenceUncheckedNoAdComesAndTheAboutPageOffersACrashReport()
+        public void WithTheServiceUnreachableTheLaunchLeavesTheLicenceUncheckedNoAdComesAndTheAboutPageListsNoOtherApps()
         {
             using (PhoneSession phone = new PhoneSession())
             {
@@ -84,10 +84,10 @@ namespace torroFen.Tests
                 Assert.Contains("> show\npage /MainPage.xaml", o);
                 Assert.DoesNotContain("page /ad.xaml", o);
                 Assert.DoesNotContain("page /trial.xaml", o);
-                // The other-apps call fails in its completed handler, which the app's crash report catches.
-                Assert.Contains("message [torroFen]: Something went wrong. Send an error report? -> OK", o);
-                Assert.Contains("Connection refused", o);
+                // The other-apps call fails: the about page lists none, and nothing goes wrong.
+                Assert.DoesNotContain("Something went wrong", o);
                 Assert.Contains("page /about.xaml", o.Substring(o.LastIndexOf("> show")));
+                Assert.Contains("applist: 0 items", o.Substring(o.LastIndexOf("> show")));
             }
         }
     }
