@@ -469,7 +469,7 @@ namespace torroFen
                 App.settings.setSetting("dobackup", "");
                 // Written in a fixed format with invariant parsing in mind, because Loaded parses
                 // it with the invariant culture.
-                App.settings.setSetting("lastBU", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss"));
+                App.settings.setSetting("lastBU", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
                 lastbackup.Text = string.Format(locals.SettResources.lastbackup,
                     DateTime.Now.ToString("dd ddd h:mm tt"));
                 btnBackup.IsEnabled = false;
@@ -510,12 +510,18 @@ namespace torroFen
                 }
                 WP7Dropbox box = new WP7Dropbox("YOUR_DROPBOX_APP_KEY", "YOUR_DROPBOX_APP_SECRET");
                 box.userToken = new Token() { token = tok, secret = sec };
+                // A failed listing or download ends the wait with Dropbox's error.
+                Action failed = () => Dispatcher.BeginInvoke(() =>
+                {
+                    MessageBox.Show(locals.SettResources.dropboxerror, "Dropbox", MessageBoxButton.OK);
+                    pnWait.Visibility = Visibility.Collapsed;
+                });
+                box.Failed += failed;
                 box.MetadataComplete += (FolderMetadata response) =>
                 {
-                    if (response.Contents.Count > 0)
+                    if (response.Contents.Any(x => x.path.EndsWith("mobak")))
                     {
-                        // Takes the most recently modified .mobak file. Last throws if the folder
-                        // has entries but none is a .mobak.
+                        // Takes the most recently modified .mobak file.
                         FileMetadata m = (from x in response.Contents
                                           where x.path.EndsWith("mobak")
                                           orderby x.modified
@@ -525,10 +531,16 @@ namespace torroFen
                         goback.filesget(filename, new DownloadProgressChangedEventHandler((object a, DownloadProgressChangedEventArgs b) => { }),
                             new OpenReadCompletedEventHandler((object c, OpenReadCompletedEventArgs d) =>
                             {
+                                if (d.Error != null)
+                                {
+                                    failed();
+                                    return;
+                                }
                                 byte[] restore = new byte[d.Result.Length];
                                 d.Result.Read(restore, 0, (int)d.Result.Length);
                                 box = new WP7Dropbox("YOUR_DROPBOX_APP_KEY", "YOUR_DROPBOX_APP_SECRET");
                                 box.userToken = new Token() { token = tok, secret = sec };
+                                box.Failed += failed;
                                 // A second listing of the receipts folder is passed to
                                 // catchBackup, so missing receipts can be recreated locally.
                                 box.MetadataComplete += (FolderMetadata response2) => { catchBackup(restore, response2); };
@@ -536,6 +548,9 @@ namespace torroFen
                             })
                         );
                     }
+                    // A folder with no .mobak file holds no backup: catchBackup tells so.
+                    else
+                        catchBackup(null, null);
                 };
                 box.metadata("torroFen_data", null, true, 0);
                 pnWait.Visibility = Visibility.Visible;
@@ -569,7 +584,8 @@ namespace torroFen
         {
             try
             {
-                // A null result means the e-mail service returned no backup for the token.
+                // A null result means no backup was found: none for the e-mail token, or no .mobak
+                // file on Dropbox.
                 if (result != null)
                 {
                     IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
@@ -577,6 +593,29 @@ namespace torroFen
                        FileMode.Create, FileAccess.Write, store);
                     fs.Write(result, 0, result.Length);
                     fs.Close();
+                    // An encrypted backup is tried before anything is deleted: unzipped once over the
+                    // store (whose .sxml copies from its own backups go first), its appsettings.sxml
+                    // must open with the restore password, or the old files stay.
+                    foreach (string f in store.GetFileNames("*.sxml"))
+                        store.DeleteFile(f);
+                    Agent.Zip2 p = new Agent.Zip2();
+                    p.unZip("backup.mobak");
+                    if (store.FileExists("appsettings.sxml"))
+                    {
+                        fs = new IsolatedStorageFileStream("appsettings.sxml", FileMode.Open, store);
+                        XDocument sdoc = XDocument.Load(fs);
+                        fs.Close();
+                        if (pwd_4.Length == 0 || new security().Decrypt(sdoc.Element("encrypted").Value, pwd_4) == null)
+                        {
+                            Dispatcher.BeginInvoke(() =>
+                            {
+                                MessageBox.Show(torroFen.locals.SettResources.decryptError);
+                                pnWait.Visibility = Visibility.Collapsed;
+                                btnRestore.IsEnabled = true;
+                            });
+                            return;
+                        }
+                    }
                     // The old data, master and settings files are deleted before unzipping, so
                     // files missing from the backup do not survive the restore.
                     string[] files = store.GetFileNames();
@@ -586,7 +625,6 @@ namespace torroFen
                                 files[i].StartsWith("appsettings"))
                                 store.DeleteFile(files[i]);
 
-                    Agent.Zip2 p = new Agent.Zip2();
                     p.unZip("backup.mobak");
 
                     // Decryption runs only when a restore password was typed. Without one, an
@@ -605,13 +643,13 @@ namespace torroFen
                                     fs.Close();
                                     security sec = new security();
                                     string e = sec.Decrypt(doc.Element("encrypted").Value, pwd_4);
-                                    // A null result means the password did not fit. The restore
-                                    // stops after the old files were already deleted.
+                                    // A null result means the password did not fit.
                                     if (e == null)
                                     {
                                         Dispatcher.BeginInvoke(() =>
                                         {
                                             MessageBox.Show(torroFen.locals.SettResources.decryptError);
+                                            pnWait.Visibility = Visibility.Collapsed;
                                             btnRestore.IsEnabled = true;
                                         });
                                         return;
@@ -658,7 +696,7 @@ namespace torroFen
                         NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
                         // Stored after the new settings object is created, so it is kept with the
                         // restored settings. Loaded parses it with the invariant culture.
-                        App.settings.setSetting("lastRE", DateTime.Now.ToString("MM-dd-yyyy hh:mm:ss"));
+                        App.settings.setSetting("lastRE", DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss"));
                         MessageBox.Show("", locals.SettResources.backupRestored, MessageBoxButton.OK);
                     });
                 }

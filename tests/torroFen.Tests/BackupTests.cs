@@ -126,9 +126,15 @@ namespace torroFen.Tests
                 Assert.Contains("nam=\"Tea\"", year);
                 Assert.DoesNotContain("Dinner", year);
 
-                string second = phone.Run("open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdRestore abd", "tap btnRestore", "wait 3");
-                Assert.Contains("message: The backup could not be decrypted. Check the password.", second);
+                // A wrong restore password, then none: refused, and the data stays.
+                string second = phone.Run("open /settings.xaml", "pick pivot 1", "tap opDrop", "type pwdRestore abd", "tap btnRestore", "wait 3", "show all",
+                    "back", "open /settings.xaml", "pick pivot 1", "tap opDrop", "tap btnRestore", "wait 3", "show all");
+                Assert.Equal(2, second.Split("message: The backup could not be decrypted. Check the password.").Length - 1);
+                Assert.Equal(2, second.Split("pnWait (Grid) (hidden)").Length - 1);
                 Assert.DoesNotContain("Backup restored", second);
+                Assert.Contains("nam=\"Tea\"", phone.StoreFile("torrofen" + DateTime.Today.Year + ".xml"));
+                Assert.Contains("Wallet", phone.StoreFile("master.xml"));
+                Assert.Contains("name=\"pwd\"", phone.StoreFile("appsettings.xml"));
             }
         }
 
@@ -205,6 +211,40 @@ namespace torroFen.Tests
                 Assert.Contains("message [Restore]: The backup could not be decrypted.", o);
                 Assert.DoesNotContain("Sent to", o);
                 Assert.DoesNotContain("Uploaded", o);
+
+                // Logged in to Dropbox with no backup there: torroFen_data missing, then holding only the export, then a
+                // folder named like a backup, which does not download; then Dropbox out of reach. Each ends the wait.
+                string data = Dropbox("torroFen_data"), aside = data + "-aside";
+                if (Directory.Exists(data)) Directory.Move(data, aside);
+                try
+                {
+                    string[] restore = { "open /settings.xaml", "tap opDrop", "tap btnRestore", "wait 3", "show all" };
+                    string none = phone.Run(Run(DropLogin, restore));
+                    Directory.CreateDirectory(data);
+                    File.WriteAllText(Path.Combine(data, "torroFen_Report.csv"), "\"Date\"");
+                    string export = phone.Run(restore);
+                    Directory.CreateDirectory(Path.Combine(data, "Jan_01_2000.mobak"));
+                    string folder = phone.Run(restore);
+                    string proxy = phone.Proxy;
+                    phone.Proxy = "http://127.0.0.1:1";
+                    string offline = phone.Run(restore);
+                    phone.Proxy = proxy;
+                    foreach (string r in new[] { none, export, folder, offline })
+                    {
+                        Assert.Contains("pnWait (Grid) (hidden)", r);
+                        Assert.DoesNotContain("Something went wrong", r);
+                        Assert.DoesNotContain("Backup restored", r);
+                    }
+                    Assert.Contains("message [Restore]: The backup could not be decrypted.", none);
+                    Assert.Contains("message [Restore]: The backup could not be decrypted.", export);
+                    Assert.Contains("message [Dropbox]: Could not reach Dropbox.", folder);
+                    Assert.Contains("message [Dropbox]: Could not reach Dropbox.", offline);
+                }
+                finally
+                {
+                    if (Directory.Exists(data)) Directory.Delete(data, true);
+                    if (Directory.Exists(aside)) Directory.Move(aside, data);
+                }
             }
         }
     }
