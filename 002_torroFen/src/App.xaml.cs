@@ -251,13 +251,14 @@ namespace torroFen
                         xmlDoc.Save(reader);
                         reader.Close();
                     }
-                    if (iso.FileExists(fn = "torrofen" + Global.mybud.YEAR + ".xml"))
+                    if (iso.FileExists(fn = "torrofen" + System.DateTime.Today.Year + ".xml"))
                     {
                         reader = new IsolatedStorageFileStream(fn, FileMode.Open, iso);
                         xmlDoc = System.Xml.Linq.XDocument.Load(reader);
                         reader.Close();
-                        // The year backup is stored without the year in its name. Recovery writes
-                        // it back to the file for the current calendar year.
+                        // The year backup is stored without the year in its name, so it is always
+                        // the current calendar year's file, the one a start loads and recovery
+                        // writes back, whatever year is shown.
                         reader = new IsolatedStorageFileStream("torrofen" + ".auto", FileMode.Create, iso);
                         xmlDoc.Save(reader);
                         reader.Close();
@@ -562,16 +563,16 @@ namespace torroFen
                 XDocument xmlDoc = null;
                 if (iso.FileExists("master.auto"))
                 {
-                    reader = new IsolatedStorageFileStream("master.auto", FileMode.Open, iso);
-                    xmlDoc = System.Xml.Linq.XDocument.Load(reader);
+                    using (reader = new IsolatedStorageFileStream("master.auto", FileMode.Open, iso))
+                        xmlDoc = System.Xml.Linq.XDocument.Load(reader);
                     reader = new IsolatedStorageFileStream("master.xml", FileMode.Create, iso);
                     xmlDoc.Save(reader);
                     reader.Close();
                 }
                 if (iso.FileExists("torrofen.auto"))
                 {
-                    reader = new IsolatedStorageFileStream("torrofen.auto", FileMode.Open, iso);
-                    xmlDoc = System.Xml.Linq.XDocument.Load(reader);
+                    using (reader = new IsolatedStorageFileStream("torrofen.auto", FileMode.Open, iso))
+                        xmlDoc = System.Xml.Linq.XDocument.Load(reader);
                     reader = new IsolatedStorageFileStream("torrofen" + System.DateTime.Today.Year + ".xml", FileMode.Create, iso);
                     xmlDoc.Save(reader);
                     reader.Close();
