@@ -31,9 +31,8 @@ namespace torroFen
             // document.
             if (isoStore.FileExists(xmlfile))
             {
-                isoStream = new IsolatedStorageFileStream(xmlfile, FileMode.Open, isoStore);
-                doc = XDocument.Load(isoStream);
-                isoStream.Close();
+                using (isoStream = new IsolatedStorageFileStream(xmlfile, FileMode.Open, isoStore))
+                    doc = XDocument.Load(isoStream);
             }
             else
             {
@@ -89,24 +88,26 @@ namespace torroFen
                     return;
                 }
             }
-            data.Add(new entry(name, grpname, grp, acc));
+            // The lock keeps a save still writing the list from meeting the new entry.
+            lock (data)
+                data.Add(new entry(name, grpname, grp, acc));
             Save();
         }
 
         //save the file with xml
         private void Save()
         {
-            // Writes on a pool thread while the list may still change, and failures are ignored.
-            // FileMode.Create replaces the whole file every time.
+            // Writes on a pool thread, one save at a time and under the list's lock, and failures
+            // are ignored. FileMode.Create replaces the whole file every time.
             System.Threading.ThreadPool.QueueUserWorkItem((a) =>
             {
+                lock (data)
                 try
                 {
                     XElement xel = new XElement("mem", data.Select(p => p.info));
-                    IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream(xmlfile, FileMode.Create,
-                        IsolatedStorageFile.GetUserStoreForApplication());
-                    xel.Save(isoStream);
-                    isoStream.Close();
+                    using (IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream(xmlfile, FileMode.Create,
+                        IsolatedStorageFile.GetUserStoreForApplication()))
+                        xel.Save(isoStream);
                 }
                 catch
                 {
