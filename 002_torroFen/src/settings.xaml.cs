@@ -467,9 +467,9 @@ namespace torroFen
                 IsolatedStorageSettings.ApplicationSettings.Save();
                 lbreceipts.Text = string.Format(locals.SettResources.backuprcpt, "0");
                 App.settings.setSetting("dobackup", "");
-                // Written in a fixed format with invariant parsing in mind, because Loaded parses
-                // it with the invariant culture.
-                App.settings.setSetting("lastBU", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
+                // Written in a fixed 24-hour format with the invariant culture, because Loaded
+                // parses it with the invariant culture.
+                App.settings.setSetting("lastBU", DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
                 lastbackup.Text = string.Format(locals.SettResources.lastbackup,
                     DateTime.Now.ToString("dd ddd h:mm tt"));
                 btnBackup.IsEnabled = false;
@@ -695,8 +695,9 @@ namespace torroFen
                         App.load();
                         NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
                         // Stored after the new settings object is created, so it is kept with the
-                        // restored settings. Loaded parses it with the invariant culture.
-                        App.settings.setSetting("lastRE", DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss"));
+                        // restored settings. Written like lastBU, as Loaded parses it with the
+                        // invariant culture.
+                        App.settings.setSetting("lastRE", DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
                         MessageBox.Show("", locals.SettResources.backupRestored, MessageBoxButton.OK);
                     });
                 }
