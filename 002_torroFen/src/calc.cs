@@ -40,10 +40,11 @@ namespace torroFen
             }
 
             editmode = true;
-            // A negative digit means the decimal separator key.
+            // A negative digit means the decimal separator key. A number takes one separator, and
+            // one typed first gets a leading 0, so the display always converts.
             if (digit < 0)
             {
-                display += Global.dot;   
+                if (!display.Contains(Global.dot)) display += (display == "" ? "0" : "") + Global.dot;   
             }else
                 display += digit.ToString();
             
@@ -67,7 +68,9 @@ namespace torroFen
         {            
             // Pressing an operator on an empty display is ignored.
             if (display == "") return display;
-            if (op == "")
+            // After "=" the display holds a new X (the result, or an amount init loads), not a
+            // second operand.
+            if (op == "" || op == "=")
                 X = Convert.ToDouble(display); 
             else
                 Y = Convert.ToDouble(display);
