@@ -187,7 +187,8 @@ namespace torroFen
 
             bool dark = false;
             ControlTemplate rectangle = Resources["daybtn"] as ControlTemplate;
-            for (int i = 1; i <= 35; i++)
+            // Six weeks: a 31-day month that starts late in the week reaches a sixth row.
+            for (int i = 1; i <= 42; i++)
             {
                 // The grid starts on or before the 1st, so the flag turns true at the first 1st
                 // reached and false at the next. Only the shown month's days stay full-opacity.
@@ -270,7 +271,7 @@ namespace torroFen
         private void loadReminderOptions()
         {
             // The options are built once. Later openings reuse the same TextBlocks, whose Tag
-            // holds the reminder value.
+            // holds the reminder value, and mark the one for reminderSet again.
             if (lstRemind.Children.Count == 0)
             {
                 Thickness ToPad = new Thickness(0, 12, 0, 12);
@@ -305,6 +306,12 @@ namespace torroFen
                     ije++;
                 }
             }
+            else
+                foreach (TextBlock t in lstRemind.Children)
+                {
+                    t.Foreground = (int)t.Tag == reminderSet ? new SolidColorBrush(accentColor) : this.Foreground;
+                    if ((int)t.Tag == reminderSet) lbRemind.Text = t.Text;
+                }
         }
 
         private void close_Click(object sender, RoutedEventArgs e)
