@@ -78,7 +78,8 @@ namespace torroFen
         private void list_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Only the first added item is read. AddedItems is empty when the selection is
-            // cleared.
+            // cleared, as when Loaded replaces the list, and then nothing is stored.
+            if (e.AddedItems.Count == 0) return;
             row a = e.AddedItems[0] as row;
             Global.safeTodayGroup=a.ID;
             // The chosen group is persisted so the safe-today amount uses it after a restart.
