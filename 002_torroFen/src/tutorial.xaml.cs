@@ -110,8 +110,9 @@ namespace torroFen
                     case 6: p6.Visibility = Visibility.Visible; this.next.Visibility = Visibility.Visible; break;
                     case 7: 
                         p7.Visibility = Visibility.Visible;
-                        // Reaching page 7 on a first run turns on wizard mode. It also zeroes
-                        // budgets and account balances, which the wizard then collects.
+                        // Reaching page 7 on a first run turns on wizard mode. The first time
+                        // it also zeroes budgets and account balances, which the wizard then
+                        // collects.
                         if (App.showTutorial)
                             startWizard();
 
@@ -231,6 +232,9 @@ namespace torroFen
             finaltxt.Text = SettResources.endtutorial + "\n" + SettResources.wizardtxt;
             next.Visibility = Visibility.Collapsed;
             btnstartWizard.Visibility = Visibility.Visible;
+            // Back to page 7 from the wizard keeps what the user entered: the reset below runs
+            // only when the wizard first starts.
+            if (onWizard) return;
             onWizard = true;
 
             // Resets budgets for recurring groups 3 and 4 and for every income group, since those
