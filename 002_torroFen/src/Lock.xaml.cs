@@ -59,6 +59,9 @@ namespace torroFen
         private void PWD_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Unknown) return; //unknown key
+            // Shift, Ctrl, Alt, the arrows and the other keys before D0 type no character, except
+            // Space; Back and Enter are handled below.
+            if (e.Key < Key.D0 && e.Key != Key.Back && e.Key != Key.Enter && e.Key != Key.Space) return;
 
             if (e.Key == Key.Back)
             {
