@@ -170,9 +170,12 @@ namespace torroFen
             btnSettings.Click += new EventHandler(ApplicationBarMenuItem_Click_4);
             ApplicationBar.MenuItems.Add(btnSettings);
 
-            //handles locking when app switches from back
+            //handles locking when app switches from back; a new main page replaces the handler of
+            //the one before, so old pages are not kept and lock only once
             if (App.lockWhen > -1)
-                App.activated += () =>
+            {
+                App.activated -= lockOnActivate;
+                App.activated += lockOnActivate = () =>
                 {
                     if (App.LOCKED) ThreadPool.QueueUserWorkItem((a) =>
                     {
@@ -182,7 +185,10 @@ namespace torroFen
                         });
                     });
                 };
+            }
         }
+
+        static App.activatedHandler lockOnActivate;
 
         void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
@@ -283,9 +289,8 @@ namespace torroFen
             Boolean monthEnded = cu > m;
 
             monthName.Text = m.ToString("MMMM" + (Global.mybud.YEAR == cu.Year ? "" : " yyyy"));
-            // This compares the month number only, so the same month in another year also shows
-            // today's date.
-            bigmonth.Text = App.msg == "" ? (cu.Month == m.Month ? cu.ToString("ddd dd MMM") : monthName.Text) : App.msg;
+            // Today's date is shown only for the current month of the current year.
+            bigmonth.Text = App.msg == "" ? (cu.Month == m.Month && cu.Year == m.Year ? cu.ToString("ddd dd MMM") : monthName.Text) : App.msg;
             // After this, msg is null. The next load() then shows bigmonth from the msg == ""
             // branch only if something has reset msg to an empty string.
             if (App.msg != null)
@@ -307,7 +312,7 @@ namespace torroFen
             this.overdue.Visibility = System.Windows.Visibility.Collapsed;
 
             App.warnings = 0;
-            if (cu.Month == m.Month)
+            if (cu.Month == m.Month && cu.Year == m.Year)
             {
                 //position marker
                 this.marker.Visibility = System.Windows.Visibility.Visible;
@@ -498,7 +503,7 @@ namespace torroFen
                             {
                                 if ((gr.trend > 0 && gr.trend < p * 0.9))
                                     dashb_hasfree.addItem(App.getIcon(gr.icon), gr.name, "/group.xaml?ID=", gr.ID);
-                                else if (monthEnded && p * 0.9 > s + s)
+                                else if (monthEnded && p * 0.9 > s + r)
                                 {
                                     dashb_hasfree.addItem(App.getIcon(gr.icon), gr.name, "/group.xaml?ID=", gr.ID);
                                     dashb_hasfree.title.Text = AppResources.savedIn;
@@ -814,7 +819,7 @@ namespace torroFen
                         {
                             // For accounts last updated in an earlier month, 0 is passed instead
                             // of the month number.
-                            tmp.graph = acc.type == 1 ? acc.CCchart() : acc.CashFlowChart(acc.updated.Month < cu.Month ? 0 : acc.updated.Month);
+                            tmp.graph = acc.type == 1 ? acc.CCchart() : acc.CashFlowChart(acc.updated < new DateTime(cu.Year, cu.Month, 1) ? 0 : acc.updated.Month);
                             tmp.monto = formatAccountCurr(acc.balanceEst, acc.curr);
                         }
                         _listAccounts.Add(tmp);
@@ -1402,11 +1407,10 @@ namespace torroFen
             card.Visibility = System.Windows.Visibility.Visible;
             setMenu();
             tabBudgetsIn = true; load();
-            // The tab flag is forced on so that load() fills this page's list. It is reset on a
-            // pool thread after 500 ms so the next load() treats the page as a card again. The
-            // reset is timed, not sequenced: a load() that runs during that window still fills the
-            // list.
-            ThreadPool.QueueUserWorkItem((no) => { System.Threading.Thread.Sleep(500); tabBudgetsIn = false; });
+            // The tab flag is forced on so that load() fills this page's list. It is reset as soon
+            // as load() returns, so back, getPage and the next load() treat the page as a card
+            // again.
+            tabBudgetsIn = false;
             SupportedOrientations = SupportedPageOrientation.PortraitOrLandscape;
         }
 
@@ -1430,9 +1434,9 @@ namespace torroFen
             card.Visibility = System.Windows.Visibility.Visible;
             setMenu();
             tabBudgets = true; load();
-            // Same timed trick as for income. While the flag is on, load() builds listoutcome, and
-            // it is reset after 500 ms.
-            ThreadPool.QueueUserWorkItem((no) => { System.Threading.Thread.Sleep(500); tabBudgets = false; });
+            // Same as for income. While the flag is on, load() builds listoutcome, and it is reset
+            // when load() returns.
+            tabBudgets = false;
             SupportedOrientations = SupportedPageOrientation.PortraitOrLandscape;
         }
 
@@ -1458,9 +1462,8 @@ namespace torroFen
                 ((card.FindName("pageBalance") as ScrollViewer)).Visibility = System.Windows.Visibility.Visible;
             card.Visibility = System.Windows.Visibility.Visible;
             tabBalance = true; load();
-            // This reset waits 800 ms, longer than the budget pages, before the balance flag is
-            // cleared again.
-            ThreadPool.QueueUserWorkItem((no) => { System.Threading.Thread.Sleep(800); tabBalance = false; });
+            // The balance flag is cleared again when load() returns, as for the budget pages.
+            tabBalance = false;
             SupportedOrientations = SupportedPageOrientation.PortraitOrLandscape;
         }
 
