@@ -49,7 +49,7 @@ namespace torroFen.Tests
                     "type pwd abc", "type pwd2 abd", "button save", "show", "deactivate", "activate", "cat appsettings.xml",
                     "key pwd2 Back", "key pwd2 Back", "key pwd2 Back", "type pwd2 abc", "button save",
                     "deactivate", "activate", "show", "type PWD abd", "tap button1", "show",
-                    "key PWD Back", "key PWD Back", "key PWD Back", "type PWD abc", "tap button1", "show", "back"));
+                    "key PWD Back", "key PWD Back", "key PWD Back", "key PWD Shift", "type PWD abc", "tap button1", "show", "back"));
                 Assert.True(o.Contains("message: The passwords do not match."), o);
                 Assert.Contains("page /settings.xaml", o.Substring(o.IndexOf("The passwords do not match.")));
                 // The passwords differ: the lock is not kept, leaving and coming back does not turn it on.
@@ -129,7 +129,8 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run("tap next", "tap next", "tap next", "tap next", "tap next", "tap next", "show",
-                    "tap btnstartWizard", "show", "tap next", "tap next", "tap next",
+                    "tap btnstartWizard", "show", "tap lstAccounts[1]", "type balance 100", "tap btnSave.btn", "tap back", "tap btnstartWizard", "show",
+                    "tap next", "tap next", "tap next",
                     "tap lstBudgetsRecur[0]", "type budget 80", "button 0", "tap lstBudgetsRecur[0]", "show", "type budget 0", "button 0",
                     "tap lstBudgetsRecur[1].addRec", "type title Internet", "type money 45", "button save", "show",
                     "tap next", "tap next", "show", "menu •••", "tap tut", "show", "tap next", "tap next", "tap next", "tap next",
@@ -141,6 +142,8 @@ namespace torroFen.Tests
                 // A row just edited opens again: its list was refilled, so the selection was cleared.
                 Assert.Contains("> tap lstBudgetsRecur[0]\n> show\npage /groupedit.xaml?ID=3", o);
                 Assert.Contains("[0] Wallet | $0", o);
+                // Back from the accounts to the wizard's first page and on again keeps the balance just entered.
+                Assert.Contains("[1] Bank | $100", o);
                 Assert.Contains("[1] Bills | $45 | Internet | $45 | +", o);
                 Assert.Contains("page /MainPage.xaml", o);
                 Assert.Contains("[2] Bills | spent | $0 | of | $45 |", o);

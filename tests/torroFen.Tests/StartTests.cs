@@ -33,6 +33,11 @@ namespace torroFen.Tests
                 string second = phone.Run("show");
                 Assert.StartsWith("page /MainPage.xaml", second);
                 Assert.Contains("[3] Bills | spent | $0 | of | $250", second);
+
+                // The safe-to-spend page shown a second time (opened again over itself, then back) fills its list again.
+                string safe = phone.Run("open /safetoday.xaml", "open /safetoday.xaml", "back", "show");
+                Assert.DoesNotContain("Something went wrong", safe);
+                Assert.Contains(">[0] Daily stuff", safe.Substring(safe.LastIndexOf("> show")));
             }
         }
 

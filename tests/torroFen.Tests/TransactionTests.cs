@@ -68,6 +68,11 @@ namespace torroFen.Tests
                 Assert.Contains("line1: $20", After(edit, "show", 4));
                 XElement left = Tra(phone.StoreFile(YearFile)).Single(t => A(t, "nam").StartsWith("Dinner"));
                 Assert.Equal("20", A(left, "amt"));
+
+                // A second decimal point in one number is ignored, so an operator after it still calculates.
+                string dots = phone.Run("button New", "tap 1", "tap dot", "tap 5", "tap dot", "tap +", "tap 2", "tap =", "show");
+                Assert.DoesNotContain("Something went wrong", dots);
+                Assert.Contains("money: 3.5\n", After(dots, "show"));
             }
         }
 
@@ -92,6 +97,20 @@ namespace torroFen.Tests
                 XElement t = Tra(phone.StoreFile(YearFile)).Single(x => A(x, "amt") == "9");
                 Assert.Equal("true", A(t, "com"));
                 Assert.Equal(new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), DateTime.Parse(A(t, "dat"), new System.Globalization.CultureInfo("en-US")));
+
+                // The calendar of the next month whose last days fall in a sixth week offers its last day. Then a reminder
+                // is chosen for next month, a past date is taken without one, and a future date shows "No reminder" again.
+                DateTime six = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+                int k = 0;
+                while ((int)six.DayOfWeek + DateTime.DaysInMonth(six.Year, six.Month) <= 35) { six = six.AddMonths(1); k++; }
+                int last = DateTime.DaysInMonth(six.Year, six.Month);
+                string cal = phone.Run(Steps(new[] { "button New", "tap date.hit" }, Enumerable.Repeat("tap date.nextM", k),
+                    new[] { "tap date.daypad[" + (7 + (int)six.DayOfWeek + last - 1) + "]", "tap date.save", "show", "button Cancel",
+                        "button New", "tap date.hit", "tap date.nextM", "tap date.daypad[14]", "tap date.lbRemind", "tap date.lstRemind[3]", "wait 1", "tap date.save",
+                        "tap date.hit", "tap date.prevM", "tap date.prevM", "tap date.daypad[14]", "wait 1",
+                        "tap date.hit", "tap date.nextM", "tap date.nextM", "tap date.daypad[14]", "show" }));
+                Assert.Contains("date: " + last + " | " + six.ToString("MMM", new System.Globalization.CultureInfo("en-US")) + " | " + six.Year + "\n", After(cal, "show"));
+                Assert.Contains("| reminder | No reminder | save |", After(cal, "show", 2));
             }
         }
 
@@ -115,12 +134,14 @@ namespace torroFen.Tests
                 string[] open = LastDay ? new[] { "tap latest[0]", "tap btnEdit" } : new[] { "tap latest[0]" };
                 string edit = phone.Run(Steps(new[] { "tap lista[3]" }, open, new[] { "show", "tap btnseries", "tap C", "tap 3", "tap 5", "button Save", "wait 1", "cat master.xml" },
                     open, new[] { "tap btntrans", "tap C", "tap 3", "tap 6", "button Save", "wait 1", "cat " + YearFile },
-                    open, new[] { "tap btnseries", "menu Recurrence...", "show", "tap btnRemRecur", "back", "show", "button Save", "wait 1", "show" }));
+                    open, new[] { "tap btnseries", "tap =", "show all", "menu Recurrence...", "show", "tap btnRemRecur", "back", "show", "button Save", "wait 1", "show" }));
                 Assert.Contains("trName: Bills", After(edit, "show"));
                 Assert.Contains("btnseries: (the whole series)", After(edit, "show"));
                 Assert.Contains("Timeline", After(edit, "button Save"));
                 Assert.Contains("amt=\"35\"", After(edit, "cat master.xml"));
                 Assert.Matches("rec=\"1\"[^>]*nam=\"Bills\"[^>]*amt=\"36\"", After(edit, "cat " + YearFile));
+                // The keypad holds the series' amount, not the occurrence's.
+                Assert.Contains("money: 35", After(edit, "show all"));
                 Assert.Contains("btnRemRecur: ()", After(edit, "show", 2));
                 Assert.Contains("paid: [ ] Paid", After(edit, "show", 3));
                 Assert.Contains("bigmonth: Transaction added", After(edit, "show", 4));
