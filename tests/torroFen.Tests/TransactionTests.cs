@@ -105,12 +105,12 @@ namespace torroFen.Tests
                 while ((int)six.DayOfWeek + DateTime.DaysInMonth(six.Year, six.Month) <= 35) { six = six.AddMonths(1); k++; }
                 int last = DateTime.DaysInMonth(six.Year, six.Month);
                 string cal = phone.Run(Steps(new[] { "button New", "tap date.hit" }, Enumerable.Repeat("tap date.nextM", k),
-                    new[] { "tap date.daypad[" + (7 + (int)six.DayOfWeek + last - 1) + "]", "tap date.save", "show", "button Cancel",
-                        "button New", "tap date.hit", "tap date.nextM", "tap date.daypad[14]", "tap date.lbRemind", "tap date.lstRemind[3]", "wait 1", "tap date.save",
-                        "tap date.hit", "tap date.prevM", "tap date.prevM", "tap date.daypad[14]", "wait 1",
-                        "tap date.hit", "tap date.nextM", "tap date.nextM", "tap date.daypad[14]", "show" }));
+                    new[] { "tap date.daypad[" + (7 + (int)six.DayOfWeek + last - 1) + "]", "tap date.save", "show" }));
                 Assert.Contains("date: " + last + " | " + six.ToString("MMM", new System.Globalization.CultureInfo("en-US")) + " | " + six.Year + "\n", After(cal, "show"));
-                Assert.Contains("| reminder | No reminder | save |", After(cal, "show", 2));
+                string remind = phone.Run("button New", "tap date.hit", "tap date.nextM", "tap date.daypad[14]", "tap date.lbRemind", "tap date.lstRemind[3]", "wait 1", "tap date.save",
+                    "tap date.hit", "tap date.prevM", "tap date.prevM", "tap date.daypad[14]", "wait 2",
+                    "tap date.hit", "tap date.nextM", "tap date.nextM", "tap date.daypad[14]", "show");
+                Assert.Contains("| reminder | No reminder | save |", After(remind, "show"));
             }
         }
 
