@@ -262,6 +262,9 @@ namespace torroFen
         {
             // Key code 255 is ignored and changes nothing in the buffer.
             if ((int)e.Key == 255) return;
+            // Shift, Ctrl, Alt, the arrows and the other keys before D0 type no character, except
+            // Space, as on the lock page.
+            if (e.Key < Key.D0 && e.Key != Key.Back && e.Key != Key.Enter && e.Key != Key.Space) return;
             if (e.Key == Key.Back)
             {
                 res = res.Length > 0 ? res.Substring(0, res.Length - 1) : "";

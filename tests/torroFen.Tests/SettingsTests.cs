@@ -46,7 +46,7 @@ namespace torroFen.Tests
             using (PhoneSession phone = new PhoneSession())
             {
                 string o = phone.Run(Steps("menu •••", "tap uselock", "pick lockWhen immediately", "pick protectmode lock the app",
-                    "type pwd abc", "type pwd2 abd", "button save", "show", "deactivate", "activate", "cat appsettings.xml",
+                    "key pwd Shift", "type pwd abc", "type pwd2 abd", "button save", "show", "deactivate", "activate", "cat appsettings.xml",
                     "key pwd2 Back", "key pwd2 Back", "key pwd2 Back", "type pwd2 abc", "button save",
                     "deactivate", "activate", "show", "type PWD abd", "tap button1", "show",
                     "key PWD Back", "key PWD Back", "key PWD Back", "key PWD Shift", "type PWD abc", "tap button1", "show", "back"));

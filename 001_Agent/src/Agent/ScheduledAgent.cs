@@ -219,8 +219,9 @@ namespace Agent
                     if (res)
                     {
                         setts.setSetting("dobackup", "");
-                        // lastBU uses 24-hour HH, so it reads back as the same time of day.
-                        setts.setSetting("lastBU", DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss"));
+                        // lastBU uses 24-hour HH and the invariant culture, as the settings page
+                        // writes and reads it.
+                        setts.setSetting("lastBU", DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
                     }
 
                     ShellToast s = new ShellToast();
