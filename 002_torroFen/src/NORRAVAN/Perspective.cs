@@ -128,10 +128,10 @@ namespace NORRAVAN
             Color c = new Color(_colorArray[(int) x, (int) y + 1]);
             Color d = new Color(_colorArray[(int) x, (int) y]);
 
-            // Compute distances between the destination point and each source pixel
+            // Compute distances between the destination point and the source pixel opposite each one
             double distA = Math.Sqrt(fX*fX + fY*fY);
-            double distB = Math.Sqrt((1 - fX)*(1 - fX) + fY*fY);
-            double distC = Math.Sqrt(fX*fX + (1 - fY)*(1 - fY));
+            double distB = Math.Sqrt(fX*fX + (1 - fY)*(1 - fY));
+            double distC = Math.Sqrt((1 - fX)*(1 - fX) + fY*fY);
             double distD = Math.Sqrt((1 - fX)*(1 - fX) + (1 - fY)*(1 - fY));
 
             // Scale them so that smaller distances get higher weights and they all add up to 1
