@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -111,8 +112,12 @@ namespace torroFen
             tile.BackContent = subject;
 
             // The tile link uses ID=, unlike quick tiles, which use tpl=, so it opens the entry
-            // itself.
-            ShellTile.Create(new Uri("/expense.xaml?ID="+ID, UriKind.Relative), tile); 
+            // itself. An entry already pinned has its tile updated instead.
+            ShellTile mytile = ShellTile.ActiveTiles.FirstOrDefault(o => o.NavigationUri.ToString() == "/expense.xaml?ID=" + ID);
+            if (mytile == null)
+                ShellTile.Create(new Uri("/expense.xaml?ID="+ID, UriKind.Relative), tile); 
+            else
+                mytile.Update(tile);
         }
 
         private void btnEmail_Tap(object sender, System.Windows.Input.GestureEventArgs e)
