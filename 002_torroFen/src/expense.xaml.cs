@@ -104,6 +104,8 @@ namespace torroFen
                     {
                         mode(true);
                         load(false, T);
+                        // mode ran before load set the operation: a transfer keeps its source account shown.
+                        if (operation.selectedIndex == (int)typeTrans.transfer) this.group.Visibility = Visibility.Visible;
                     }
                     else
                     {
@@ -817,10 +819,10 @@ namespace torroFen
         string fileName(string name, string ID)
         {
             // The file name is the commit date (or the due date if unpaid), then the title with ?
-            // \ / " : removed, then the ID, e.g. "2024-3-7 Lunch (42).jpg".
+            // \ / " : * < > | removed, then the ID, e.g. "2024-3-7 Lunch (42).jpg".
             DateTime dt = uiDateCom == DateTime.MinValue ? uiDate : uiDateCom;
             return dt.Year + "-" + dt.Month + "-" + dt.Day + " " + name.Replace("?", "").Replace("\\", "").Replace("/", "")
-                .Replace("\"", "").Replace(":", "") + " (" + ID + ").jpg";
+                .Replace("\"", "").Replace(":", "").Replace("*", "").Replace("<", "").Replace(">", "").Replace("|", "") + " (" + ID + ").jpg";
         }
 
         private void ApplicationBarMenuItem_Click_2(object sender, EventArgs e)
@@ -841,20 +843,20 @@ namespace torroFen
 
         private void sndsms_Click(object sender, EventArgs e)
         {
-            // The values are added to the query without encoding, so an "&" or "=" in the title or
-            // amount changes how the parameters split.
+            // The texts are encoded, so an "&", "=" or "#" in the title or a name stays in its own
+            // parameter.
             string nav = ""; ;
             nav += "ID="+editID+"&";
             nav += "paid=" + paid.IsChecked.Value + "&";
             nav += "uiDate=" + uiDate.ToString("MM/dd/yyyy") + "&";
             nav += "uiDateCom=" + uiDateCom.ToString("MM/dd/yyyy") + "&";
             nav += "operation=" + operation.selectedIndex+"&";
-            nav += "title=" + title.Text + "&";
-            nav += "money=" + money.Text + "&";
-            nav += "groupAction=" + this.group.tag + "&";
-            nav += "group=" + this.group.selectedItem + "&";
-            nav += "accAction=" + account.tag + "&";
-            nav += "acc=" + account.selectedItem;
+            nav += "title=" + Uri.EscapeDataString(title.Text) + "&";
+            nav += "money=" + Uri.EscapeDataString(money.Text) + "&";
+            nav += "groupAction=" + Uri.EscapeDataString(this.group.tag) + "&";
+            nav += "group=" + Uri.EscapeDataString(this.group.selectedItem) + "&";
+            nav += "accAction=" + Uri.EscapeDataString(account.tag) + "&";
+            nav += "acc=" + Uri.EscapeDataString(account.selectedItem);
             this.NavigationService.Navigate(new Uri("/sendout.xaml?" + nav, UriKind.Relative));
         }
 
