@@ -107,7 +107,7 @@ namespace torroFen
 
         private void fillData(DateTime from, DateTime to)
         {
-            this.from.DateColor = this.to.DateColor = new SolidColorBrush(App.getColor(4));
+            this.from.DateColor = this.to.DateColor = new SolidColorBrush(App.getColor(1));
             // A reversed range leaves the list as it was and only marks the start date.
             if (from > to)
             {
@@ -210,9 +210,8 @@ namespace torroFen
         private void search_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
             string s = this.search.Text.ToLower();
-            // Empty text and the placeholder word never change the filter, so clearing the box
-            // keeps the last filter.
-            if (s.Length > 0 && s != locals.AppResources.search.ToLower())
+            // The placeholder word never changes the filter; clearing the box clears it.
+            if (s != filter && s != locals.AppResources.search.ToLower())
             {
                 filter = s;
                 // The refresh is queued through the dispatcher, so it runs after the text change
@@ -257,14 +256,14 @@ namespace torroFen
                     orderby t.effectiveDate
                     select string.Format("\"{0}\",\"{1}\",\"{2}\",\"{3}\",\"{4}\",\"{5}\",\"{6}\",\"{7}\",\"{8}\",\"{9}\"",
                         t.ID.ToString(),
-                        t.name, 
+                        t.name.Replace("\"", "\"\""), 
                         t.Date.ToString(),
                         t.amount.ToString(),
                         t.currAmt != 0 ? t.currAmt + " " + t.curr : "",
                         t.commited ? "Y" : "N",
                         t.commited ? t.comDate.ToString() : "",
-                        t2 != null ? t2.name : "(Transfer)",
-                        a.name,
+                        t2 != null ? t2.name.Replace("\"", "\"\"") : "(Transfer)",
+                        a.name.Replace("\"", "\"\""),
                         t.recID == 0 ? "N" : "Y"
                     );
 
@@ -295,6 +294,7 @@ namespace torroFen
                 if (MessageBox.Show(SettResources.editSettings + "? ", SettResources.cloudSett.Replace(":", ""), MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     NavigationService.Navigate(new Uri("/settings.xaml", UriKind.Relative));
 
+                Global.moveMonth(DateTime.Today.Month, DateTime.Today.Year); //retorna al actual
                 return;
             }
 
