@@ -98,7 +98,7 @@ namespace torroFen
                         note.Focus();
                     }
                 }
-                lbempty.Text = torroFen.locals.AppResources.noreceipt;
+                if (canAttch) lbempty.Text = torroFen.locals.AppResources.noreceipt;
                 return;
             }
             IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
@@ -946,9 +946,10 @@ namespace torroFen
                 {
                     try
                     {
-                        // This read advances the result stream before SetSource decodes it.
+                        // This read advances the result stream, so it is rewound before SetSource decodes it.
                         byte[] data = new byte[b.Result.Length];
                         b.Result.Read(data, 0, (int)b.Result.Length);
+                        b.Result.Position = 0;
                         BitmapImage bmpimage = new BitmapImage();
                         bmpimage.SetSource(b.Result);
                         original = new WriteableBitmap(bmpimage);
