@@ -45,7 +45,7 @@ namespace torroFen {
             if (latest.SelectedIndex > -1) {
                 WaitCallback callBack = null;
                 // Listeners see the picked item before the selection is cleared.
-                onItemSelectedEvent(latest.SelectedItem);
+                if (onItemSelectedEvent != null) onItemSelectedEvent(latest.SelectedItem);
                 if (callBack == null)
                     callBack = new WaitCallback((object x) => {
                         Dispatcher.BeginInvoke(new Action(() => { latest.SelectedIndex = -1; }));
