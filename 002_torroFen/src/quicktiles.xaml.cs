@@ -97,9 +97,11 @@ namespace torroFen
                     uiRecur.t_name = _groupInfo.name;
                     try
                     {
-                        IsolatedStorageFileStream readFileStream = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("/Shared/ShellContent/" + pinned.ID + ".jpg", FileMode.Open, FileAccess.Read);
-                        uiRecur.t_budget_view = PictureDecoder.DecodeJpeg(readFileStream);
-                        readFileStream.Close();
+                        using (IsolatedStorageFileStream readFileStream = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("/Shared/ShellContent/" + pinned.ID + ".jpg", FileMode.Open, FileAccess.Read))
+                        {
+                            uiRecur.t_budget_view = PictureDecoder.DecodeJpeg(readFileStream);
+                            readFileStream.Close();
+                        }
                     }
                     catch { }
                 }
