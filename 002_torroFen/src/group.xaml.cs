@@ -77,6 +77,8 @@ namespace torroFen {
 						itemID = g.ID.ToString();
 					}
 					index = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList().IndexOf(g);
+					// A category may have been added or deleted meanwhile: cache follows the list again.
+					cache = new bool[Global.mybud.groupMaster.groups.Count(x => x.outc == g.outc)];
 
 					// App.msg, when set, replaces the month name in the fade-in banner.
 					bigmonth.Text = App.msg == null ? monthName.Text : App.msg;
@@ -99,21 +101,23 @@ namespace torroFen {
 				// and cache with futureLoader and changedMonth.
 				ThreadPool.QueueUserWorkItem(delegate {
 					Dispatcher.BeginInvoke(() => {
-						index += 1;
-						// Wraps around to the first category of the same kind, so the panorama can
-						// loop. With only one category this reloads the same index.
-						if (index == cache.Length) index = 0;
-						if (index < cache.Length) {
-							cache[index] = true;
-							tempPI = new PanoramaItem();
-							groupview = new groupView();
-							tempPI.Content = groupview;
-							g = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList()[index];
-							tempPI.Tag = g.ID;
-							pano.Items.Add(tempPI);
-							load(groupview, g);
-						} else
-							index -= 1; //bring it to the last
+						lock (pano) {
+							index += 1;
+							// Wraps around to the first category of the same kind, so the panorama can
+							// loop. With only one category this reloads the same index.
+							if (index == cache.Length) index = 0;
+							if (index < cache.Length) {
+								cache[index] = true;
+								tempPI = new PanoramaItem();
+								groupview = new groupView();
+								tempPI.Content = groupview;
+								g = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList()[index];
+								tempPI.Tag = g.ID;
+								pano.Items.Add(tempPI);
+								load(groupview, g);
+							} else
+								index -= 1; //bring it to the last
+						}
 					});
 				});
 
@@ -123,25 +127,29 @@ namespace torroFen {
 
 		/// <summary>
 		/// Called from a worker thread when the panorama selection changes. It advances index with
-		/// wraparound and builds the next tile only if cache has not marked it. g is reassigned
-		/// before the UI lambda runs, so that lambda reads whatever g holds at that moment.
+		/// wraparound and builds the next tile only if cache has not marked it. The UI lambda gets the
+		/// category in a local, as g may be reassigned before it runs. The worker threads and the UI
+		/// lambdas change index, g and cache under the lock on pano.
 		/// </summary>
 		void futureLoader() {
-			index += 1;
-			if (index == cache.Length) index = 0;
-			// cache holds one flag per category of the current kind (income or expense), indexed
-			// like the filtered group list. A size mismatch here would throw.
-			if (!cache[index]) {
-				g = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList()[index];
-				cache[index] = true;
-				Dispatcher.BeginInvoke(() => {
-					groupView groupview = new groupView();
-					load(groupview, g);
-					PanoramaItem pi = new PanoramaItem();
-					pi.Content = groupview;
-					pi.Tag = g.ID;
-					pano.Items.Add(pi);
-				});
+			lock (pano) {
+				index += 1;
+				if (index == cache.Length) index = 0;
+				// cache holds one flag per category of the current kind (income or expense), indexed
+				// like the filtered group list. A size mismatch here would throw.
+				if (!cache[index]) {
+					g = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList()[index];
+					cache[index] = true;
+					_groupMaster._group next = g;
+					Dispatcher.BeginInvoke(() => {
+						groupView groupview = new groupView();
+						load(groupview, next);
+						PanoramaItem pi = new PanoramaItem();
+						pi.Content = groupview;
+						pi.Tag = next.ID;
+						pano.Items.Add(pi);
+					});
+				}
 			}
 		}
 
@@ -327,49 +335,55 @@ namespace torroFen {
 			bigmonth.Opacity = 1;
 
 			// Resetting cache forces every tile to rebuild with the new month's figures.
-			cache = new bool[Global.mybud.groupMaster.groups.Count(x => x.outc == g.outc)];
+			lock (pano) cache = new bool[Global.mybud.groupMaster.groups.Count(x => x.outc == g.outc)];
 			// Runs the recalculation off the UI thread. If the shown category no longer exists,
 			// the page navigates back.
 			ThreadPool.QueueUserWorkItem(new WaitCallback(a => {
-				// index may be stale after cache was resized for the new month.
-				if (index >= cache.Length)
-					index = 0;
-				Global.mybud.calcMontlyBudgets();
-				g = Global.mybud.groupMaster.groups.FirstOrDefault(x => x.ID == Convert.ToInt32(itemID));
-				if (g == null) {
-					Dispatcher.BeginInvoke(() => {
-						this.NavigationService.GoBack();
-					});
-					return;
+				_groupMaster._group shown;
+				lock (pano) {
+					// index may be stale after cache was resized for the new month.
+					if (index >= cache.Length)
+						index = 0;
+					Global.mybud.calcMontlyBudgets();
+					g = Global.mybud.groupMaster.groups.FirstOrDefault(x => x.ID == Convert.ToInt32(itemID));
+					if (g == null) {
+						Dispatcher.BeginInvoke(() => {
+							this.NavigationService.GoBack();
+						});
+						return;
+					}
+					index = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList().IndexOf(g);
+
+					cache[index] = true;
+					shown = g;
 				}
-				index = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList().IndexOf(g);
-
-				cache[index] = true;
 				Dispatcher.BeginInvoke(() => {
-					pano.Items.Clear();
-					PanoramaItem tempPI = new PanoramaItem();
-					groupView groupview = new groupView();
-					tempPI.Content = groupview;
-					tempPI.Tag = g.ID;
-					load(groupview, g);
-					pano.Items.Add(tempPI);
-
-					index += 1;
-					if (index == cache.Length) index = 0;
-					if (index < cache.Length) {
-						g = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList()[index];
-						if (g == null) return;
-						cache[index] = true;
-						tempPI = new PanoramaItem();
-						groupview = new groupView();
+					lock (pano) {
+						pano.Items.Clear();
+						PanoramaItem tempPI = new PanoramaItem();
+						groupView groupview = new groupView();
 						tempPI.Content = groupview;
-						tempPI.Tag = g.ID;
-						load(groupview, g);
+						tempPI.Tag = shown.ID;
+						load(groupview, shown);
 						pano.Items.Add(tempPI);
-					} else
-						index -= 1; //bring it to the last
 
-					month.Begin();
+						index += 1;
+						if (index == cache.Length) index = 0;
+						if (index < cache.Length) {
+							g = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList()[index];
+							if (g == null) return;
+							cache[index] = true;
+							tempPI = new PanoramaItem();
+							groupview = new groupView();
+							tempPI.Content = groupview;
+							tempPI.Tag = g.ID;
+							load(groupview, g);
+							pano.Items.Add(tempPI);
+						} else
+							index -= 1; //bring it to the last
+
+						month.Begin();
+					}
 				});
 			}));
 			changedmonth = true;
