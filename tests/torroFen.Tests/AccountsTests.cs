@@ -190,6 +190,10 @@ namespace torroFen.Tests
                 Assert.Contains("tile create uri=/expense.xaml?tpl=1", o);
                 Assert.Contains("page /expense.xaml?ID=", After(o, "tap pano.latest[0]"));
                 Assert.Contains("dsc=\"_PN_BDG\"", phone.StoreFile("master.xml"));
+
+                // A category added from the last category's page is its next pane on the way back.
+                o = phone.Run("tap lista[3]", "menu 2", "type name Pets", "type budget 120", "button 0", "wait 1", "show");
+                Assert.Contains("groupName: Pets", After(o, "show"));
             }
         }
 
@@ -201,7 +205,7 @@ namespace torroFen.Tests
                 string o = phone.Run(AfterFirstRun("open /expense.xaml?gr=2", "type money 40", "button 0",
                     "open /expense.xaml?gr=1", "type title Coffee", "type money 3", "button 0",
                     "open /expense.xaml?ac=2", "pick operation 2", "type money 5", "tap paid", "tap date.hit", "tap date." + DateTime.Today.Day, "tap date.save", "button 0",
-                    "menu Transactions", "show", "type search cof", "show", "tap listTrans[0]", "show", "open /log.xaml?f=2", "show", "pick operation 2", "show"));
+                    "menu Transactions", "show", "type search cof", "show", "tap listTrans[0]", "show", "back", "type search ", "show", "open /log.xaml?f=2", "show", "pick operation 2", "show"));
                 string week = After(o, "menu Transactions");
                 Assert.Contains("from: " + DateTime.Today.AddDays(-7).ToString("d | MMM | yyyy", new CultureInfo("en-US")), week);
                 Assert.Contains("lbtotal: Total $43.00", week);
@@ -211,9 +215,19 @@ namespace torroFen.Tests
                 Assert.Contains("Coffee | $3.00", found);
                 Assert.Contains("lbtotal: Total $3.00", found);
                 Assert.Contains("title: [Coffee]", After(o, "tap listTrans[0]"));
+                string cleared = After(o, "type search ");
+                Assert.Contains("listTrans: 2 items", cleared.Substring(0, cleared.IndexOf("> open /log.xaml?f=2")));
                 // Yesterday: no expense, and not today's transfer due at midnight either.
                 Assert.Equal(2, Regex.Matches(After(o, "open /log.xaml?f=2"), "listTrans: 0 items").Count);
                 Assert.Contains("operation: transfer", After(o, "pick operation 2"));
+
+                // Exported without a Dropbox login: 15 December of last year, then back to the main page, on this month.
+                Func<DateTime, string, string[]> december = (d, picker) => Enumerable.Repeat("tap " + picker + ".prevM", d.Year * 12 + d.Month - DateTime.Today.Year * 12)
+                    .Prepend("tap " + picker + ".hit").Append("tap " + picker + ".15").Append("wait 1").ToArray();
+                o = phone.Run(new[] { "open /log.xaml?f=3" }.Concat(december(DateTime.Today.AddDays(-7), "from")).Concat(december(DateTime.Today, "to"))
+                    .Concat(new[] { "answer ok", "menu Export", "wait 1", "back", "back", "show" }).ToArray());
+                Assert.Contains("message [Cloud settings]", o);
+                Assert.Matches("monthName: " + DateTime.Today.ToString("MMMM", new CultureInfo("en-US")) + "\r?\n", After(o, "show"));
             }
         }
 

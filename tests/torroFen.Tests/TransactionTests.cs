@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Windows.Media.Imaging;
 using System.Xml.Linq;
+using Microsoft.Phone;
 using Xunit;
 
 namespace torroFen.Tests
@@ -176,6 +178,25 @@ namespace torroFen.Tests
                 phone.Run("tap lista[0]", "tap latest[0]", "menu Delete record", "wait 1");
                 Assert.Null(StorePath(phone, name));
                 Assert.Contains(queued + "true</Value>", phone.StoreFile("__ApplicationSettings"));
+
+                // A photo black on its left, white on its right, cropped in perspective: the edge stays straight, every row
+                // alike. The title's < > | * are left out of the receipt's file name.
+                string edge = Path.Combine(phone.Home, "edge.jpg");
+                WriteableBitmap half = new WriteableBitmap(64, 48);
+                for (int i = 0; i < half.Pixels.Length; i++) half.Pixels[i] = i % 64 < 33 ? unchecked((int)0xFF000000) : -1;
+                using (FileStream f = File.Create(edge)) half.SaveJpeg(f, 64, 48, 0, 100);
+                phone.Run("button New", "tap 8", "type title Taxi <airport>|*", "menu Notes...", "camera " + edge, "tap btnScan.btn", "wait 1",
+                    "button perspective", "button Save", "wait 1", "button Save", "wait 1", "button Save", "wait 1", "button Save", "wait 1");
+                XElement taxi = Tra(phone.StoreFile(YearFile)).Single(x => A(x, "nam") == "Taxi <airport>|*");
+                string cropped = StorePath(phone, "receipts\\" + DateTime.Today.ToString("yyyy-M-d") + " Taxi airport (" + A(taxi, "ID") + ").jpg");
+                Assert.NotNull(cropped);
+                WriteableBitmap wb;
+                using (FileStream f = File.OpenRead(cropped)) wb = PictureDecoder.DecodeJpeg(f);
+                for (int x = 0; x < wb.PixelWidth; x++)
+                {
+                    int[] column = Enumerable.Range(0, wb.PixelHeight).Select(y => wb.Pixels[x + y * wb.PixelWidth] & 255).ToArray();
+                    Assert.InRange(column.Max() - column.Min(), 0, 16);
+                }
             }
         }
 
@@ -188,7 +209,7 @@ namespace torroFen.Tests
                     "button New", "tap 1", "tap 2", "tap dot", "tap 5", "tap group.title", "tap group.list[1]", "type title Lunch", "button Save", "wait 1",
                     "button New", "tap 4", "tap 5", "type title Internet", "menu Recurrence...", "button OK", "button Save", "wait 1",
                     "open /expense.xaml?tpl=1", "show", "button Save", "wait 1",
-                    "tap lista[1]", "tap latest[0]", "menu Pin to start / E-mail", "show", "tap btnEmail", "tap btnSms", "tap btnPin", "tiles",
+                    "tap lista[1]", "tap latest[0]", "menu Pin to start / E-mail", "show", "tap btnEmail", "tap btnSms", "tap btnPin", "tap btnPin", "tiles",
                     "open /expense.xaml?ID=" + FirstID, "show" }));
                 string tpl = After(output, "show");
                 Assert.Contains("lbtitle: Add new", tpl);
@@ -200,6 +221,8 @@ namespace torroFen.Tests
                 Assert.Contains(">> email to= subject=Lunch: $12.50 body=ITEM: Lunch / AMOUNT: $12.50 / CATEGORY: Food / DATE: " + DateTime.Today.ToString("M/d/yyyy"), output);
                 Assert.Contains(">> sms to= body=Lunch: $12.50 / ITEM: Lunch / AMOUNT: $12.50 / CATEGORY: Food", output);
                 Assert.Contains("tile uri=/expense.xaml?ID=" + FirstID + " title=$12.50 count=1", After(output, "tiles"));
+                // Pinned a second time: no error.
+                Assert.DoesNotContain("Something went wrong", After(output, "tap btnPin", 2));
                 Assert.Contains("title: [Lunch]", After(output, "show", 3));
             }
         }
