@@ -66,8 +66,8 @@ namespace torroFen {
 
 			// The first load computes index from the constructor's g. A later load (index != -1)
 			// comes back from another page, so g is re-fetched by itemID in case it was edited or
-			// deleted.
-			if (itemID != null) {
+			// deleted. pano.Items.Clear can start a futureLoader, which waits for the lock.
+			if (itemID != null) lock (pano) {
 				if (index == -1) {
 					index = Global.mybud.groupMaster.groups.Where(x => x.outc == g.outc).ToList().IndexOf(g);
 				} else {
@@ -129,7 +129,7 @@ namespace torroFen {
 		/// Called from a worker thread when the panorama selection changes. It advances index with
 		/// wraparound and builds the next tile only if cache has not marked it. The UI lambda gets the
 		/// category in a local, as g may be reassigned before it runs. The worker threads and the UI
-		/// lambdas change index, g and cache under the lock on pano.
+		/// thread change index, g and cache under the lock on pano.
 		/// </summary>
 		void futureLoader() {
 			lock (pano) {

@@ -237,7 +237,7 @@ namespace torroFen
             }
 
             // Loads the year being exported when it is not the current budget year; the current
-            // month is loaded again at the end.
+            // month is loaded again before the method returns.
             if (Global.mybud.YEAR != this.from.DATE.Year)
                 Global.moveMonth(1, this.to.DATE.Year);
 
