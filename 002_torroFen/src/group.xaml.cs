@@ -446,7 +446,7 @@ namespace torroFen {
 			if (e.Orientation == PageOrientation.LandscapeLeft || e.Orientation == PageOrientation.LandscapeRight) {
 				App.FLAG = -1;
 				month.Begin();
-				NavigationService.Navigate(new Uri("/charts/chart.xaml?t=dots&op=0&bdg=" + int.Parse(itemID), UriKind.Relative));
+				NavigationService.Navigate(new Uri("/charts/chart.xaml?t=dots&op=" + (Global.mybud.groupMaster.getGroupByID(int.Parse(itemID)).outc ? 0 : 1) + "&bdg=" + int.Parse(itemID), UriKind.Relative));
 			}
 		}
 		public class row {

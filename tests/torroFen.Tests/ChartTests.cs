@@ -147,6 +147,10 @@ namespace torroFen.Tests
                 // A quote in a record's name reaches the page as one.
                 o = phone.Run("button New", "type money 12", "pick group Food", "type title Joe's", "button Save", "tap lista[1]", "rotate landscape", Vars).Replace("\r", "");
                 Assert.Contains("{x:" + Today + ",y:12,name:'Joe\\'s'}", o);
+
+                // An income category's chart shows its income.
+                o = phone.Run("button New", "type money 100", "type title Pay", "pick operation Income", "button Save", "pick pano 2", "tap bal_income[0]", "rotate landscape", Vars);
+                Assert.Contains("SERIES=[{name:'Salary',color:'#6699FF',data:[{x:" + Today + ",y:100,name:'Pay'}]}];", o);
             }
         }
 
