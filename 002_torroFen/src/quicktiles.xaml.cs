@@ -98,10 +98,7 @@ namespace torroFen
                     try
                     {
                         using (IsolatedStorageFileStream readFileStream = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("/Shared/ShellContent/" + pinned.ID + ".jpg", FileMode.Open, FileAccess.Read))
-                        {
                             uiRecur.t_budget_view = PictureDecoder.DecodeJpeg(readFileStream);
-                            readFileStream.Close();
-                        }
                     }
                     catch { }
                 }
