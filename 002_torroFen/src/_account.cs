@@ -252,9 +252,9 @@ namespace torroFen {
 			double multPix = 54d / max;
 			if (double.IsInfinity(multPix)) { multPix = 1; }
 
-			// Using 23:00 makes every transaction dated today count as today in the comparisons
+			// Using the last tick of today makes every transaction dated today count as today in the comparisons
 			// below.
-			System.DateTime today = System.DateTime.Today.AddHours(23);
+			System.DateTime today = System.DateTime.Today.AddDays(1).AddTicks(-1);
 
 			GradientStopCollection gsc = new GradientStopCollection();
 			gsc.Add(new GradientStop { Color = App.getColor(3), Offset = 0.5 });
@@ -288,7 +288,7 @@ namespace torroFen {
 				if (j < lt.Count) {
 					// Walks day by day from tomorrow; lt is sorted by effectiveDate, so j only
 					// moves forward and each transaction is added once, on the first day whose
-					// 23:00 mark reaches it.
+					// last tick reaches it.
 					while ((j < lt.Count) && (lt[j].effectiveDate <= today)) {
 						sum += lt[j].amount;
 						j++;
@@ -321,8 +321,8 @@ namespace torroFen {
 			System.Windows.Controls.Canvas CashChart = new System.Windows.Controls.Canvas();
 			CashChart.Width = 420;
 			CashChart.Height = 80;
-			// 23:00, as in CashFlowChart, so a transaction is plotted on its own day.
-			System.DateTime date = System.DateTime.Today.AddDays(-30).AddHours(23);
+			// The last tick of the day, as in CashFlowChart, so a transaction is plotted on its own day.
+			System.DateTime date = System.DateTime.Today.AddDays(-29).AddTicks(-1);
 			System.DateTime today = System.DateTime.Today;
 
 			System.Windows.Media.LinearGradientBrush lgb = null;

@@ -125,8 +125,8 @@ namespace torroFen
         {
             bool outAlrReported = false;
             ObservableCollection<row> lstEst = new ObservableCollection<row>();
-            // 23:00 is used so that anything dated any time today compares as due today.
-            DateTime today = DateTime.Today.AddHours(23);
+            // The last tick of today is used so that anything dated any time today compares as due today.
+            DateTime today = DateTime.Today.AddDays(1).AddTicks(-1);
             lstEst.Add(new row()
             {
                 fecha = AppResources.updatedby,
@@ -176,7 +176,7 @@ namespace torroFen
                 });
                 outAlrReported = true;
             }
-            // Pending transactions already due (dated up to 23:00 today) are applied to the
+            // Pending transactions already due (dated any time today) are applied to the
             // running balance before the forward projection starts.
             T.Where(x => x.effectiveDate <= today && !x.commited).ToList().ForEach(aa =>
             {
@@ -222,7 +222,7 @@ namespace torroFen
                 vis = "Collapsed"
             });
 
-            // From here on, only pending transactions dated from today's 23:00 onward count toward
+            // From here on, only pending transactions dated after today count toward
             // the projection.
             T = T.Where(x => x.effectiveDate >= today && !x.commited).ToList();
             // Walks days 2 to 45 from today, advancing the day at the bottom of the loop; jj keeps
@@ -323,8 +323,8 @@ namespace torroFen
         private void CCchart()
         {
             ObservableCollection<row> lstEst = new ObservableCollection<row>();
-            // 23:00, as in the cash flow, so a transaction is listed under its own day.
-            DateTime today = DateTime.Today.AddDays(-30).AddHours(23), start = DateTime.Today;
+            // The last tick of the day, as in the cash flow, so a transaction is listed under its own day.
+            DateTime today = DateTime.Today.AddDays(-29).AddTicks(-1), start = DateTime.Today;
             int j = 0;
             // Month numbers passed to getTransactions are clamped at 0 so that early in the year
             // the window does not go negative.
@@ -491,10 +491,10 @@ namespace torroFen
                         r.Reconciled = !r.Reconciled;
                         var tmpCol = listEst.Items;
                         // The proposed balance is the last confirmed balance plus every ticked
-                        // amount. The reconcile date becomes the earliest unticked date, or 23:00
+                        // amount. The reconcile date becomes the earliest unticked date, or the end of
                         // today if every item is ticked.
                         double balAdd = a.balance;
-                        reconsDate = DateTime.Today.AddHours(23);
+                        reconsDate = DateTime.Today.AddDays(1).AddTicks(-1);
                         foreach (row p in tmpCol)
                         {
                             if (p.Reconciled) balAdd += p.amt;
@@ -744,7 +744,7 @@ namespace torroFen
             bool cb = sumall.IsChecked.Value;
             // Ticking "all" dates the reconcile to tonight, and unticking it reverts to the last
             // update date. Row 0 has amt 0, so adding it to bal leaves the sum unchanged.
-            reconsDate = cb ? DateTime.Today.AddHours(23) : a.updated;
+            reconsDate = cb ? DateTime.Today.AddDays(1).AddTicks(-1) : a.updated;
             var tmpCol = listEst.Items; double bal = a.balance;
             foreach (row p in tmpCol)
             {

@@ -93,7 +93,7 @@ namespace torroFen.Tests
                 Assert.Contains("page /expense.xaml?ac=1", After(o, "button 1"));
                 Assert.Contains("Wallet: Balance as of " + DateTime.Today.ToString("M/d/yyyy", new CultureInfo("en-US")), o);
                 Assert.Contains("Updated on | " + DateTime.Today.ToString("dd MMM", new CultureInfo("en-US")).ToUpper() + " | -$40.00", After(o, "tap btnRecons"));
-                Assert.Matches("<acc ID=\"1\" [^>]*bal=\"-40\" [^>]*upd=\"" + DateTime.Today.ToString("M/d/yyyy", new CultureInfo("en-US")) + " 11:00:00.PM\"", phone.StoreFile("master.xml"));
+                Assert.Matches("<acc ID=\"1\" [^>]*bal=\"-40\" [^>]*upd=\"" + DateTime.Today.ToString("M/d/yyyy", new CultureInfo("en-US")) + " 11:59:59.PM\"", phone.StoreFile("master.xml"));
                 // The ticked item is kept as reconciled.
                 Assert.Matches("<tra [^>]*acc=\"1\" [^>]*amt=\"40\" [^>]*rcn=\"true\"", phone.StoreFile("torrofen" + DateTime.Today.Year + ".xml"));
             }
