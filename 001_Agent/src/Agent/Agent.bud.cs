@@ -460,7 +460,7 @@ namespace Agent
             // A transaction is pending when it is uncommitted and either dated before focal plus
             // min(15, daysUpcom) days, or has a reminder (remind other than -1). Past-due items
             // are included because there is no lower date bound.
-            return transac.Where(x => !x.commited && (x.Date < focal.AddDays((int)Math.Min(15,Global.daysUpcom)) || x.remind != -1)).ToList();
+            return transac.Where(x => !x.commited && (x.Date < focal.AddDays(Math.Min(15,Global.daysUpcom)) || x.remind != -1)).ToList();
         }
     }
     

@@ -155,8 +155,7 @@ namespace Agent
 
                         if (cant - spent - ns > 0)
                         {
-                            double calc = cant - spent - ns;
-                            pezq = calc.ToString(Global.shortCurr, new CultureInfo(Global.mybud.CULTURE));
+                            pezq = (cant - spent - ns).ToString(Global.shortCurr, new CultureInfo(Global.mybud.CULTURE));
                             // Remaining budget: over flags it only for income groups, where
                             // falling short is the bad case.
                             bar3 = calcBar(cant - spent - ns, cant, 0);

@@ -22,10 +22,10 @@ namespace TileHelper
         ShellTile apptile = ShellTile.ActiveTiles.First();
         StandardTileData tile = new StandardTileData();
         
-        public void createMainTile( int overdue, int reminder, bool warning, string backText, bool dispatch)
+        public void createMainTile( int upcoming, int reminder, bool warning, string backText, bool dispatch)
         {
 
-            tile.Count = overdue;
+            tile.Count = upcoming;
 
             if (backText.Length > 0)
             {
@@ -69,13 +69,13 @@ namespace TileHelper
             {
                 WriteableBitmap wb = new WriteableBitmap(173, 173);
                 IsolatedStorageFileStream fileStream;
-                Color pink = (Color)(Application.Current.Resources["PhoneAccentColor"]);
+                Color accent = (Color)(Application.Current.Resources["PhoneAccentColor"]);
 
                 BitmapImage image = new BitmapImage(new Uri("/Background.png", UriKind.Relative));
                 image.CreateOptions = BitmapCreateOptions.None;
 
                 Canvas can = new Canvas();
-                can.Background = new SolidColorBrush(pink);
+                can.Background = new SolidColorBrush(accent);
                 can.Width = can.Height = 173;
 
                 Image im = new Image();
@@ -107,7 +107,7 @@ namespace TileHelper
                     textEl.Text = "!";
                     textEl.FontSize = 38;
                     textEl.FontWeight = FontWeights.Bold;
-                    textEl.Foreground = new SolidColorBrush(pink);
+                    textEl.Foreground = new SolidColorBrush(accent);
                     textEl.Margin = new Thickness(19, top - 2, 0, 0);
                     can.Children.Add(textEl);
 
@@ -130,11 +130,11 @@ namespace TileHelper
         Color getColor(string hex)
         {
             int hexValue = Convert.ToInt32(hex.Replace("#", "0x"), 16);
-            byte fb = (byte)((hexValue & 16711680) >> 16);
-            byte fg = (byte)((hexValue & 65280) >> 8);
-            byte fr = (byte)(hexValue & 255);
+            byte r = (byte)((hexValue & 0xFF0000) >> 16);
+            byte g = (byte)((hexValue & 0xFF00) >> 8);
+            byte b = (byte)(hexValue & 0xFF);
 
-            return Color.FromArgb(255, fb, fg, fr);
+            return Color.FromArgb(255, r, g, b);
         }
 
 
@@ -191,7 +191,6 @@ namespace TileHelper
                 col.Add(im);
             }
             {
-                col = can.Children;
                 TextBlock tb = new TextBlock();
                 tb.Text = moretext;
                 tb.FontSize = 16;
@@ -205,12 +204,11 @@ namespace TileHelper
                 y = 2;
                 x = 36;
                 {
-                    TextBlock tblue = new TextBlock();
-                    tblue.Text = txtBlue;
-                    tblue.FontSize = 16;
-                    tblue.Margin = new Thickness(x, y, 0, 0);
-                    tblue.Foreground = new SolidColorBrush(getColor(ScheduledAgent.colorblue));
-                    tb = tblue;
+                    tb = new TextBlock();
+                    tb.Text = txtBlue;
+                    tb.FontSize = 16;
+                    tb.Margin = new Thickness(x, y, 0, 0);
+                    tb.Foreground = new SolidColorBrush(getColor(ScheduledAgent.colorblue));
                     can.Children.Add(tb);
                     x += (int)tb.ActualWidth + 6;
 
@@ -223,7 +221,6 @@ namespace TileHelper
                         can.Children.Add(tb);
                         x += (int)tb.ActualWidth + 6;
 
-                        col = can.Children;
                         {
                             tb = new TextBlock();
                             tb.Text = txtGreen;
@@ -233,7 +230,6 @@ namespace TileHelper
                             col.Add(tb);
 
                             y += 19; x = 37;
-                            col = can.Children;
                             // now added bars row
                             {
                                 Rectangle rect = new Rectangle();
@@ -244,7 +240,6 @@ namespace TileHelper
                                 col.Add(rect);
                                 x += barBlue;
 
-                                col = can.Children;
                                 {
                                     Rectangle rectPink = new Rectangle();
                                     rectPink.Width = barPink;
@@ -254,7 +249,6 @@ namespace TileHelper
                                     col.Add(rectPink);
                                     x += barPink;
 
-                                    col = can.Children;
                                     {
                                         Rectangle rectGreen = new Rectangle();
                                         rectGreen.Width = barGreen;
@@ -278,7 +272,6 @@ namespace TileHelper
 
 
 
-                                        col = can.Children;
                                         {
                                             Ellipse ellipse = new Ellipse();
                                             ellipse.Width = 70;
@@ -288,7 +281,6 @@ namespace TileHelper
                                             ellipse.Stroke = new SolidColorBrush(Colors.White);
                                             col.Add(ellipse);
 
-                                            col = can.Children;
                                             {
                                                 tb = new TextBlock();
                                                 tb.Text = "+";

@@ -16,11 +16,11 @@ namespace torroFen
             CryptoStream cryptoStream = null;
             
             // The salt is made at least 8 bytes long, as Rfc2898DeriveBytes requires.
-            string paw=(shuffle(password.ToUpper()) + password + shuffle(password.ToLower())).PadRight(8);
+            string salt=(shuffle(password.ToUpper()) + password + shuffle(password.ToLower())).PadRight(8);
             try
             {
                 
-                Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(password, UTF8Encoding.UTF8.GetBytes(paw));
+                Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(password, UTF8Encoding.UTF8.GetBytes(salt));
 
                 aes = new AesManaged();
                 aes.Key = key.GetBytes(aes.KeySize / 8);
@@ -51,11 +51,11 @@ namespace torroFen
             AesManaged aes = null;
             MemoryStream memoryStream = null;
             CryptoStream cryptoStream = null;
-            string paw = (shuffle(password.ToUpper()) + password + shuffle(password.ToLower())).PadRight(8);
+            string salt = (shuffle(password.ToUpper()) + password + shuffle(password.ToLower())).PadRight(8);
            
             try
             {
-                Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(password, UTF8Encoding.UTF8.GetBytes(paw));
+                Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(password, UTF8Encoding.UTF8.GetBytes(salt));
                 aes = new AesManaged();
                 aes.Key = key.GetBytes(aes.KeySize / 8);
                 aes.IV = key.GetBytes(aes.BlockSize / 8);
