@@ -163,10 +163,10 @@ namespace torroFen {
             foreach (_budgets G in budgets) 
                 if (G.groupid == group) 
                     return G.budget; 
-            var v = Global.mybud.groupMaster.getGroupByID(group);
-            if (v.yearly)
+            var grp = Global.mybud.groupMaster.getGroupByID(group);
+            if (grp.yearly)
                 return spent + notSpent;
-            return v.budget;
+            return grp.budget;
         }
 
         /// <summary>

@@ -67,11 +67,11 @@ namespace torroFen
         public _group getGroupByID(int ID)
         {
 
-            foreach (_group taag in this.groups)
+            foreach (_group g in this.groups)
             {
-                if (taag.ID == ID)
+                if (g.ID == ID)
                 {
-                    return taag;
+                    return g;
                 }
             }
             // Returns null when no group has this ID; with duplicate IDs the first in list order

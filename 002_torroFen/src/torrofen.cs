@@ -129,15 +129,15 @@ namespace torroFen
                 }
                 else
                 {
-                    string fileLastYear = "torrofen" + (year + 1).ToString() + ".xml";
-                    if (isoStore.FileExists(fileLastYear))
+                    string fileNextYear = "torrofen" + (year + 1).ToString() + ".xml";
+                    if (isoStore.FileExists(fileNextYear))
                     {
-                        IsolatedStorageFileStream stream = new IsolatedStorageFileStream(fileLastYear, FileMode.OpenOrCreate, isoStore);
-                        XDocument verlast = XDocument.Load(stream);
+                        IsolatedStorageFileStream stream = new IsolatedStorageFileStream(fileNextYear, FileMode.OpenOrCreate, isoStore);
+                        XDocument verNext = XDocument.Load(stream);
                         stream.Close();
                         // This element is copied, unlike the month-0 branch, so the next year's
                         // document is left untouched.
-                        lastMonth = new XElement(verlast.Element("year").Element("months").Descendants("mth").First());
+                        lastMonth = new XElement(verNext.Element("year").Element("months").Descendants("mth").First());
                         lastMonth.Attribute("num").Value = "13";
                         endMonth = 13;
                     }
@@ -577,7 +577,7 @@ namespace torroFen
                         save = true;
                         switch (type)
                         {
-                            case 0:
+                            case (int)repeatType.monthly:
                                 // Day-of-month rules never fire in months that are too short, e.g.
                                 // day 31 in April.
                                 if (day != currentDate.Day) continue;
@@ -588,13 +588,13 @@ namespace torroFen
                                 // month's same date.
                                 currentDate = currentDate.AddDays(27 * frequency);//shortest month fef
                                 continue;
-                            case 1:
+                            case (int)repeatType.last:
                                 if (DateTime.DaysInMonth(currentDate.Year, currentDate.Month) != currentDate.Day) continue;
                                 t = mb.AddExpense(group, getWorkingDay(currentDate), name, desc, ammount, false, _curr, acc, accFrom, DateTime.MinValue, outc, goalID, remind);
                                 t.recID = recID;
                                 currentDate = currentDate.AddDays(27 * frequency);//shortest month fef
                                 continue;
-                            case 2:
+                            case (int)repeatType.weekly:
                                 if (day == (int)currentDate.DayOfWeek)
                                 {
                                     t = mb.AddExpense(group, getWorkingDay(currentDate), name, desc, ammount, false, _curr, acc, accFrom, DateTime.MinValue, outc, goalID, remind);
@@ -885,7 +885,7 @@ namespace torroFen
             //account balance calculation via iterating the transactions
             foreach (_account acc in accounts)
             {
-                if (acc.type != 3)
+                if (acc.type != (int)accType.goal)
                 {
                     bal = acc.balance;
                     foreach (_month m in months)
@@ -988,17 +988,15 @@ namespace torroFen
 
         public void calcMontlyBudgets()
         {
-            // The names look swapped: `inc` holds outgoing months and `outc` holds incoming ones.
-            // The lookup below pairs them correctly.
-            _month inc = currentMonth(true);
-            _month outc = currentMonth(false);
+            _month current = currentMonth(true);
+            _month currentIn = currentMonth(false);
 
             foreach (_groupMaster._group g in groupMaster.groups)
             {
                 // With no current month, the group's default budget is used and spent or notspent
                 // are left as they were.
-                g.totalBudget = (((g.outc) ? inc : outc) == null) ? g.budget :
-                    ((g.outc) ? inc : outc).getGroupBudget(g.ID, ref g.spent, ref g.notspent);
+                g.totalBudget = (((g.outc) ? current : currentIn) == null) ? g.budget :
+                    ((g.outc) ? current : currentIn).getGroupBudget(g.ID, ref g.spent, ref g.notspent);
             }
         }
         //########## save block
@@ -1386,9 +1384,9 @@ namespace torroFen
         /// <summary>
         /// First tries the month of the record's date, then scans months 1..12 in every list.
         /// </summary>
-        internal void deleteExpense(int p)
+        internal void deleteExpense(int ID)
         {
-            _transac t = getTransaction(p);
+            _transac t = getTransaction(ID);
             if (t != null)
             {
                 int month = t.Date.Month;
@@ -1421,12 +1419,12 @@ namespace torroFen
             name = "";
             if (group == 0) return -1;
 
-            var outList = groupMaster.getGroupByID(group);
-            if (outList != null)
+            var grp = groupMaster.getGroupByID(group);
+            if (grp != null)
             {
-                double remaining = outList.totalBudget - outList.spent - outList.notspent;
+                double remaining = grp.totalBudget - grp.spent - grp.notspent;
                 int days = DateTime.DaysInMonth(day.Year, day.Month) - day.Day;
-                name = outList.name;
+                name = grp.name;
                 return (days == 0) ? 0 : (remaining / days);
             }
 
