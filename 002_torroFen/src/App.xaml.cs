@@ -68,8 +68,8 @@ namespace torroFen
             // "#6699FF" this gives r=0x66=102, g=0x99=153 and b=0xFF=255. Alpha is always set to
             // 255, so any alpha digits in the string are dropped.
             int clrInt = System.Convert.ToInt32(hex.Replace("#", "0x"), 16);
-            byte r = (byte)((clrInt & 0xFF0000) >> 0x10);
-            byte g = (byte)((clrInt & 65280) >> 8);
+            byte r = (byte)((clrInt & 0xFF0000) >> 16);
+            byte g = (byte)((clrInt & 0xFF00) >> 8);
             byte b = (byte)(clrInt & 0xFF);
             return System.Windows.Media.Color.FromArgb(byte.MaxValue, r, g, b);
         }
@@ -587,8 +587,7 @@ namespace torroFen
             }
             // Display the details of the unhandled exception.
 
-            Dispatcher dispat = Deployment.Current.Dispatcher;
-            dispat.BeginInvoke(() =>
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 if (MessageBox.Show(torroFen.locals.AppResources.error, "torroFen", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {

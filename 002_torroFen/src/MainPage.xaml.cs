@@ -409,7 +409,7 @@ namespace torroFen
             double overallIn = 0, overallOut = 0, annual = 0;
             bdgItem tmpBdg;
 
-            string currSym = Global.shortCurr;
+            string shortCurr = Global.shortCurr;
             string sSpent = AppResources.spent, sTBspent = AppResources.toBeSpent;
             string sAnual = "(" + AppResources.anual + ")";
             string sNoUsed = AppResources.notUsed;
@@ -435,7 +435,7 @@ namespace torroFen
                         tmpBdg.of = sOutOf;
                         if (r > 0)
                         {
-                            tmpBdg.line2a = r.ToString(currSym);
+                            tmpBdg.line2a = r.ToString(shortCurr);
                             tmpBdg.line2txt = " " + sTBspent + " ";
                         }
                     }
@@ -459,8 +459,8 @@ namespace torroFen
                         {
                             ID = gr.ID,
                             grupo = gr.name + (gr.yearly ? " " + sAnual : ""),
-                            actual = (s + r).ToString(currSym),
-                            budget = gr.yearly || double.IsNaN(p) ? "-" : p.ToString(currSym),
+                            actual = (s + r).ToString(shortCurr),
+                            budget = gr.yearly || double.IsNaN(p) ? "-" : p.ToString(shortCurr),
                             image = tmpBdg.thumb
 
                         });
@@ -483,13 +483,13 @@ namespace torroFen
 
                         tmpBdg.spent = calcBar(s, p, s + r);
                         tmpBdg.notspent = calcBar(r, p, s + r);
-                        tmpBdg.line1 = s.ToString(currSym);
-                        tmpBdg.line1b = p.ToString(currSym);
+                        tmpBdg.line1 = s.ToString(shortCurr);
+                        tmpBdg.line1b = p.ToString(shortCurr);
                         if (p - s - r > 0)
                         {
                             tmpBdg.fre = calcBar(p - s - r, p, 0);
                             tmpBdg.line2txt += (r > 0 ? "/ " : "") + (monthEnded ? sNoUsed : sAvail) + " ";
-                            tmpBdg.line2b = (p - s - r).ToString(currSym);
+                            tmpBdg.line2b = (p - s - r).ToString(shortCurr);
                             tmpBdg.colorFre = App.colorgreen;
                             // The trend is compared with the budget: a trend above budget raises
                             // the overspend warning, and a trend below 90% of budget lists the
@@ -513,7 +513,7 @@ namespace torroFen
                         else if (p - s - r < 0)
                         {
                             tmpBdg.line2txt += (r > 0 ? "/ " : "") + AppResources.overspent + " ";
-                            tmpBdg.line2b = (-p + s + r).ToString(currSym);
+                            tmpBdg.line2b = (-p + s + r).ToString(shortCurr);
                             tmpBdg.fre = calcBar(-p + s + r, s + r, 0);
                             tmpBdg.colorFre = App.colorred;
                             if (dashb_overspending.userEnabled || App.pinmode)
@@ -528,7 +528,7 @@ namespace torroFen
                     {
                         tmpBdg.spent = calcBar(s, s + r, s + r);
                         tmpBdg.notspent = calcBar(r, s + r, s + r);
-                        tmpBdg.line1 = s.ToString(currSym);
+                        tmpBdg.line1 = s.ToString(shortCurr);
                         tmpBdg.line1b = "(" + AppResources.notBudgeted + ")";
                     }
                     // Groups without line1b, meaning yearly groups with no budget or unbudgeted
@@ -543,8 +543,8 @@ namespace torroFen
                 });
             });
 
-            actualOut.Text = (overallOut + overallIn).ToString(currSym);
-            budgetOut.Text = totalbudget.ToString(currSym);
+            actualOut.Text = (overallOut + overallIn).ToString(shortCurr);
+            budgetOut.Text = totalbudget.ToString(shortCurr);
             // balance starts as minus the expense totals, and the income totals are added later.
             // bud starts as minus the expense budget, then adds annual and the income budget.
             double balance = -overallIn - overallOut;
@@ -552,12 +552,12 @@ namespace torroFen
             overallName.Text = AppResources.expenseOverall;
             spent_.Width = calcBar(totalspent, totalbudget, totalspent + realspent);
             notspent_.Width = calcBar(realspent, totalbudget, totalspent + realspent);
-            line1.Text = " " + totalspent.ToString(currSym);
-            line1b.Text = totalbudget.ToString(currSym);
+            line1.Text = " " + totalspent.ToString(shortCurr);
+            line1b.Text = totalbudget.ToString(shortCurr);
             bud += annual;
             if (realspent > 0)
             {
-                line2a.Text = realspent.ToString(currSym);
+                line2a.Text = realspent.ToString(shortCurr);
                 line2txt.Text = " " + sTBspent + " ";
             }
             else
@@ -569,14 +569,14 @@ namespace torroFen
             if (x >= 0)
             {
                 line2txt.Text += (realspent > 0 ? "/ " : "") + ((monthEnded && totalspent > 0) ? sNoUsed : sAvail) + " ";
-                line2b.Text = (x).ToString(currSym);
+                line2b.Text = (x).ToString(shortCurr);
                 fre.Width = calcBar(totalbudget - totalspent - realspent, totalbudget, 0);
                 fre.Fill = line2b.Foreground = new SolidColorBrush(App.getColor(App.colorgreen));
             }
             else
             {
                 line2txt.Text += (realspent > 0 ? "/ " : "") + AppResources.overspent + " ";
-                line2b.Text = (-x).ToString(currSym);
+                line2b.Text = (-x).ToString(shortCurr);
                 fre.Width = calcBar(-totalbudget + totalspent + realspent, totalspent + realspent, 0);
                 fre.Fill = line2b.Foreground = new SolidColorBrush(App.getColor(App.colorred));
             }
@@ -604,7 +604,7 @@ namespace torroFen
                         tmpBdg.of = AppResources.of;
                         if (r > 0)
                         {
-                            tmpBdg.line2a = r.ToString(currSym);
+                            tmpBdg.line2a = r.ToString(shortCurr);
                             tmpBdg.line2txt = " " + AppResources.expecting + " ";
                         }
                     }
@@ -623,8 +623,8 @@ namespace torroFen
                         {
                             ID = gr.ID,
                             grupo = gr.name,
-                            actual = (s + r).ToString(currSym),
-                            budget = gr.yearly || double.IsNaN(p) ? "-" : p.ToString(currSym),
+                            actual = (s + r).ToString(shortCurr),
+                            budget = gr.yearly || double.IsNaN(p) ? "-" : p.ToString(shortCurr),
                             image = tmpBdg.thumb
                         });
 
@@ -645,19 +645,19 @@ namespace torroFen
 
                         tmpBdg.spent = calcBar(s, p, s + r);
                         tmpBdg.notspent = calcBar(r, p, s + r);
-                        tmpBdg.line1 = s.ToString(currSym);
-                        tmpBdg.line1b = p.ToString(currSym);
+                        tmpBdg.line1 = s.ToString(shortCurr);
+                        tmpBdg.line1b = p.ToString(shortCurr);
                         if (p - s - r > 0)
                         {
                             tmpBdg.line2txt += (r > 0 ? "/ " : "") + (monthEnded ? AppResources.notAccomp : AppResources.tobeAccomp) + " ";
-                            tmpBdg.line2b = (p - s - r).ToString(currSym);
+                            tmpBdg.line2b = (p - s - r).ToString(shortCurr);
                             tmpBdg.fre = calcBar(p - s - r, p, 0);
                             tmpBdg.colorFre = App.colorred;
                         }
                         else if (p - s - r < 0)
                         {
                             tmpBdg.line2txt += (r > 0 ? "/ " : "") + AppResources.surplus + " ";
-                            tmpBdg.line2b = (-p + s + r).ToString(currSym);
+                            tmpBdg.line2b = (-p + s + r).ToString(shortCurr);
                             tmpBdg.fre = calcBar(-p + s + r, s + r, 0);
                             tmpBdg.colorFre = App.colorgreen;
                         }
@@ -666,7 +666,7 @@ namespace torroFen
                     {
                         tmpBdg.spent = calcBar(s, s + r, s + r);
                         tmpBdg.notspent = calcBar(r, s + r, s + r);
-                        tmpBdg.line1 = s.ToString(currSym);
+                        tmpBdg.line1 = s.ToString(shortCurr);
                         tmpBdg.line1b = "(" + AppResources.notBudgeted + ")";
                     }
                     if (tabBudgetsIn && tmpBdg.line1b != null) listincome.Add(tmpBdg);
@@ -692,7 +692,7 @@ namespace torroFen
                 dashb_deficit.title.Text = monthEnded ? AppResources.afterMonth : AppResources.notifBalance;
                 dashb_deficit.addSimpleText(monthEnded ?
                                             (balance >= 0 ? AppResources.saveEarn : AppResources.deficitOf) : AppResources.negativeBalance,
-                                            balance.ToString(currSym), balance < 0);
+                                            balance.ToString(shortCurr), balance < 0);
                 dashb_deficit.addLabelButton(AppResources.see).MouseLeftButtonDown += (a, b) => { gotoBalance(); };
                 if (!monthEnded) App.warnings++;
                 _month m2 = Global.mybud.currentMonth(true);
@@ -722,14 +722,14 @@ namespace torroFen
                 }
             }
 
-            actualIn.Text = (overallIn + overallOut).ToString(currSym);
-            budgetIn.Text = totalbudget.ToString(currSym);
+            actualIn.Text = (overallIn + overallOut).ToString(shortCurr);
+            budgetIn.Text = totalbudget.ToString(shortCurr);
             bud += totalbudget;
             //remaining balance
             if (dashb_balance.userEnabled || App.pinmode)
                 if (bud < 0)
                 {
-                    dashb_balance.addSimpleText(AppResources.negativeBudget + ":", bud.ToString(currSym), true);
+                    dashb_balance.addSimpleText(AppResources.negativeBudget + ":", bud.ToString(shortCurr), true);
                     dashb_balance.addLabelButton(AppResources.see).MouseLeftButtonDown += (a, b) => { gotoBalance(); };
                     App.warnings++;
                 }
@@ -750,7 +750,7 @@ namespace torroFen
                     if (res > 0)
                     {
                         dashb_safeToday.Text = result + " ▸ " + AppResources.saveSpend;
-                        dashb_safeToday.detail.Children.Add(new TextBlock() { Text = res.ToString(currSym), FontSize = 36, Foreground = new SolidColorBrush(App.getColor(App.colorgreen)), Margin = new Thickness(0, -10, 0, 0) });
+                        dashb_safeToday.detail.Children.Add(new TextBlock() { Text = res.ToString(shortCurr), FontSize = 36, Foreground = new SolidColorBrush(App.getColor(App.colorgreen)), Margin = new Thickness(0, -10, 0, 0) });
                         dashb_safeToday.detail.Children.Add(new TextBlock() { Text = " " + AppResources.perDay, FontSize = 16, VerticalAlignment = System.Windows.VerticalAlignment.Bottom });
                     }
                     // A result of -1 still offers the picker link but shows no amount.
@@ -770,7 +770,7 @@ namespace torroFen
             //no funds/payments
             if (dashb_nocash.userEnabled || App.pinmode)
                 foreach (_account a in Global.mybud.accounts)
-                    if (a.type == 0) //cash
+                    if (a.type == (int)accType.cash) //cash
                     {
                         DateTime noFunds = a.noFunds();
                         // MinValue means the cash account is not expected to run out.
@@ -782,7 +782,7 @@ namespace torroFen
                     }
             //credit cards worries
             foreach (_account a in Global.mybud.accounts)
-                if (a.type == 1) //credit card
+                if (a.type == (int)accType.cc) //credit card
                 {
                     // The argument tells the check whether the card alert is enabled. Any true
                     // result adds an item and a warning either way.
@@ -809,7 +809,7 @@ namespace torroFen
                             nombre = acc.name + " (" + (acc.curr == null ? Global.CURR : acc.curr) + ")",
                             icon = App.getIcon(acc.iconID)
                         };
-                        if (acc.type == 3)
+                        if (acc.type == (int)accType.goal)
                         {
                             double perc = 0;
                             tmp.graph = acc.goalChart(out perc);
@@ -819,7 +819,7 @@ namespace torroFen
                         {
                             // For accounts last updated in an earlier month, 0 is passed instead
                             // of the month number.
-                            tmp.graph = acc.type == 1 ? acc.CCchart() : acc.CashFlowChart(acc.updated < new DateTime(cu.Year, cu.Month, 1) ? 0 : acc.updated.Month);
+                            tmp.graph = acc.type == (int)accType.cc ? acc.CCchart() : acc.CashFlowChart(acc.updated < new DateTime(cu.Year, cu.Month, 1) ? 0 : acc.updated.Month);
                             tmp.monto = formatAccountCurr(acc.balanceEst, acc.curr);
                         }
                         _listAccounts.Add(tmp);
@@ -949,12 +949,12 @@ namespace torroFen
             if (days > 0)
             {
                 if (days == 1) return AppResources.yesterday;
-                return string.Format((string)daysOvd, days.ToString());
+                return string.Format(daysOvd, days.ToString());
             }
             else
             {
                 if (days == -1 || days == 0) return AppResources.tomorrow;
-                return string.Format((string)inXdays, (-days).ToString());
+                return string.Format(inXdays, (-days).ToString());
             }
         }
 

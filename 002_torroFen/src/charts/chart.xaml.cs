@@ -588,7 +588,7 @@ namespace torroFen.charts
             SERIES_AR = new string[3];
             LABELS = "";
             CUSTOM = "0";
-            double balance = 0;
+            double notCommited = 0;
             double balance_est = 0;
             // bl collects income minus expense for each month, in the order the months are listed.
             // The two loops pair months by position, so both lists must give months 1–12 in the
@@ -598,8 +598,8 @@ namespace torroFen.charts
             foreach (_month m in Global.mybud.monthsIn.Where(o => o.monthID > 0 && o.monthID < 13))
             {
                 LABELS += ",'" + new DateTime(2000, m.monthID, 1).ToString("MMMM") + "'";
-                balance_est = m.getMonthBalance(ref balance);
-                balance_est += balance;
+                balance_est = m.getMonthBalance(ref notCommited);
+                balance_est += notCommited;
                 bl[indx] = balance_est;
                 indx++;
                 SERIES_AR[0] += "," + balance_est;
@@ -608,8 +608,8 @@ namespace torroFen.charts
             indx = 0;
             foreach (_month m in Global.mybud.months.Where(o => o.monthID > 0 && o.monthID < 13))
             {
-                balance_est = m.getMonthBalance(ref balance);
-                balance_est += balance;
+                balance_est = m.getMonthBalance(ref notCommited);
+                balance_est += notCommited;
                 // For example, income 3000 and expense 2200 for the same month gives bl 800.
                 bl[indx] -= balance_est;
                 indx++;
