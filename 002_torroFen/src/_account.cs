@@ -182,7 +182,7 @@ namespace torroFen {
 		/// recomputes balanceEst as a side effect.
 		/// </summary>
 		public System.Collections.Generic.List<_transac> getGoalTransacs(int month) {
-			if (this.type == 3) {
+			if (this.type == (int)accType.goal) {
 				System.Collections.Generic.List<_transac> @out = new System.Collections.Generic.List<_transac>();
 				System.Collections.Generic.List<torrofen> ly = new System.Collections.Generic.List<torrofen>();
 				// Month 0 also scans earlier budgets from the year of the last update onward,
@@ -330,7 +330,7 @@ namespace torroFen {
 			GradientStopCollection gsc = null;
 
 			double CCused2 = 0;
-			int c6 = 0;
+			int j = 0;
 			// Covers up to three months ending at the current one; in January or February LastM
 			// becomes 0, and getTransactions filters by effectiveDate.Month so month 0 matches
 			// nothing.
@@ -346,8 +346,8 @@ namespace torroFen {
 
 			double max = 0;
 			// Scaled to the largest charge: the bars plot amounts negated, so a charge is positive.
-			lt.ForEach(Lamb2 => {
-				if (-Lamb2.amount > max) { max = -Lamb2.amount; }
+			lt.ForEach(a => {
+				if (-a.amount > max) { max = -a.amount; }
 			});
 
 			double multPix = 54d / max;
@@ -357,32 +357,32 @@ namespace torroFen {
 			DateTime min = today.AddDays(-30);
 			DateTime max2 = today.AddDays(15);
 			// Transactions older than the window are all skipped here, so none takes up a day below.
-			while ((c6 < lt.Count) && (lt[c6].effectiveDate < min)) { c6++; }
+			while ((j < lt.Count) && (lt[j].effectiveDate < min)) { j++; }
 			for (int i = 0; i <= 45; i++) {
 				todaySignal = true;
-				if (c6 < lt.Count) {
-					if ((lt[c6].effectiveDate >= min) && (lt[c6].effectiveDate <= max2)) {
+				if (j < lt.Count) {
+					if ((lt[j].effectiveDate >= min) && (lt[j].effectiveDate <= max2)) {
 						CCused2 = 0;
 						// All transactions up to the current day are summed into one bar; the
 						// bar's colour comes from the last one, blue when committed and rose when
 						// pending.
-						while ((c6 < lt.Count) && (lt[c6].effectiveDate <= date)) {
+						while ((j < lt.Count) && (lt[j].effectiveDate <= date)) {
 							// positive signs mean used
-							CCused2 += -lt[c6].amount;
+							CCused2 += -lt[j].amount;
 							gsc = new System.Windows.Media.GradientStopCollection();
-							gsc.Add(new GradientStop { Color = App.getColor((lt[c6].commited) ? App.colorblue : App.colorrose), Offset = 0.5 });
+							gsc.Add(new GradientStop { Color = App.getColor((lt[j].commited) ? App.colorblue : App.colorrose), Offset = 0.5 });
 							gsc.Add(new GradientStop { Color = Colors.Transparent });
 							lgb = new System.Windows.Media.LinearGradientBrush(gsc, 90);
-							c6++;
+							j++;
 							todaySignal = false;
 						}
 
 						CashChart.Children.Add(new Line { Stroke = lgb, StrokeThickness = 4, X1 = i * 9, X2 = i * 9, Y1 = System.Math.Max(0, 52 - CCused2 * multPix), Y2 = 54 });
 					} else {
-						c6++;
+						j++;
 					}
 				} else {
-					c6++;
+					j++;
 				}
 
 				//check if this was before today

@@ -84,8 +84,8 @@ namespace torroFen
             bigmonth.Text = a.name;
             bigmonth.Opacity = 1; lbaccount.Text = a.name;
             monthpage.Header = new DateTime(Global.mybud.YEAR, Global.mybud.MONTH, 1).ToString("MMMM");
-            detailPage.Header = a.type == 1 ? AppResources.cardUsage : a.type == 3 ? AppResources.detailed : AppResources.cashflow;
-            if (a.type == 3) pivot.SelectedIndex = 1;
+            detailPage.Header = a.type == (int)accType.cc ? AppResources.cardUsage : a.type == (int)accType.goal ? AppResources.detailed : AppResources.cashflow;
+            if (a.type == (int)accType.goal) pivot.SelectedIndex = 1;
             thumb.Source = App.getIcon(a.iconID);
 
             App.FLAG = 0;
@@ -164,7 +164,7 @@ namespace torroFen
             string d = AppResources.today.ToUpper();
             // Credit cards (type 1) are skipped here because a balance at or below zero is normal
             // for them.
-            if (startAmount <= 0 && a.type != 1)
+            if (startAmount <= 0 && a.type != (int)accType.cc)
             {
                 lstEst.Add(new row()
                 {
@@ -200,7 +200,7 @@ namespace torroFen
                 color = App.colorrose,
                 vis = "Collapsed"
             });
-            if (startAmount <= 0 && a.type != 1)
+            if (startAmount <= 0 && a.type != (int)accType.cc)
             {
                 lstEst.Add(new row()
                 {
@@ -324,19 +324,19 @@ namespace torroFen
         {
             ObservableCollection<row> lstEst = new ObservableCollection<row>();
             // The last tick of the day, as in the cash flow, so a transaction is listed under its own day.
-            DateTime today = DateTime.Today.AddDays(-29).AddTicks(-1), start = DateTime.Today;
+            DateTime date = DateTime.Today.AddDays(-29).AddTicks(-1), today = DateTime.Today;
             int j = 0;
             // Month numbers passed to getTransactions are clamped at 0 so that early in the year
             // the window does not go negative.
-            int monthIni = Math.Max(0, start.Month - 2);
+            int monthIni = Math.Max(0, today.Month - 2);
             List<_transac> T = new List<_transac>(a.getTransactions(monthIni));
             T.AddRange(a.getTransactions(monthIni + 1));
-            if (monthIni + 2 <= start.Month)
+            if (monthIni + 2 <= today.Month)
                 T.AddRange(a.getTransactions(monthIni + 2));
             // The day walk below needs T in date order.
             T.Sort((t1, t2) => t1.effectiveDate.CompareTo(t2.effectiveDate));
             double max = 0; T.ForEach(ac => { if (ac.amount > max) max = ac.amount; });
-            DateTime limiti = start.AddDays(-30), limite = start.AddDays(15);
+            DateTime limiti = today.AddDays(-30), limite = today.AddDays(15);
             // Transactions older than the window are all skipped here, so none takes up a day below.
             while (j < T.Count && T[j].effectiveDate < limiti) j++;
             // 46 days, i = 0 to 45, starting 30 days before today.
@@ -344,11 +344,11 @@ namespace torroFen
             {
                 if (j < T.Count)
                     if (T[j].effectiveDate >= limiti && T[j].effectiveDate <= limite)
-                        for (; j < T.Count && T[j].effectiveDate <= today; j++)
+                        for (; j < T.Count && T[j].effectiveDate <= date; j++)
                         {
                             lstEst.Add(new row()
                             {
-                                fecha = today.ToString("dd MMM"),
+                                fecha = date.ToString("dd MMM"),
                                 monto = formatAccountCurr(T[j].amount, a.curr),
                                 nombre = T[j].name,
                                 pig = T[j].groupID == 0 ? App.pigTr : T[j].amount > 0 ? App.pigIn : App.pigOut,
@@ -361,15 +361,15 @@ namespace torroFen
                     else j++;
                 else j++;
                 //Cortes de linea de CC
-                if (a.cutoff == today.Day)
+                if (a.cutoff == date.Day)
                     lstEst.Add(new row()
                     {
-                        fecha = today.ToString("dd MMM"),
+                        fecha = date.ToString("dd MMM"),
                         nombre = "‣ " + AppResources.cutOffshort,
                         color = App.colorrose,
                         vis = "Collapsed"
                     });
-                today = today.AddDays(1);
+                date = date.AddDays(1);
             }
             listEst.ItemsSource = lstEst;
         }
@@ -523,7 +523,7 @@ namespace torroFen
             ThreadPool.QueueUserWorkItem((no) =>
             {
                 ObservableCollection<row> lstEst = new ObservableCollection<row>();
-                var T = a.type == 3 ? a.getGoalTransacs(Global.mybud.MONTH) : a.getTransactions(Global.mybud.MONTH);
+                var T = a.type == (int)accType.goal ? a.getGoalTransacs(Global.mybud.MONTH) : a.getTransactions(Global.mybud.MONTH);
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (T.Count > 0)
@@ -620,16 +620,16 @@ namespace torroFen
                 {
                     switch (a.type)
                     {
-                        case 0:
-                        case 2:
+                        case (int)accType.cash:
+                        case (int)accType.saving:
                             if (!reconsMode)
                                 CashFlowChart(a.get45DayTransactions(), a.balanceEst);
                             else reconcileData(a.get45DayTransactions());
                             break;
-                        case 1:
+                        case (int)accType.cc:
                             CCchart();
                             break;
-                        case 3:
+                        case (int)accType.goal:
                             double per = 0;
                             goalChart(out per);
                             break;

@@ -95,42 +95,42 @@ namespace torroFen
                 double cashTot = 0, ccTot = 0, savTot = 0;
                 double achieve;
                 WriteableBitmap wb;
-                foreach (_account accCash in Global.mybud.accounts)
+                foreach (_account a in Global.mybud.accounts)
                 {
-                    if (accCash.type == 0)
+                    if (a.type == (int)accType.cash)
                     {
                         //cash
-                        acccas.Add(new acc() { ID = accCash.ID, nombre = accCash.name + " (" + (accCash.curr == null ? Global.CURR : accCash.curr) + ")", monto = formatAccountCurr(accCash.balanceEst, accCash.curr), graph = accCash.CashFlowChart(accCash.updated.Month < DateTime.Today.Month ? 0 : accCash.updated.Month), icon = App.getIcon(accCash.iconID) });
+                        acccas.Add(new acc() { ID = a.ID, nombre = a.name + " (" + (a.curr == null ? Global.CURR : a.curr) + ")", monto = formatAccountCurr(a.balanceEst, a.curr), graph = a.CashFlowChart(a.updated.Month < DateTime.Today.Month ? 0 : a.updated.Month), icon = App.getIcon(a.iconID) });
                         // Totals are in the main currency. An account with no currency of its own
                         // already uses it; otherwise the balance is divided by that currency's
                         // rate (balance 50 at rate 2 adds 25). The dictionary lookup throws if the
                         // account's currency code is no longer in currencies.
-                        cashTot += (accCash.curr == null ? accCash.balanceEst : (accCash.balanceEst / (double)Global.mybud.currencies[accCash.curr].rate));
+                        cashTot += (a.curr == null ? a.balanceEst : (a.balanceEst / Global.mybud.currencies[a.curr].rate));
                     }
-                    else if (accCash.type == 1)
+                    else if (a.type == (int)accType.cc)
                     {
                         //credit card
-                        accCreds.Add(new acc() { ID = accCash.ID, nombre = accCash.name + " (" + (accCash.curr == null ? Global.CURR : accCash.curr) + ")", monto = formatAccountCurr(accCash.balanceEst, accCash.curr), graph = accCash.CCchart(), icon = App.getIcon(accCash.iconID) });
-                        ccTot += (accCash.curr == null ? accCash.balanceEst : (accCash.balanceEst / (double)Global.mybud.currencies[accCash.curr].rate));
+                        accCreds.Add(new acc() { ID = a.ID, nombre = a.name + " (" + (a.curr == null ? Global.CURR : a.curr) + ")", monto = formatAccountCurr(a.balanceEst, a.curr), graph = a.CCchart(), icon = App.getIcon(a.iconID) });
+                        ccTot += (a.curr == null ? a.balanceEst : (a.balanceEst / Global.mybud.currencies[a.curr].rate));
                     }
-                    else if (accCash.type == 2)
+                    else if (a.type == (int)accType.saving)
                     {
                         //savings
-                        accSavs.Add(new acc() { ID = accCash.ID, nombre = accCash.name + " (" + (accCash.curr == null ? Global.CURR : accCash.curr) + ")", monto = formatAccountCurr(accCash.balanceEst, accCash.curr), graph = accCash.CashFlowChart(accCash.updated.Month < DateTime.Today.Month ? 0 : accCash.updated.Month), icon = App.getIcon(accCash.iconID) });
-                        savTot += (accCash.curr == null ? accCash.balanceEst : (accCash.balanceEst / (double)Global.mybud.currencies[accCash.curr].rate));
+                        accSavs.Add(new acc() { ID = a.ID, nombre = a.name + " (" + (a.curr == null ? Global.CURR : a.curr) + ")", monto = formatAccountCurr(a.balanceEst, a.curr), graph = a.CashFlowChart(a.updated.Month < DateTime.Today.Month ? 0 : a.updated.Month), icon = App.getIcon(a.iconID) });
+                        savTot += (a.curr == null ? a.balanceEst : (a.balanceEst / Global.mybud.currencies[a.curr].rate));
                     }
                     else
                     {
                         //Debts
                         achieve = 0;
-                        wb = accCash.goalChart(out achieve);
+                        wb = a.goalChart(out achieve);
                         accDebts.Add(new acc()
                         {
-                            ID = accCash.ID,
-                            nombre = accCash.name + " (" + (accCash.curr == null ? Global.CURR : accCash.curr) + ")",
+                            ID = a.ID,
+                            nombre = a.name + " (" + (a.curr == null ? Global.CURR : a.curr) + ")",
                             monto = Math.Round(achieve * 100, 2).ToString() + "%",
                             graph = wb,
-                            icon = App.getIcon(accCash.iconID)
+                            icon = App.getIcon(a.iconID)
                         });
                     }
                 }
@@ -232,7 +232,7 @@ namespace torroFen
 
             switch (acctype)
             {
-                case 1:
+                case (int)accType.cc:
                     //cc
                     rowCutoff.Visibility = Visibility.Visible;
                     name.Tag = locals.AppResources.cardname;
@@ -245,7 +245,7 @@ namespace torroFen
                     goalType.Visibility = Visibility.Collapsed;
                     ckStatement.Visibility = Visibility.Visible;
                     break;
-                case 3:
+                case (int)accType.goal:
                     //Debts
                     rowCutoff.Visibility = Visibility.Visible;
                     name.Tag = locals.AppResources.goal;
@@ -283,7 +283,7 @@ namespace torroFen
                 updated.DATE = ac.updated;
                 pinned.IsChecked = ac.pinned;
                 curr.selectedItem = (ac.curr == null ? Global.CURR : ac.curr);
-                if (ac.type == 1)
+                if (ac.type == (int)accType.cc)
                 {
                     //cc
                     if (ac.cutoff > 0)
@@ -294,7 +294,7 @@ namespace torroFen
                 }
                 else
                 {
-                    if (ac.type == 3)
+                    if (ac.type == (int)accType.goal)
                     {
                         //Debts
                         goal.Text = Math.Abs(ac.cutoff).ToString();
@@ -358,13 +358,13 @@ namespace torroFen
             ListBox lb = (sender as ListBox);
             if (lb.SelectedIndex > -1)
             {
-                acc ac = lb.SelectedItem as acc;
+                acc cuenta = lb.SelectedItem as acc;
                 // ID -1 marks total or placeholder rows, which open nothing.
-                if (ac.ID > -1)
+                if (cuenta.ID > -1)
                 {
                     //this is an account not the account title
-                    this.ac = Global.mybud.accounts.First(x => x.ID == ac.ID);
-                    App.FLAG = ac.ID;
+                    this.ac = Global.mybud.accounts.First(x => x.ID == cuenta.ID);
+                    App.FLAG = cuenta.ID;
                     NavigationService.Navigate(new Uri("/account.xaml", UriKind.Relative));
                 }
                 (lb).SelectedIndex = -1;
@@ -399,7 +399,7 @@ namespace torroFen
                 ac.iconID = iconID;
                 ac.curr = curr.selectedItem;
                 ac.pinned = pinned.IsChecked.Value;
-                if (ac.type == 1)
+                if (ac.type == (int)accType.cc)
                 {
                     //cc
                     int temp;
@@ -409,7 +409,7 @@ namespace torroFen
                 }
                 else
                 {
-                    if (ac.type == 3)
+                    if (ac.type == (int)accType.goal)
                     {
                         //Debt
                         double.TryParse(goal.Text, out x);
@@ -417,13 +417,13 @@ namespace torroFen
                         // goalType's value: 1 for paying a debt, -1 for saving money. Target 500
                         // with "save money" is stored as -500. An unparsable goal leaves x at 0,
                         // so the stored target becomes 0.
-                        ac.cutoff = x * (double)goalType.selectedValue;
+                        ac.cutoff = x * goalType.selectedValue;
                     }
                 }
                 // "no" is stored only for cards whose statement box is unchecked; every other case
                 // stores an empty string, and showDetail reads anything other than "no" as
                 // checked.
-                ac.statement = (ac.type == 1 && !ckStatement.IsChecked.Value) ? "no" : "";
+                ac.statement = (ac.type == (int)accType.cc && !ckStatement.IsChecked.Value) ? "no" : "";
                 App.msg = "";
             }
             else
@@ -440,7 +440,7 @@ namespace torroFen
                 // goal, matching the cases in funds_Loaded.
                 ac.type = pivot.SelectedIndex;
 
-                if (ac.type == 1)
+                if (ac.type == (int)accType.cc)
                 {
                     //cc
                     int temp;
@@ -449,14 +449,14 @@ namespace torroFen
                 }
                 else
                 {
-                    if (ac.type == 3)
+                    if (ac.type == (int)accType.goal)
                     {
                         //Debt
                         double.TryParse(goal.Text, out x);
-                        ac.cutoff = x * (double)goalType.selectedValue;
+                        ac.cutoff = x * goalType.selectedValue;
                     }
                 }
-                ac.statement = (ac.type == 1 && !ckStatement.IsChecked.Value) ? "no" : "";
+                ac.statement = (ac.type == (int)accType.cc && !ckStatement.IsChecked.Value) ? "no" : "";
                 Global.mybud.AddAccount(ac);
             }
             //reorder
@@ -566,13 +566,13 @@ namespace torroFen
             WriteableBitmap wb;
             switch (ac.type)
             {
-                case 0:
+                case (int)accType.cash:
                     //cash
                     return ac.CashFlowChart(ac.updated.Month < DateTime.Today.Month ? 0 : ac.updated.Month);
-                case 1:
+                case (int)accType.cc:
                     //card
                     return ac.CCchart();
-                case 3:
+                case (int)accType.goal:
                     //Debt goal
                     achieve = 0;
                     wb = ac.goalChart(out achieve);
@@ -785,7 +785,7 @@ namespace torroFen
         {
             // When leaving for the main page by any other route, with no pending message, FLAG is
             // set to -1.
-            if (App.FLAG != 1 && App.msg == "" && ((Uri)e.Uri).ToString().Contains("Main"))
+            if (App.FLAG != 1 && App.msg == "" && e.Uri.ToString().Contains("Main"))
             {
                 App.FLAG = -1;
             }
