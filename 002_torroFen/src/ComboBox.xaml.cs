@@ -81,9 +81,9 @@ namespace torroFen
             // example, 20 items at 50 each give 688; with originalTop at 400 the band is 328 deep,
             // so the popup is lifted by 360.
             double diffFromTop = 728 - originalTop;
-            double selPos = Math.Min(688, itemHeight * (ITEMS.Count + 1)) - diffFromTop;
-            if (selPos < 0) selPos = 0;
-            pop.Margin = new Thickness(pop.Margin.Left, -selPos, 0, 0);
+            double lift = Math.Min(688, itemHeight * (ITEMS.Count + 1)) - diffFromTop;
+            if (lift < 0) lift = 0;
+            pop.Margin = new Thickness(pop.Margin.Left, -lift, 0, 0);
             grid.Height = Math.Min(688, itemHeight * (ITEMS.Count + 1));
         }
         private void list_SelectionChanged(object sender, SelectionChangedEventArgs e)

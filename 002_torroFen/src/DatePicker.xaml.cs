@@ -275,7 +275,7 @@ namespace torroFen
             if (lstRemind.Children.Count == 0)
             {
                 Thickness ToPad = new Thickness(0, 12, 0, 12);
-                int ije = 0;
+                int i = 0;
                 if (remLabels == null)
                 {
                     remLabels = new string[] { 
@@ -293,17 +293,17 @@ namespace torroFen
                 }
                 foreach (string s in remLabels)
                 {
-                    TextBlock t = new TextBlock() { Text = s, FontSize = 32, Margin = ToPad, Tag = remVals[ije] };
+                    TextBlock t = new TextBlock() { Text = s, FontSize = 32, Margin = ToPad, Tag = remVals[i] };
                     t.MouseLeftButtonDown += new MouseButtonEventHandler(t_MouseLeftButtonDown);
 
                     lstRemind.Children.Add(t);
-                    if (reminderSet == remVals[ije])
+                    if (reminderSet == remVals[i])
                     {
                         t.Foreground = new SolidColorBrush(accentColor);
                         lbRemind.Text = s;
                     }
 
-                    ije++;
+                    i++;
                 }
             }
             else

@@ -52,11 +52,11 @@ namespace torroFen
             dot.Content = Global.dot;
             this.group.tag = torroFen.locals.AppResources.category;
 
-            InputScope AutoCompleteUrlScope = new InputScope();
+            InputScope scope = new InputScope();
             InputScopeName NameValue = new InputScopeName();
             NameValue.NameValue = InputScopeNameValue.PersonalFullName;
-            AutoCompleteUrlScope.Names.Add(NameValue);
-            this.title.InputScope = AutoCompleteUrlScope;
+            scope.Names.Add(NameValue);
+            this.title.InputScope = scope;
 
             ((ApplicationBarIconButton)ApplicationBar.Buttons[0]).Text = torroFen.locals.AppResources.save;
             ((ApplicationBarIconButton)ApplicationBar.Buttons[1]).Text = torroFen.locals.AppResources.cancel;
@@ -196,7 +196,7 @@ namespace torroFen
              // A new record's title defaults to the category name, or to "To <account>" for a
              // transfer. group_comboClosed overwrites it until the title turns black, which
              // happens on focus or when editing.
-             title.Text = (operation.selectedIndex == 2) ? "To " + account.selectedItem : group.selectedItem;
+             title.Text = (operation.selectedIndex == (int)typeTrans.transfer) ? "To " + account.selectedItem : group.selectedItem;
         }
 
         private string calcCutoff(double p)
@@ -350,7 +350,7 @@ namespace torroFen
         void mode(bool paymode)
         {
             title.Visibility = paymode ? Visibility.Collapsed : Visibility.Visible;
-            this.group.Visibility = (paymode && operation.selectedIndex < 2) ? Visibility.Collapsed : Visibility.Visible;
+            this.group.Visibility = (paymode && operation.selectedIndex < (int)typeTrans.transfer) ? Visibility.Collapsed : Visibility.Visible;
             btnPay.Visibility = paymode ? Visibility.Visible : Visibility.Collapsed;
             btnEdit.Visibility = paymode ? Visibility.Visible : Visibility.Collapsed;
             if (paymode) recurID = 0;
@@ -374,11 +374,11 @@ namespace torroFen
             double.TryParse(money.Text, out amt);
             // A zero amount is refused except for "_PN" records, and amounts above int.MaxValue
             // (2147483647) are refused; either case only turns the amount red.
-            if (!descrip.StartsWith("_PN") && amt == 0 || amt > 2147483647) { money.Foreground = new SolidColorBrush(App.getColor(4)); return; }
+            if (!descrip.StartsWith("_PN") && amt == 0 || amt > int.MaxValue) { money.Foreground = new SolidColorBrush(App.getColor(4)); return; }
             // A transfer needs different source and destination accounts. This compares list
             // positions, which is the same as comparing accounts because both lists are built by
             // the same non-goal filter.
-            if (operation.selectedIndex == 2 && account.selectedIndex == this.group.selectedIndex) { MessageBox.Show("", torroFen.locals.AppResources.destination, MessageBoxButton.OK); return; }
+            if (operation.selectedIndex == (int)typeTrans.transfer && account.selectedIndex == this.group.selectedIndex) { MessageBox.Show("", torroFen.locals.AppResources.destination, MessageBoxButton.OK); return; }
 
             // A committed record needs a commit date; an uncommitted one must have none, because
             // MinValue is the "not paid" marker.
@@ -563,8 +563,8 @@ namespace torroFen
             goalID = T.goalID;
             descrip = T.descrip;
             date.reminderSet = T.remind;
-            ((Button)this.btnRec).Visibility = Visibility.Visible;
-            ((Button)this.btnRec).Content = recurText(type, param);
+            this.btnRec.Visibility = Visibility.Visible;
+            this.btnRec.Content = recurText(type, param);
         }
 
         private string recurText(int type, int param)
@@ -620,7 +620,7 @@ namespace torroFen
                 if (this.NavigationService.CanGoBack) this.NavigationService.GoBack();
                 else throw new Exception("quit");
             }
-            if (operation.selectedIndex < 2)
+            if (operation.selectedIndex < (int)typeTrans.transfer)
             {
                 Global.mybud.calcMontlyBudgets();
                 Global.mybud.calcTrends(DateTime.Today);
@@ -845,7 +845,7 @@ namespace torroFen
         {
             // The texts are encoded, so an "&", "=" or "#" in the title or a name stays in its own
             // parameter.
-            string nav = ""; ;
+            string nav = "";
             nav += "ID="+editID+"&";
             nav += "paid=" + paid.IsChecked.Value + "&";
             nav += "uiDate=" + uiDate.ToString("MM/dd/yyyy") + "&";

@@ -28,20 +28,20 @@ namespace torroFen
             DateTime sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
             for (int i = 0; i < 7; i++)
             {
-                this.week_day.addItem(sunday.ToString("ddd"), (double)i, "");
+                this.week_day.addItem(sunday.ToString("ddd"), i, "");
                 sunday = sunday.AddDays(1);
             }
             month_day.addItem(AppResources.last, 0, "");
             for (int i = 1; i <= 28; i++)
             {
-                this.month_day.addItem(i.ToString(), (double)i, "");
+                this.month_day.addItem(i.ToString(), i, "");
             }
             this.month_every.addItem(AppResources.month, 1, "");
             this.week_every.addItem(AppResources.week, 1, "");
             for (int i = 2; i <= 12; i++)
             {
-                this.month_every.addItem(String.Concat(i.ToString(), " ", AppResources.months), (double)i, "");
-                this.week_every.addItem(String.Concat(i.ToString(), " ", AppResources.weeks), (double)i, "");
+                this.month_every.addItem(String.Concat(i.ToString(), " ", AppResources.months), i, "");
+                this.week_every.addItem(String.Concat(i.ToString(), " ", AppResources.weeks), i, "");
             }
             week_day.selectedIndex = 0;
             week_every.selectedIndex = 0;
@@ -59,12 +59,12 @@ namespace torroFen
                 // and mean an interval of 1.
                 int recMonths = param > 99 ? param / 100 : 1;
                 int extra = param > 99 ? param % 100 : param;
-                if (type == 0 || type == 1)
+                if (type == (int)repeatType.monthly || type == (int)repeatType.last)
                 {
                     this.pattDayOfMo.IsChecked = true;
                     // Type 1 is "last day of month", which maps to the month_day item with value
                     // 0; type 0 restores the stored day.
-                    this.month_day.selectedValue = (type == 1 ? 0 : extra);
+                    this.month_day.selectedValue = (type == (int)repeatType.last ? 0 : extra);
                     this.month_every.selectedValue = (recMonths);
                 }
                 else
@@ -126,16 +126,16 @@ namespace torroFen
             // Same decoding as in recurrent_Loaded; both must change together with getRecParam.
             int recMonths = param > 99 ? param / 100 : 1;
             int extra = param > 99 ? param % 100 : param;
-            if (type == 0 || type == 1)
+            if (type == (int)repeatType.monthly || type == (int)repeatType.last)
             {
-                desc = (type == 1 ? AppResources.last : extra + "°") + " " + AppResources.dayOfEvery + " " + recMonths + " " + (recMonths == 1 ? AppResources.month : AppResources.months);
+                desc = (type == (int)repeatType.last ? AppResources.last : extra + "°") + " " + AppResources.dayOfEvery + " " + recMonths + " " + (recMonths == 1 ? AppResources.month : AppResources.months);
             }
             else
             {
                 // Offsetting from this week's Sunday by extra days yields a date whose localized
                 // name is the wanted weekday.
-                DateTime sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek + extra);
-                string day_name = sunday.ToString("dddd");
+                DateTime weekday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek + extra);
+                string day_name = weekday.ToString("dddd");
                 desc = (day_name + " " + AppResources.ofEvery + " " + recMonths + " " + (recMonths == 1 ? AppResources.week : AppResources.weeks));
             }
             return desc;
@@ -146,10 +146,10 @@ namespace torroFen
             // confirm.
             if ((recurID == -1 || MessageBox.Show(AppResources.editRecur, AppResources.editRecurT, MessageBoxButton.OKCancel) == MessageBoxResult.OK))
             {
-                // Committed entries are kept only when the repeat is not virgin and the user
-                // answers Cancel to the keep prompt.
-                bool keepVirgin = !Global.mybud.RecurrenceIsVirgin(recurID) && MessageBox.Show(AppResources.keepCommited, AppResources.hasCommited, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel;
-                Global.mybud.cleanRecurrences(this.recurID, keepVirgin);
+                // Committed entries are removed too only when the repeat is not virgin and the
+                // user answers Cancel to the keep prompt.
+                bool removeAll = !Global.mybud.RecurrenceIsVirgin(recurID) && MessageBox.Show(AppResources.keepCommited, AppResources.hasCommited, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel;
+                Global.mybud.cleanRecurrences(this.recurID, removeAll);
                 // Resetting to 0 makes the expense page treat the entry as non-recurring and show
                 // its own date again.
                 this.recurID = 0;
@@ -189,7 +189,7 @@ namespace torroFen
                 raiz.date.reminderSet = this.reminderSet;
                 // Type 2 is weekly, 1 is last day of month, 0 is a fixed day of month; this must
                 // agree with getRecParam and recurText.
-                raiz.type = (pattDayOfWeek.IsChecked.Value ? 2 : (month_day.selectedIndex == 0 ? 1 : 0));
+                raiz.type = (pattDayOfWeek.IsChecked.Value ? (int)repeatType.weekly : (month_day.selectedIndex == 0 ? (int)repeatType.last : (int)repeatType.monthly));
                 raiz.param = getRecParam();
 
                 // With no repeat the single date and paid controls come back and the repeat button

@@ -35,39 +35,39 @@ namespace torroFen
         /// </summary>
         void sendout_Loaded(object sender, RoutedEventArgs e)
         {
-            string id;
-            NavigationContext.QueryString.TryGetValue("ID", out id);
-            ID = id;
+            string value;
+            NavigationContext.QueryString.TryGetValue("ID", out value);
+            ID = value;
 
-            NavigationContext.QueryString.TryGetValue("paid", out id);
-            paid = Convert.ToBoolean(id);
+            NavigationContext.QueryString.TryGetValue("paid", out value);
+            paid = Convert.ToBoolean(value);
 
-            NavigationContext.QueryString.TryGetValue("uiDate", out id);
-            uiDate = Convert.ToDateTime(id, System.Globalization.CultureInfo.InvariantCulture);
+            NavigationContext.QueryString.TryGetValue("uiDate", out value);
+            uiDate = Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture);
 
-            NavigationContext.QueryString.TryGetValue("uiDateCom", out id);
-            uiDateCom = Convert.ToDateTime(id, System.Globalization.CultureInfo.InvariantCulture);
+            NavigationContext.QueryString.TryGetValue("uiDateCom", out value);
+            uiDateCom = Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture);
 
-            NavigationContext.QueryString.TryGetValue("operation", out id);
-            operation = Convert.ToInt32(id);
+            NavigationContext.QueryString.TryGetValue("operation", out value);
+            operation = Convert.ToInt32(value);
 
-            NavigationContext.QueryString.TryGetValue("title", out id);
-            title = id;
+            NavigationContext.QueryString.TryGetValue("title", out value);
+            title = value;
 
-            NavigationContext.QueryString.TryGetValue("money", out id);
-            money = id;
+            NavigationContext.QueryString.TryGetValue("money", out value);
+            money = value;
 
-            NavigationContext.QueryString.TryGetValue("group", out id);
-            group = id;
+            NavigationContext.QueryString.TryGetValue("group", out value);
+            group = value;
 
-            NavigationContext.QueryString.TryGetValue("acc", out id);
-            acc = id;
+            NavigationContext.QueryString.TryGetValue("acc", out value);
+            acc = value;
 
-            NavigationContext.QueryString.TryGetValue("groupAction", out id);
-            groupAction = id;
+            NavigationContext.QueryString.TryGetValue("groupAction", out value);
+            groupAction = value;
 
-            NavigationContext.QueryString.TryGetValue("accAction", out id);
-            accAction = id;
+            NavigationContext.QueryString.TryGetValue("accAction", out value);
+            accAction = value;
 
             lb.Text = title.ToUpper() + " (" + money + ")";
         }
@@ -80,8 +80,8 @@ namespace torroFen
             // subject only for unpaid entries that are due today or earlier.
             if (!paid && uiDate <= DateTime.Today)
             {
-                subject = (operation == 0 ? locals.AppResources.pay :
-                        operation == 1 ? locals.AppResources.receive :
+                subject = (operation == (int)typeTrans.expense ? locals.AppResources.pay :
+                        operation == (int)typeTrans.income ? locals.AppResources.receive :
                             locals.AppResources.transfer).ToUpper() + " ";
             }
 
