@@ -140,15 +140,15 @@ namespace torroFen
 
             foreach (_transac r in data)
             {
-                row rows1 = new row();
-                rows1.ID = r.ID;
-                rows1.fecha = r.effectiveDate.ToString("dd MMM");
-                rows1.nombre = r.name;
-                rows1.monto = r.amount.ToString(Global.longCurr);
-                rows1.color = r.commited ? App.colorblue : App.colorrose;
-                rows1.vis = r.recID > 0 ? "Visible" : "Collapsed";
-                rows1.pig = (op == 2 ? App.pigTr : (op == 0 ? App.pigOut : App.pigIn));
-                rows.Add(rows1);
+                row item = new row();
+                item.ID = r.ID;
+                item.fecha = r.effectiveDate.ToString("dd MMM");
+                item.nombre = r.name;
+                item.monto = r.amount.ToString(Global.longCurr);
+                item.color = r.commited ? App.colorblue : App.colorrose;
+                item.vis = r.recID > 0 ? "Visible" : "Collapsed";
+                item.pig = (op == 2 ? App.pigTr : (op == 0 ? App.pigOut : App.pigIn));
+                rows.Add(item);
 
                 // Committed amounts and pending amounts are kept apart. For example, paid 40 plus
                 // pending 10 shows the pending 10 first, then 40.
@@ -284,12 +284,12 @@ namespace torroFen
             fileStream.Read(file, 0, (int)fileStream.Length);
             fileStream.Close();
 
-            string o = App.settings.getSetting("dropkey", ""),
-                   p = App.settings.getSetting("dropsec", "");
+            string tok = App.settings.getSetting("dropkey", ""),
+                   sec = App.settings.getSetting("dropsec", "");
 
             // Without a stored cloud token, nothing is uploaded and the user is offered the
             // settings page.
-            if (o == "")
+            if (tok == "")
             {
                 if (MessageBox.Show(SettResources.editSettings + "? ", SettResources.cloudSett.Replace(":", ""), MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     NavigationService.Navigate(new Uri("/settings.xaml", UriKind.Relative));
@@ -299,7 +299,7 @@ namespace torroFen
             }
 
             Dropbox.WP7Dropbox drop = new Dropbox.WP7Dropbox("YOUR_DROPBOX_APP_KEY", "YOUR_DROPBOX_APP_SECRET");
-            drop.userToken = new Dropbox.Token { token = o, secret = p };
+            drop.userToken = new Dropbox.Token { token = tok, secret = sec };
 
             Stream stream = new MemoryStream(file);
             drop.postFile(stream, "torroFen_data", "torroFen_Report.csv", res => exportDone(res));

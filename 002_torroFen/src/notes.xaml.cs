@@ -175,11 +175,11 @@ namespace torroFen
             }
         }
         /// <summary>
-        /// The ID picks the variant: 0 is the unmodified capture, 1 is brightened and 2 is
+        /// The variant picks the image: 0 is the unmodified capture, 1 is brightened and 2 is
         /// darkened. The work is queued and then marshalled back to the UI thread because bitmap
         /// objects must be created there.
         /// </summary>
-        void setImage(int ID)
+        void setImage(int variant)
         {
             ThreadPool.QueueUserWorkItem(o => {
                 Thread.Sleep(100);
@@ -187,11 +187,11 @@ namespace torroFen
                     {
                         Thread.Sleep(100);
                         Stream iso=null;
-                        if (ID == 1)
+                        if (variant == 1)
                         {
                              iso = Contrast(capturedImage, 30f, 30);
                         }
-                        else if (ID == 2)
+                        else if (variant == 2)
                         {
                              iso = Contrast(capturedImage, 30f, -30);
                         }
@@ -719,7 +719,7 @@ namespace torroFen
                     // on 800x600 this gives 800+600 by 600+800, which leaves room for the rotated
                     // image.
                     wb = new WriteableBitmap(width + h, height + w);
-                    wb.Render(i, new RotateTransform { CenterX = angle > 0 ? 0 : (double)width, CenterY = angle > 0 ? (double)height : 0, Angle = angle });
+                    wb.Render(i, new RotateTransform { CenterX = angle > 0 ? 0 : width, CenterY = angle > 0 ? height : 0, Angle = angle });
                     wb.Invalidate();
                 }
             }
@@ -938,11 +938,11 @@ namespace torroFen
 
             string file = "/" + App.settings.getSetting("dropdir", "My receipts") + "/" + filename;
 
-            DownloadProgressChangedEventHandler _del = new DownloadProgressChangedEventHandler((a, b) =>
+            DownloadProgressChangedEventHandler progress = new DownloadProgressChangedEventHandler((a, b) =>
                 {
 
                 });
-            OpenReadCompletedEventHandler _del1 = new OpenReadCompletedEventHandler((a, b) =>
+            OpenReadCompletedEventHandler completed = new OpenReadCompletedEventHandler((a, b) =>
                 {
                     try
                     {
@@ -963,7 +963,7 @@ namespace torroFen
                         MessageBox.Show(locals.SettResources.dropboxerror);
                     }
                 });
-            dropbox.filesget(file, _del, _del1);
+            dropbox.filesget(file, progress, completed);
         }
     }
 }

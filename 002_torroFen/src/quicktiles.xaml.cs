@@ -137,8 +137,8 @@ namespace torroFen
                 ListBoxItem myitem = tilelist.ItemContainerGenerator.ContainerFromItem(del) as ListBoxItem;
                 // Reveals the first Path in the row template, the marker bound to line, since this
                 // row now has a pinned tile again.
-                System.Windows.Shapes.Path txt = FindFirstElementInVisualTree<System.Windows.Shapes.Path>(myitem);
-                txt.Visibility = Visibility.Visible;
+                System.Windows.Shapes.Path marker = FindFirstElementInVisualTree<System.Windows.Shapes.Path>(myitem);
+                marker.Visibility = Visibility.Visible;
                 AddTile(del, tilelist.Items.IndexOf(del), true);
             }
         }

@@ -79,7 +79,7 @@ namespace torroFen
             if (page != null)
                 pivot.SelectedIndex = Convert.ToInt16(page);
 
-            opDrop.IsChecked = (App.settings.getSetting("cloudbackup", "") == "" ? 0 : 1) != 0;
+            opDrop.IsChecked = App.settings.getSetting("cloudbackup", "") != "";
             ckautobackup.IsChecked = App.settings.getSetting("autoBU", "").Length > 0;
             ckonlywifi.IsChecked = App.settings.getSetting("wifiBU", "").Length > 0;
             opEmail.IsChecked = !opDrop.IsChecked.Value;
@@ -260,8 +260,8 @@ namespace torroFen
 
         void buildpass(ref string res, KeyEventArgs e, TextBox pwd)
         {
-            // Key code 255 is ignored and changes nothing in the buffer.
-            if ((int)e.Key == 255) return;
+            // Key.Unknown is ignored and changes nothing in the buffer.
+            if (e.Key == Key.Unknown) return;
             // Shift, Ctrl, Alt, the arrows and the other keys before D0 type no character, except
             // Space, as on the lock page.
             if (e.Key < Key.D0 && e.Key != Key.Back && e.Key != Key.Enter && e.Key != Key.Space) return;
@@ -530,8 +530,7 @@ namespace torroFen
                                           orderby x.modified
                                           select x).Last();
                         string filename = m.path;
-                        WP7Dropbox goback = box;
-                        goback.filesget(filename, new DownloadProgressChangedEventHandler((object a, DownloadProgressChangedEventArgs b) => { }),
+                        box.filesget(filename, new DownloadProgressChangedEventHandler((object a, DownloadProgressChangedEventArgs b) => { }),
                             new OpenReadCompletedEventHandler((object c, OpenReadCompletedEventArgs d) =>
                             {
                                 if (d.Error != null)

@@ -110,7 +110,7 @@ namespace NORRAVAN
                 {
                     // -16777216 is 0xFF000000, so the result is fully opaque. The setter does
                     // nothing.
-                    return ((int) -16777216 | ((byte) R << 16) | ((byte) G << 8) | (byte) B);
+                    return (-16777216 | ((byte) R << 16) | ((byte) G << 8) | (byte) B);
                 }
                 set { }
             }
@@ -147,7 +147,7 @@ namespace NORRAVAN
             double blue = distA*a.B + distB*b.B + distC*c.B + distD*d.B;
 
             // Volia! We are done interpolating our destination pixel and return the computed color.
-            return ((int) -16777216
+            return (-16777216
                     | ((int) red << 16)
                     | ((int) green << 8)
                     | (int) blue);
