@@ -279,12 +279,12 @@ namespace torroFen
             });
             #endregion check for autobackup
             LOCKED = settings.getSetting("LOCKED") == "1";
-            // One-time migration guarded by "v35". Type 1 accounts with cutoff 0 get 31.
+            // One-time migration guarded by "v35". Cards with cutoff 0 get 31.
             if (settings.getSetting("v35", "") == "")
             {
                 settings.setSetting("v35", "1");
                 settings.setSetting("loc_overspending", torroFen.locals.AppResources.overspending);
-                foreach (_account ac in Global.mybud.accounts.Where(o => o.type == 1))
+                foreach (_account ac in Global.mybud.accounts.Where(o => o.type == (int)accType.cc))
                 {
                     if (ac.cutoff == 0) ac.cutoff = 31;
                 }

@@ -424,7 +424,7 @@ namespace torroFen.charts
 
         void getDotsAcc(int acc, int type)
         {
-            title.Text = torroFen.locals.AppResources.transactions + " (" + (acc == 0 ? (type == 0 ? torroFen.locals.AppResources.cash : (type == 1 ? torroFen.locals.AppResources.cards : torroFen.locals.AppResources.savings)) : torroFen.locals.AppResources.accounts) + ")";
+            title.Text = torroFen.locals.AppResources.transactions + " (" + (acc == 0 ? (type == (int)accType.cash ? torroFen.locals.AppResources.cash : (type == (int)accType.cc ? torroFen.locals.AppResources.cards : torroFen.locals.AppResources.savings)) : torroFen.locals.AppResources.accounts) + ")";
 
             Dictionary<int, string> d = new Dictionary<int, string>();
             LABELS = "";
@@ -453,7 +453,7 @@ namespace torroFen.charts
 
         void getAccountsPie(int type)
         {
-            title.Text = torroFen.locals.AppResources.accounts + " (" + (type == 1 ? torroFen.locals.AppResources.cards : (type == 0 ? torroFen.locals.AppResources.cash : torroFen.locals.AppResources.savings)) + ")";
+            title.Text = torroFen.locals.AppResources.accounts + " (" + (type == (int)accType.cc ? torroFen.locals.AppResources.cards : (type == (int)accType.cash ? torroFen.locals.AppResources.cash : torroFen.locals.AppResources.savings)) + ")";
             SERIES_AR = new string[1];
             LABELS = "";
             foreach (_account a in Global.mybud.accounts)
