@@ -43,16 +43,13 @@ namespace torroFen {
             // Clearing the selection raises this handler again with index -1; this check stops
             // that second call from notifying listeners.
             if (latest.SelectedIndex > -1) {
-                WaitCallback callBack = null;
                 // Listeners see the picked item before the selection is cleared.
                 if (onItemSelectedEvent != null) onItemSelectedEvent(latest.SelectedItem);
-                if (callBack == null)
-                    callBack = new WaitCallback((object x) => {
-                        Dispatcher.BeginInvoke(new Action(() => { latest.SelectedIndex = -1; }));
-                    });
                 // The reset goes through the thread pool and back to the dispatcher, so it runs
                 // after this handler returns, not inside it.
-                ThreadPool.QueueUserWorkItem(callBack);
+                ThreadPool.QueueUserWorkItem((object x) => {
+                        Dispatcher.BeginInvoke(new Action(() => { latest.SelectedIndex = -1; }));
+                    });
             }
         }
         public void addIndicator(torroFen.dashbLabel item) {
